@@ -1,0 +1,60 @@
+using Zalrevel.ScenarioFileLib.Enumerations;
+using FensaRel;
+using ObsaVex;
+using NetClientLib;
+namespace InstructorApplication
+{
+    class ObstetricsViewPane : PaneBase, IParameterContainer, IPaneContent
+    {
+        private Obstetrics_VM content;
+
+        public object Content { get { return content; } }
+
+        public ObstetricsViewPane()
+        {
+            content = new Obstetrics_VM();
+            ContentId = "ObstetricsView";
+        }
+
+        public void ReloadEvents()
+        {
+        }
+
+        private void vm_RequestClose()
+        {
+        }
+
+        public void SetPaused(bool paused)
+        {
+            // Pausing disables the whole obstetrics view model.
+            content.IsEnabled = !paused;
+        }
+        public void ConnectionObtained(INetClient con)
+        {
+        }
+
+        protected override void VisibilityChanged(bool isVisible)
+        {
+            // The visibility group is keyed on this pane's own view model instance.
+            ParameterVisibilityGroupManager.Get<Obstetrics_VM>(content).parameterContainerVisibilityChanged(isVisible);
+        }
+
+        public void SetupParameters()
+        {
+            content.SetupParameters();
+        }
+
+        public void PrepareToClose()
+        {
+            // Closing and language changes are passed to the view model.
+            content.PrepareToClose();
+        }
+
+        public void LanguageUpdated()
+        {
+            content.LanguageUpdated();
+        }
+        public void UpdateGUIFromCapabilities() 
+        { ; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace FensaRel
+{
+	/// <summary>
+	/// Selects which airway view the manikin control shows.
+	/// </summary>
+	public enum AirwayManikinMode
+	{
+		AirwayBreathing,
+		AirwayStatus
+	}
+}

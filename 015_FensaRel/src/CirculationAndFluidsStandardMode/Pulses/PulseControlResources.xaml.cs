@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace FensaRel.CirculationAndFluidsStandardMode.Pulses
+{
+    public partial class PulseControlResources : ResourceDictionary
+    {
+        public PulseControlResources()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace FensaRel
+{
+	/// <summary>
+	/// Three states, so a control can stay visible but inactive instead of being hidden.
+	/// </summary>
+	public enum ControlVisibleState
+	{
+		Active,
+		Inactive,
+		Hidden
+	}
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace FensaRel.EventViews
+{
+	/// <summary>
+	/// Search commands for the event views; SearchFocus is the only member.
+	/// </summary>
+	public enum EventSearchEnum
+	{
+		/// <summary>
+		/// Returns the focus to search when you press Ctrl+F. This should be used when you search the whole window, not only one editor.
+		/// </summary>
+		SearchFocus,
+	}
+}

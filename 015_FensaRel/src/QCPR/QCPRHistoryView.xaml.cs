@@ -1,0 +1,15 @@
+using EventHanderHook;
+using System.Windows.Controls;
+using System.Windows;
+
+
+namespace FensaRel.QCPR
+{
+    public partial class QCPRHistoryView : UserControl
+    {
+        public QCPRHistoryView()
+        {
+            InitializeComponent();
+        }
+    }
+}
