@@ -45,7 +45,8 @@ namespace ElteNo
     public enum ConnectionType
     {
         Server,//Tcpip
-        Local
+        Local,
+        Internal
         
     };
 
