@@ -181,11 +181,9 @@ namespace manifestDependencyBackupTool
                             }
                             string pathToAssembly = Path.GetDirectoryName(manifestFile);
                             string pathToMainEntry = manifestFile.Substring(0, manifestFile.Length - ".manifest".Length);
-                            // With overwrite false, File.Copy throws if the destination exists, so
-                            // "copy" aborts with -3 at the first file already present in the
-                            // target.
-                            File.Copy(manifestFile, Path.Combine(targetPath, Path.GetFileName(manifestFile)), command == "overwrite");
-                            File.Copy(pathToMainEntry, Path.Combine(targetPath, Path.GetFileName(pathToMainEntry)), command == "overwrite");
+                            // "copy" skips a file already present in the target; "overwrite" replaces it.
+                            CopyFile(manifestFile, Path.Combine(targetPath, Path.GetFileName(manifestFile)), command == "overwrite");
+                            CopyFile(pathToMainEntry, Path.Combine(targetPath, Path.GetFileName(pathToMainEntry)), command == "overwrite");
                             XmlSerializer s = new XmlSerializer(typeof(Assembly));
                             var assembly = s.Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(File.ReadAllText(manifestFile)))) as Assembly;
                             if (assembly == null)
@@ -206,7 +204,7 @@ namespace manifestDependencyBackupTool
                                 }
                                 else
                                 {
-                                    File.Copy(localDependentFile, Path.Combine(targetPath, backup.Name), command == "overwrite");
+                                    CopyFile(localDependentFile, Path.Combine(targetPath, backup.Name), command == "overwrite");
                                 }
                             }
                         }
@@ -293,6 +291,12 @@ namespace manifestDependencyBackupTool
             }
             // Reached only for an unknown command, which is reported as success with no output.
             return 0;
+        }
+
+        private static void CopyFile(string source, string target, bool overwrite)
+        {
+            if (overwrite || File.Exists(target) == false)
+                File.Copy(source, target, overwrite);
         }
 
         private static void ShowHelp()

@@ -59,13 +59,15 @@ namespace manifestDependencyBackupTool.DataFormat
                 if (pathToMainEntry != null)
                 {
                     // LoadFile loads the file into the running process and keeps it locked until
-                    // the process exits.
-                    var r = System.Reflection.Assembly.LoadFile(pathToMainEntry);
+                    // the process exits. It takes only an absolute path, so a relative pattern's
+                    // path is made absolute first.
+                    var r = System.Reflection.Assembly.LoadFile(System.IO.Path.GetFullPath(pathToMainEntry));
                     foreach (AssemblyName a in r.GetReferencedAssemblies())
                     {
                         // The version comes from the reference, so it is the compile-time version,
-                        // which can differ from the file version checked in verify.
-                        deps.Add(new File() { Name = a.Name, Version = a.Version.ToString() });
+                        // which can differ from the file version checked in verify. The name is the
+                        // file name that copy looks for beside the manifest.
+                        deps.Add(new File() { Name = a.Name + ".dll", Version = a.Version.ToString() });
                     }
                 }
             }
