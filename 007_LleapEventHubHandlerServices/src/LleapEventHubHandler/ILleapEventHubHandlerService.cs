@@ -16,13 +16,13 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
         /// The separate first parameter means every call passes at least one event; all events
         /// share one payload type.
         /// </summary>
-        Task SendEventAsync<T>(Event<T> first, params Event<T>[] events) where T : class;
+        Task SendEventAsync<T>(Event<T> evt, params Event<T>[] events) where T : class;
 
         Event<T> GenerateNewEvent<T>(string appName, string appVersion, T data) where T : class;
 
         Task SendApplicationSessionStartEventAsync();
 
-        Task SendApplicationSessionEndEventAsync(AppEndCause appEndCause, Context context = null);
+        Task SendApplicationSessionEndEventAsync(AppEndCause appEndCause = AppEndCause.Normally, Context context = null);
 
         Task SendUserInteractionEventAsync(Zalrevel.Events.Models.UserInteraction userInteraction);
 

@@ -179,14 +179,14 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
         ///     Send an event asynchronously to eventhub
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="first"></param>
+        /// <param name="evt"></param>
         /// <param name="events"></param>
         /// <returns></returns>
-        public async Task SendEventAsync<T>(Event<T> first, params Event<T>[] events) where T : class
+        public async Task SendEventAsync<T>(Event<T> evt, params Event<T>[] events) where T : class
         {
             // This overload goes straight to the client. It has no session check and does not wrap
             // the data in GenerateNewEvent, so callers build the envelope themselves.
-            await _zalrevelEventHubClient.SendEventsAsync(first, events);
+            await _zalrevelEventHubClient.SendEventsAsync(evt, events);
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
         ///     Sends app end event. This event couldn't be called twice without app start
         /// </summary>
         /// <returns></returns>
-        public async Task SendApplicationSessionEndEventAsync(AppEndCause appEndCause, Context context=null)
+        public async Task SendApplicationSessionEndEventAsync(AppEndCause appEndCause = AppEndCause.Normally, Context context=null)
         {
             if (ApplicationSession == null)
                 throw new ObjectNotProvidedException(TextConstants.ApplicationSessionStartNotRegisteredText);

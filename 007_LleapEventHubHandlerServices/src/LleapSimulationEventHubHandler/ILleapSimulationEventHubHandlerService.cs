@@ -6,7 +6,7 @@ namespace Lleap.EventHub.Handler.Services.LleapSimulationEventHubHandler
 {
     public interface ILleapSimulationEventHubHandlerService : ILleapEventHubHandlerService
     {
-        Task SendManikinConnectedEventAsync(Zalrevel.Events.Models.ManikinConnect manikinConnected);
+        Task SendManikinConnectedEventAsync(Zalrevel.Events.Models.ManikinConnected manikinConnected);
 
         /// <summary>
         /// The flag is nullable with false as default, so callers can pass null to leave the
@@ -20,7 +20,7 @@ namespace Lleap.EventHub.Handler.Services.LleapSimulationEventHubHandler
         /// Training end takes the guidelines, settings, score and statistics together as one
         /// report.
         /// </summary>
-        Task SendTrainingSessionEndEventAsync(CprScoringGuidelines cprScoringGuidelines, CprSettings cprSettings, CprScore cprScore, CprTrainingStatistics cprTrainingStatistics);
+        Task SendTrainingSessionEndEventAsync(CprScoringGuidelines cprGuidelines, CprSettings cprSettings, CprScore cprScoring, CprTrainingStatistics cprStatistics);
 
         Task SendManikinLifetimeEventAsync(ManikinLifetimeMetrics manikinLifetimeMetrics);
     }
