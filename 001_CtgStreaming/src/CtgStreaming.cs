@@ -654,10 +654,9 @@ namespace CtgStreaming
 
         public void DropDataBefore(int time)
         {
-            // time is divided by the period without subtracting bufferStartTime. The start moves
-            // forward by exactly the removed slots. RemoveRange throws if index is greater than
-            // Count.
-            int index = time / this.samplePeriod;
+            // time is absolute, as in GetSample. The start moves forward by exactly the removed
+            // slots. RemoveRange throws if index is greater than Count.
+            int index = (time - this.bufferStartTime) / this.samplePeriod;
             this.sampleData.RemoveRange(0, index);
             this.bufferStartTime = this.bufferStartTime + index * this.samplePeriod;
         }
