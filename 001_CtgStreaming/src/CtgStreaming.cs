@@ -597,9 +597,9 @@ namespace CtgStreaming
             //Add data assuming it fits between the current sampleData timestamps and buffer contents is in the same rate
 
             int cnt = samples.Length;
-            // A start time of 0 means the buffer is empty or was cleared, so the first data sets
-            // the time origin.
-            if (this.bufferStartTime == 0)
+            // A start time of 0 with no samples means the buffer is empty or was cleared, so the
+            // first data sets the time origin. Data that starts at time 0 keeps that origin.
+            if (this.bufferStartTime == 0 && this.sampleData.Count == 0)
             {
                 this.bufferStartTime = firstSampleTime;
             }
