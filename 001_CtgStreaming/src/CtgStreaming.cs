@@ -597,9 +597,9 @@ namespace CtgStreaming
             //Add data assuming it fits between the current sampleData timestamps and buffer contents is in the same rate
 
             int cnt = samples.Length;
-            // A start time of 0 means the buffer is empty or was cleared, so the first data sets
-            // the time origin.
-            if (this.bufferStartTime == 0)
+            // A start time of 0 with no samples means the buffer is empty or was cleared, so the
+            // first data sets the time origin. Data that starts at time 0 keeps that origin.
+            if (this.bufferStartTime == 0 && this.sampleData.Count == 0)
             {
                 this.bufferStartTime = firstSampleTime;
             }
@@ -654,10 +654,9 @@ namespace CtgStreaming
 
         public void DropDataBefore(int time)
         {
-            // time is divided by the period without subtracting bufferStartTime. The start moves
-            // forward by exactly the removed slots. RemoveRange throws if index is greater than
-            // Count.
-            int index = time / this.samplePeriod;
+            // time is absolute, as in GetSample. The start moves forward by exactly the removed
+            // slots. RemoveRange throws if index is greater than Count.
+            int index = (time - this.bufferStartTime) / this.samplePeriod;
             this.sampleData.RemoveRange(0, index);
             this.bufferStartTime = this.bufferStartTime + index * this.samplePeriod;
         }
