@@ -4,7 +4,6 @@ using System.Linq;
 using Zalrevel.UnifiedLogLib;
 using Zalrevel.ManikinCapabilitiesHelper;
 using System.Reflection;
-using Zalrevel.Common;
 
 namespace UnifiedTools
 {
@@ -36,7 +35,8 @@ namespace UnifiedTools
                 {FileSuffixEnum.WindowLayouts, "*"},
                 {FileSuffixEnum.CtgFile, "*"},
                 { FileSuffixEnum.SavedSessions, "*.ssx"},
-                { FileSuffixEnum.PatientActionFiles, "*.useraction"}
+                { FileSuffixEnum.PatientActionFiles, "*.useraction"},
+                { FileSuffixEnum.Theme, "*.thx"}
             };
 
         public static String GetSuffices(FileSuffixEnum suffix)
@@ -75,7 +75,9 @@ namespace UnifiedTools
                 {FileLocationEnum.WindowLayout, FileSuffixEnum.WindowLayouts},
                 {FileLocationEnum.CtgFiles, FileSuffixEnum.CtgFile},
                 {FileLocationEnum.SavedSessions, FileSuffixEnum.SavedSessions},
-                {FileLocationEnum.Patients, FileSuffixEnum.PatientActionFiles}
+                {FileLocationEnum.Patients, FileSuffixEnum.PatientActionFiles},
+                {FileLocationEnum.ThemeFiles, FileSuffixEnum.Theme},
+                {FileLocationEnum.SimStoreFiles, FileSuffixEnum.Scenario}
             };
 
         public static String GetDefaultSuffix(FileLocationEnum location, bool removeAsterisk)
@@ -150,7 +152,7 @@ namespace UnifiedTools
             List<String> list = new List<string>();            
             foreach (var item in locations)
             {
-                list.Add(TranslatePresentationEnum("FileLocationEnum", item.ToString()));
+                list.Add(TranslatePresentationEnum("FileLocationEnum", FileLocationManager.NameOf(item)));
                 var suffix = locationToSuffixMap[item];
                 list.Add(firstSuffixOnly ? GetDefaultSuffix(suffix, false) : GetSuffices(suffix));
             }

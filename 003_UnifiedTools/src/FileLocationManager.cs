@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Xml;
@@ -13,7 +14,7 @@ using System.Xml.Serialization;
 using ManikinCapabilities = Zalrevel.ManikinCapabilitiesHelper.ManikinCapabilitiesModel;
 
 using UnifiedTranslation;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 namespace UnifiedTools
 {
@@ -27,6 +28,10 @@ namespace UnifiedTools
         protected List<ManikinNameEnum> InfantManikins;
         protected List<ManikinNameEnum> ChildManikins;
         protected string GenderType;
+        // A negative age means none is known; the thresholds stay null until SetAgeThresholds.
+        protected double ManikinAge = -1;
+        protected double? AgeThresholdAdult;
+        protected double? AgeThresholdChild;
 
         protected string FileName = "FileLocations.xml";
 
@@ -35,7 +40,7 @@ namespace UnifiedTools
         #region SpecialFolders
 
         public static String ResourceSimDesignerKey = @"Software\Zalrevel Medical\SimDesigner";
-        private static String ResourceIAKey = @"Software\Zalrevel Medical\Zalrevel Instructor Application";
+        public static String ResourceIAKey = @"Software\Zalrevel Medical\Zalrevel Instructor Application";
         private static String ResourceKeyValueName = @"Path";
 
         private class ResourceSourceLocation
@@ -141,6 +146,8 @@ namespace UnifiedTools
             FileLocationEnum.SavedSessions,
             FileLocationEnum.WindowLayout,
             FileLocationEnum.CtgFiles,
+            FileLocationEnum.ThemeFiles,
+            FileLocationEnum.SimStoreFiles,
         };
 
         private static XmlSerializer serializer = new XmlSerializer(typeof(FileLocationManager));
@@ -177,6 +184,26 @@ namespace UnifiedTools
             // fully loaded. So don't throw an exception here, just be lenient
             InfantManikins = Zalrevel.ManikinCapabilitiesHelper.ManikinCapabilitiesModel.get().GetGroup("Infant");
             ChildManikins = Zalrevel.ManikinCapabilitiesHelper.ManikinCapabilitiesModel.get().GetGroup("Child");
+        }
+
+        public void ManikinTypeChanged(string manikinType)
+        {
+            ManikinTypeChanged(ManikinNameEnumFromString(manikinType));
+        }
+
+        public void ManikinAgeChanged(double age)
+        {
+            ManikinAge = age;
+        }
+
+        /// <summary>
+        /// Ages below child count as Infant, below adult as Child, the rest as Adult. There are no geriatric
+        /// folders, so geriatric ages use the Adult ones.
+        /// </summary>
+        public void SetAgeThresholds(double geriatric, double adult, double child)
+        {
+            AgeThresholdAdult = adult;
+            AgeThresholdChild = child;
         }
 
         public void ManikinGenderChanged(string genderTypeEnum)
@@ -411,7 +438,7 @@ namespace UnifiedTools
         {
             // This constructor already loads from the settings file; CopyFrom then replaces that
             // list with this instance's entries.
-            FileLocationManager newManager = new FileLocationManager(this.IsStandardFilesystem, this.SystemRoot,(this.ForcedLocale==null)? null : this.ForcedLocale.ToString());
+            FileLocationManager newManager = new FileLocationManager(this.IsStandardFilesystem, this.SystemRoot,(this.ForcedLocale==null)? null : this.ForcedLocale.ToString(), this.FileName);
 
             newManager.CopyFrom(this);
 
@@ -531,17 +558,17 @@ namespace UnifiedTools
                 // IAProfiles and WindowLayout sit under the Default folder; SavedSessions,
                 // Patients and ScenarioFiles below stay relative to Base; the rest go under the
                 // Resources folder.
-                location.Path = defaultPath + Path.DirectorySeparatorChar + TranslatePresentationEnum("FileLocationEnum", location.FileLocation.ToString());
+                location.Path = defaultPath + Path.DirectorySeparatorChar + TranslatePresentationEnum("FileLocationEnum", NameOf(location.FileLocation));
             }
             else if (location.FileLocation == FileLocationEnum.SavedSessions ||
                 location.FileLocation == FileLocationEnum.Patients ||
                 location.FileLocation == FileLocationEnum.ScenarioFiles)
             {
-                location.Path = TranslatePresentationEnum("FileLocationEnum", location.FileLocation.ToString());
+                location.Path = TranslatePresentationEnum("FileLocationEnum", NameOf(location.FileLocation));
             }
             else
             {
-                location.Path = basePath + Path.DirectorySeparatorChar + TranslatePresentationEnum("FileLocationEnum", location.FileLocation.ToString());
+                location.Path = basePath + Path.DirectorySeparatorChar + TranslatePresentationEnum("FileLocationEnum", NameOf(location.FileLocation));
             }
         }
 
@@ -598,7 +625,7 @@ namespace UnifiedTools
                 // can only match if its full path still occurs at the front of the already
                 // contracted string. Order therefore decides which token wins when one special
                 // folder lies inside another.
-                if (path.StartsWith(folderPath))
+                if (folderPath.Length > 0 && path.StartsWith(folderPath))
                 {
                     // Example: with Personal at C:\Users\Ann\Documents, C:\Users\Ann\Documents\Sim
                     // becomes {Personal}\Sim. The prefix test uses the default string comparison,
@@ -673,14 +700,14 @@ namespace UnifiedTools
             return ExpandPath(GetPathWithoutCategory(fileLocation) + Path.DirectorySeparatorChar + TranslatePresentationEnum("ScenarioTypeEnum", scenarioTypeEnum), true);
         }
 
-        public string GetManikinTypePath(FileLocationEnum fileLocation, string manikinTypeEnum)
+        public string GetManikinTypePath(FileLocationEnum fileLocation, string manikinTypeEnum, bool stepUpIfNonExistant = true)
         {
             if (!IsStandardFilesystem)
             {
                 return null;
             }
 
-            return ExpandPath(GetPathWithoutCategory(fileLocation) + Path.DirectorySeparatorChar + TranslatePresentationEnum("ManikinNameEnum", manikinTypeEnum), true);
+            return ExpandPath(GetPathWithoutCategory(fileLocation) + Path.DirectorySeparatorChar + TranslatePresentationEnum("ManikinNameEnum", manikinTypeEnum), stepUpIfNonExistant);
         }
 
         private string BasePath
@@ -697,22 +724,43 @@ namespace UnifiedTools
 
         public string GetPath(FileLocationEnum fileLocation, bool stepUpIfNonExistant = true)
         {
-            return GetPath(fileLocation, this.ManikinType, this.GenderType, stepUpIfNonExistant);
+            return GetCategoryPath(fileLocation, this.ManikinType, this.GenderType, this.ManikinAge, stepUpIfNonExistant);
         }
 
         public string GetPath(FileLocationEnum fileLocation, ManikinNameEnum? manikinType, string gender, bool stepUpIfNonExistant = true)
         {
+            return GetCategoryPath(fileLocation, manikinType, gender, -1, stepUpIfNonExistant);
+        }
+
+        public string GetPath(FileLocationEnum fileLocation, string gender, double age, bool stepUpIfNonExistant = true)
+        {
+            return GetPath(fileLocation, null, gender, age, stepUpIfNonExistant);
+        }
+
+        /// <summary>
+        /// A null manikin type or gender, or a negative age, stands for the active manikin's.
+        /// </summary>
+        public string GetPath(FileLocationEnum fileLocation, string manikinType, string gender, double age, bool stepUpIfNonExistant)
+        {
+            return GetCategoryPath(fileLocation, manikinType == null ? this.ManikinType : ManikinNameEnumFromString(manikinType), gender ?? this.GenderType, age < 0 ? this.ManikinAge : age, stepUpIfNonExistant);
+        }
+
+        private string GetCategoryPath(FileLocationEnum fileLocation, ManikinNameEnum? manikinType, string gender, double age, bool stepUpIfNonExistant)
+        {
             string path = "";
 
-            // Infant and Child subfolders are only picked once ManikinTypeChanged has filled the
-            // group lists; while they are null every manikin is treated as adult.
-            if (manikinType!=null || gender != null)
+            // Once SetAgeThresholds was called, a known age picks the Infant, Child or Adult
+            // subfolder. Otherwise Infant and Child subfolders are only picked once
+            // ManikinTypeChanged has filled the group lists; while they are null every manikin is
+            // treated as adult.
+            bool byAge = age >= 0 && AgeThresholdChild != null;
+            if (manikinType!=null || gender != null || byAge)
             {
-                if (manikinType!=null && InfantManikins != null && InfantManikins.Contains((ManikinNameEnum)manikinType))
+                if (byAge ? age < AgeThresholdChild : manikinType!=null && InfantManikins != null && InfantManikins.Contains((ManikinNameEnum)manikinType))
                 {
                     path = System.IO.Path.Combine(this.GetPathWithoutCategory(fileLocation, stepUpIfNonExistant), "Infant");
                 }
-                else if (manikinType!=null && ChildManikins != null && ChildManikins.Contains((ManikinNameEnum)manikinType))
+                else if (byAge ? age < AgeThresholdAdult : manikinType!=null && ChildManikins != null && ChildManikins.Contains((ManikinNameEnum)manikinType))
                 {
                     path = System.IO.Path.Combine(this.GetPathWithoutCategory(fileLocation, stepUpIfNonExistant), "Child");
                 } 
@@ -863,13 +911,30 @@ namespace UnifiedTools
         }
 
         /// <summary>
-        /// Create the directories for the file locations if they do not already exist
+        /// An installed resource file whose copy in the user's folder differs from it.
         /// </summary>
-        public void CreateDirectories(List<String> manikinEnums, List<String> scenarioTypeEnums)
+        public class CopyConflict
         {
+            public string source;
+            public string target;
+
+            public CopyConflict(string source, string target)
+            {
+                this.source = source;
+                this.target = target;
+            }
+        }
+
+        /// <summary>
+        /// Create the directories for the file locations if they do not already exist.
+        /// Returns the installed resources that differ from the user's copies, which are kept.
+        /// </summary>
+        public List<CopyConflict> CreateDirectories(List<String> manikinEnums, List<String> scenarioTypeEnums)
+        {
+            List<CopyConflict> conflicts = new List<CopyConflict>();
             if (!IsStandardFilesystem)
             {
-                return;
+                return conflicts;
             }
 
             // The file locations first
@@ -956,14 +1021,27 @@ namespace UnifiedTools
 
                     if (Directory.Exists(sourceDir))
                     {
-                        CopyDir(sourceDir, targetPath, rsL.sourcePattern);
+                        CopyDir(sourceDir, targetPath, rsL.sourcePattern, conflicts);
                     }
                 }
                 catch (Exception ex) { continue; }
             }
+
+            return conflicts;
         }
 
-        protected void CopyDir(string from, string to, string filePattern)
+        /// <summary>
+        /// Overwrites the user's copies with the installed resources.
+        /// </summary>
+        public void CopyConflicts(List<CopyConflict> conflicts)
+        {
+            foreach (CopyConflict conflict in conflicts)
+            {
+                File.Copy(conflict.source, conflict.target, true);
+            }
+        }
+
+        protected void CopyDir(string from, string to, string filePattern, List<CopyConflict> conflicts)
         {
             string lastSubDir = Path.GetFileName(to);
             // A target folder named cvs, in any case, is skipped together with everything below
@@ -1009,6 +1087,15 @@ namespace UnifiedTools
                             File.Copy(currentSourceFile, Path.Combine(to, Path.GetFileName(currentSourceFile)), true);
                         }
                     }
+                    else if (filePattern == null || currentSourceFile.EndsWith(filePattern, StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        // A user copy that differs from the installed file is reported, not overwritten
+                        string targetFile = Path.Combine(to, Path.GetFileName(currentSourceFile));
+                        if (!File.ReadAllBytes(currentSourceFile).SequenceEqual(File.ReadAllBytes(targetFile)))
+                        {
+                            conflicts.Add(new CopyConflict(currentSourceFile, targetFile));
+                        }
+                    }
                 }
             }
 
@@ -1021,7 +1108,7 @@ namespace UnifiedTools
 
                     if (currentSourceDir != "." && currentSourceDir != "..")
                     {
-                        CopyDir(currentSourceDir, Path.Combine(to, Path.GetFileName(currentSourceDir)), filePattern);
+                        CopyDir(currentSourceDir, Path.Combine(to, Path.GetFileName(currentSourceDir)), filePattern, conflicts);
                     }
                 }
             }
@@ -1032,6 +1119,15 @@ namespace UnifiedTools
             // The key is "<enum>_<value>", such as "FileLocationEnum_TrendFiles", translated with
             // the invariant culture so folder names do not change with the UI language.
             return Translator.TranslatePresentation(enumName + "_" + enumValue, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The first declared name of a location. The callers' names at the end of FileLocationEnum share
+        /// values with it, so ToString could give either.
+        /// </summary>
+        internal static string NameOf(FileLocationEnum location)
+        {
+            return typeof(FileLocationEnum).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (FileLocationEnum)f.GetValue(null) == location).Name;
         }
 
         #endregion Methods
@@ -1072,6 +1168,29 @@ namespace UnifiedTools
 
         WindowLayout,
         CtgFiles,
+
+        ThemeFiles,
+        SimStoreFiles,
+
+        // The names 014 and 015 use for the folders above
+        eUserPublic = Base,
+        eSession = SavedSessions,
+        eHandler = HandlerFiles,
+        eTrend = TrendFiles,
+        eCTG = CtgFiles,
+        eScenario = ScenarioFiles,
+        SCENARIOS = ScenarioFiles,
+        eTheme = ThemeFiles,
+        THEMES = ThemeFiles,
+        eProfile = IAProfiles,
+        eSettingsRoot = MonitorLayoutFiles,
+        eVocalSound = VocalFiles,
+        eSimStore = SimStoreFiles,
+        eMisc_XRay = RadiologyFiles,
+        eMisc_MediaFiles = MediaFiles,
+        eMisc_LabFiles = LabFiles,
+        eWindowLayout = WindowLayout,
+        ePatients = Patients,
     }
 
     public enum FileSuffixEnum
@@ -1097,7 +1216,8 @@ namespace UnifiedTools
         CtgFile,
         SavedSessions,
         PatientFiles,
-        PatientActionFiles
+        PatientActionFiles,
+        Theme
 
     }
 

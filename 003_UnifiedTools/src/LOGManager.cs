@@ -31,6 +31,9 @@ namespace UnifiedTools
             ElementDataItemFilter.Add("DrugEvent", new LogFilterDataItem(1));
             ElementDataItemFilter.Add("FastForwardStart", new LogFilterDataItem(1));
             ElementDataItemFilter.Add("FastForwardStop", new LogFilterDataItem(1));
+            ElementDataItemFilter.Add("FinalParameterValues", new LogFilterDataItem(1));
+            ElementDataItemFilter.Add("InitialUdvValues", new LogFilterDataItem(1));
+            ElementDataItemFilter.Add("FinalUdvValues", new LogFilterDataItem(1));
 
         }
 
@@ -115,6 +118,11 @@ namespace UnifiedTools
             if (logItemType.IsValidLevel)
                 level = logItemType.Level;
 
+            return IsLogItemShown(raw, level);
+        }
+
+        public bool IsLogItemShown(String raw, int level)
+        {
             int max = GetFilterLevel(raw);
 
             if (level > max)

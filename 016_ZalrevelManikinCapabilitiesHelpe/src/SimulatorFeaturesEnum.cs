@@ -6,6 +6,16 @@ namespace Zalrevel.ManikinCapabilitiesHelper
     public enum SimulatorFeaturesEnum
     {
         ReplaceableHeadSkin,
-        Fertile
+        Fertile,
+        NotDefined,
+        Airway,
+        ReplaceableFace,
+        AdultBleeding,
+        MaternalMonitor,
+        CephalicModule,
+        BreechModule,
+        DELIVERY_MODULE_SYSTEM,
+        DELIVERY_MODULE_CEPHALIC,
+        DELIVERY_MODULE_BREECH,
     }
 }

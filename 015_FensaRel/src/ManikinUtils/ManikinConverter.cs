@@ -248,17 +248,17 @@ namespace FensaRel.ManikinUtils
                 case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.Compatible:
                     break;
 
-                case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.NotSupported:
+                case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.FeatureNotSupported:
                     string msg1 = SapsCommonResources.Translator.gettextTranslate("ManikinConverter_FormatFeatureNotSupported");
                     evaluation.AddMessage(string.Format(msg1, parameterName));
                     break;
 
-                case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.NotInEnumeration:
+                case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.ValueNotAllowed:
                     string msg2 = SapsCommonResources.Translator.gettextTranslate("ManikinConverter_FormatValueNotAllowedForFeature");
                     evaluation.AddMessage(string.Format(msg2, valueString, parameterName));
                     break;
 
-                case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.NotInRange:
+                case Zalrevel.ManikinCapabilitiesHelper.CompatibilityStatusEnum.ValueOutOfRange:
                     string msg3 = SapsCommonResources.Translator.gettextTranslate("ManikinConverter_FormatValueOutOfRangeForFeature");
                     evaluation.AddMessage(string.Format(msg3, valueString, parameterName));
                     break;
