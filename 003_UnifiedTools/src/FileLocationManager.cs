@@ -1089,9 +1089,9 @@ namespace UnifiedTools
                     }
                     else if (filePattern == null || currentSourceFile.EndsWith(filePattern, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        // A user copy that differs from the installed file is reported, not overwritten
+                        // A user copy that differs from the installed file is reported once, not overwritten
                         string targetFile = Path.Combine(to, Path.GetFileName(currentSourceFile));
-                        if (!File.ReadAllBytes(currentSourceFile).SequenceEqual(File.ReadAllBytes(targetFile)))
+                        if (!conflicts.Any(c => c.target == targetFile) && !File.ReadAllBytes(currentSourceFile).SequenceEqual(File.ReadAllBytes(targetFile)))
                         {
                             conflicts.Add(new CopyConflict(currentSourceFile, targetFile));
                         }
