@@ -158,19 +158,17 @@ namespace OpenSaveLibrary
 
         private void drawRaisedBorder(Graphics g)
         {
-            // Bounds is in the parent's coordinates, so a button not placed at 0,0 draws the
-            // border shifted.
-            ControlPaint.DrawBorder3D(g, this.Bounds, Border3DStyle.Raised);
+            ControlPaint.DrawBorder3D(g, this.ClientRectangle, Border3DStyle.Raised);
         }
 
         private void drawSunkenBorder(Graphics g)
         {
-            ControlPaint.DrawBorder3D(g, this.Bounds, Border3DStyle.Sunken);
+            ControlPaint.DrawBorder3D(g, this.ClientRectangle, Border3DStyle.Sunken);
         }
 
         private void drawHighLightBorder(Graphics g)
         {
-            ControlPaint.DrawBorder3D(g, this.Bounds, Border3DStyle.Bump);
+            ControlPaint.DrawBorder3D(g, this.ClientRectangle, Border3DStyle.Bump);
         }
 
    

@@ -287,7 +287,7 @@ namespace OpenSaveLibrary
            {
                if (SimboxManager.IsSimStoreScenario(s))
                {
-                   SimboxManager.LoadCommentDirect(s, ref comment);
+                   SimboxManager.LoadCommentDirect(s, out comment);
                }
                else
                {

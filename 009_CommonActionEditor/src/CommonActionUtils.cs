@@ -301,8 +301,8 @@ namespace CommonActionEditor
 			{
 				if (selectedList[i].Key.Equals(searchStr.Key))
 				{
-					selectedList.RemoveAt(selectedList.Count - 1);
-					i--;
+					selectedList.RemoveRange(i + 1, selectedList.Count - i - 1);
+					return;
 				}
 			}
 		}
