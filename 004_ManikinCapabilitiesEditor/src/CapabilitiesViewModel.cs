@@ -999,15 +999,15 @@ namespace ManikinCapabilitiesEditor
         /// <summary>
         /// Replaces members with their group name whenever the set holds every member of that
         /// group. Groups are tried in GetSortedGroups order, and members removed by an earlier
-        /// group can no longer complete a later one that shares them. A group whose members are all
-        /// in the set is added even when it has no members.
+        /// group can no longer complete a later one that shares them. A group without members is
+        /// never added.
         /// </summary>
         void replaceManikinsWithGroups(List<string> sortedGroups, Dictionary<string, bool> manikins)
         {
             foreach (string group in sortedGroups)
             {
                 var groupMembers = manikinCapabilities.GetGroup(group);
-                bool isIncluded = true;
+                bool isIncluded = groupMembers.Count > 0;
                 foreach (var m in groupMembers)
                 {
                     if (!manikins.ContainsKey(Zalrevel.ManikinCapabilitiesLib.Enumerations.ManikinNameEnumToString(m)))
