@@ -262,6 +262,20 @@ namespace Zalrevel.ManikinCapabilitiesHelper
             return values.ChoiceCol.Select(c => mappedValues ? c.Value ?? c.Name : c.Name).ToList();
         }
 
+        /// <summary>
+        /// The choices of the response on this manikin that name members of the given enum, as its values.
+        /// </summary>
+        public List<object> GetEnumChoices(Type enumType, AllResponsesEnum response, ManikinNameEnum manikin)
+        {
+            return GetChoices(response, manikin).Where(c => Enum.IsDefined(enumType, c)).Select(c => Enum.Parse(enumType, c)).ToList();
+        }
+
+        /// <summary>The unit of each response that has one, by response id.</summary>
+        public Dictionary<string, string> GetResponseValueUnits()
+        {
+            return GetAllFeatures().Where(r => !string.IsNullOrEmpty(r.Unit)).ToDictionary(r => r.Id, r => r.Unit);
+        }
+
         /// <summary>The choices of the response on this manikin; defaultValue is their default.</summary>
         public IEnumMap GetEnumMap(AllResponsesEnum response, out string defaultValue, ManikinNameEnum manikin)
         {

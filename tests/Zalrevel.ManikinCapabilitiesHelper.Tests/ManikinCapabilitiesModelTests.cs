@@ -41,6 +41,8 @@ namespace Zalrevel.ManikinCapabilitiesHelper.Tests
         const ManikinNameEnum Adult = ManikinNameEnum.SimMan3G;
         const ManikinNameEnum Baby = ManikinNameEnum.SimBaby;
 
+        enum Rhythms { ASYSTOLE, SINUS }
+
         ManikinCapabilitiesModel model;
 
         [SetUp]
@@ -78,6 +80,7 @@ namespace Zalrevel.ManikinCapabilitiesHelper.Tests
         {
             Assert.That(model.GetChoices(Rhythm, Baby), Is.EqualTo(new[] { "SINUS", "ASYSTOLE" }));
             Assert.That(model.GetChoices(Rhythm, Adult), Is.EqualTo(new[] { "SINUS", "VFIB", "ASYSTOLE" }));
+            Assert.That(model.GetEnumChoices(typeof(Rhythms), Rhythm, Adult), Is.EqualTo(new object[] { Rhythms.SINUS, Rhythms.ASYSTOLE }));
 
             Assert.That(model.GetDependency(IsAgonal), Is.EqualTo(Rhythm));
             Assert.That(model.GetDependency(Rhythm), Is.EqualTo(AllResponsesEnum.Unknown));
