@@ -270,12 +270,6 @@ namespace Zalrevel.ManikinCapabilitiesHelper
             return GetChoices(response, manikin).Where(c => Enum.IsDefined(enumType, c)).Select(c => Enum.Parse(enumType, c)).ToList();
         }
 
-        /// <summary>The unit of each response that has one, by response id.</summary>
-        public Dictionary<string, string> GetResponseValueUnits()
-        {
-            return GetAllFeatures().Where(r => !string.IsNullOrEmpty(r.Unit)).ToDictionary(r => r.Id, r => r.Unit);
-        }
-
         /// <summary>The choices of the response on this manikin; defaultValue is their default.</summary>
         public IEnumMap GetEnumMap(AllResponsesEnum response, out string defaultValue, ManikinNameEnum manikin)
         {

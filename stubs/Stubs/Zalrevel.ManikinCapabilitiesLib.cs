@@ -226,8 +226,6 @@ namespace Zalrevel.ManikinCapabilitiesLib
         [XmlAttribute] public string ReplacedBy { get; set; }
         /// <summary>Name of the hardware feature group (SimulatorFeaturesEnum) that provides it where it is optional.</summary>
         [XmlAttribute] public string HwFeatureGroup { get; set; }
-        /// <summary>Unit of the response's values, e.g. "mmHg".</summary>
-        [XmlAttribute] public string Unit { get; set; }
 
         [XmlAttribute] public bool CanBeSetRelative { get; set; }
         [XmlIgnore] public bool IsValidCanBeSetRelative { get; set; }
