@@ -262,6 +262,14 @@ namespace Zalrevel.ManikinCapabilitiesHelper
             return values.ChoiceCol.Select(c => mappedValues ? c.Value ?? c.Name : c.Name).ToList();
         }
 
+        /// <summary>
+        /// The choices of the response on this manikin that name members of the given enum, as its values.
+        /// </summary>
+        public List<object> GetEnumChoices(Type enumType, AllResponsesEnum response, ManikinNameEnum manikin)
+        {
+            return GetChoices(response, manikin).Where(c => Enum.IsDefined(enumType, c)).Select(c => Enum.Parse(enumType, c)).ToList();
+        }
+
         /// <summary>The choices of the response on this manikin; defaultValue is their default.</summary>
         public IEnumMap GetEnumMap(AllResponsesEnum response, out string defaultValue, ManikinNameEnum manikin)
         {
