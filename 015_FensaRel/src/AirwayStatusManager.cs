@@ -11,7 +11,7 @@ namespace FensaRel
 
     using Zalrevel.ManikinCapabilitiesLib.Enumerations;
     using Zalrevel.ManikinCapabilitiesHelper;
-    using Zalrevel.ScenarioFileLib.Enumerations;
+    using static Zalrevel.ScenarioFileLib.Enumerations;
 
     /// <summary>
     /// This is a singleton class that handles all the communication with the server concernding the LUNG_TAB.

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Media;
 using Zalrevel.ManikinCapabilitiesHelper;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using SapsCommonResources;
 using SimulatorService;
 using SimulatorService.EventArgTypes;

@@ -12,7 +12,7 @@ using NetDataLib;
 using scanner_protocol;
 using ElteNoPublic.Base.UserControls;
 using FensaRel.Controls;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesHelper;
 using SapsCommonResources;

@@ -6,11 +6,9 @@ using NetClientLib;
 using ElteNoPublic;
 using NetDataLib;
 using System.Windows;
-using UnifiedLogLib;
 using NetRpcLib;
 using NetParamLibCS;
 using ObsaVex;
-using UnifiedTranslation;
 using Zalrevel.ScenarioFileLib;
 using Zalrevel.ManikinCapabilitiesHelper;
 

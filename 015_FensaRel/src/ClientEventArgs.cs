@@ -1,6 +1,5 @@
 using System;
-using NetDataLib.NetProtocolDataEnums;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 
 namespace FensaRel
 {

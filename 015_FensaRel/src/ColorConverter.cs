@@ -7,6 +7,15 @@ namespace FensaRel
     public class ColorConverter : IValueConverter
     {
         /// <summary>
+        /// This class hides System.Windows.Media.ColorConverter inside FensaRel, so its
+        /// ConvertFromString calls are passed on to it.
+        /// </summary>
+        public static object ConvertFromString(string value)
+        {
+            return System.Windows.Media.ColorConverter.ConvertFromString(value);
+        }
+
+        /// <summary>
         /// Maps an int to one of nine fixed brushes by value modulo 9, so 10 gives orange, same as
         /// 1.
         /// </summary>

@@ -7,6 +7,11 @@ namespace FensaRel
 	{
 		Active,
 		Inactive,
-		Hidden
+		Hidden,
+		// Other names the callers use for the same states.
+		Visible = Active,
+		VisibleActive = Active,
+		Enabled = Active,
+		Collapsed = Hidden
 	}
 }

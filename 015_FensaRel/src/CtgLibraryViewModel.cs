@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.ComponentModel;
 using Zalrevel.ScenarioFileLib;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
 using FensaRel.Base;
 using FensaRel.Ctg;

@@ -39,12 +39,12 @@ namespace FensaRel
         {
             if (String.IsNullOrEmpty(NewWebDocName) || String.IsNullOrEmpty(NewWebDocName.Trim()))
             {
-                MessageBox.Show(Resources.Warning_MustGiveWebLinkAName);
+                MessageBox.Show(Properties.Resources.Warning_MustGiveWebLinkAName);
                 return;
             }
             else if (String.IsNullOrEmpty(NewWebDocURL) || String.IsNullOrEmpty(NewWebDocURL.Trim()) || !NewWebDocURL.ToLowerInvariant().Contains("http"))
             {
-                MessageBox.Show(Resources.Warning_MustGiveWebURL);
+                MessageBox.Show(Properties.Resources.Warning_MustGiveWebURL);
                 return;
             }
             CloseAction(true);

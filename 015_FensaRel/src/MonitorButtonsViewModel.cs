@@ -5,7 +5,7 @@ using System.Resources;
 using System.Windows.Threading;
 using Zalrevel.ManikinCapabilitiesHelper;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using SapsCommonResources;
 using SimulatorService;
 using SimulatorService.Events;

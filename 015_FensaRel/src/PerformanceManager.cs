@@ -5,7 +5,7 @@ using ElteNoPublic.Tools;
 
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 
 using ObsaVex;
 

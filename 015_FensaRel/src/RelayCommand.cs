@@ -40,4 +40,12 @@ public class RelayCommand : ICommand
         _execute(parameter);
     }
 
+    /// <summary>
+    /// Asks WPF to re-query CanExecute of every bound command at once.
+    /// </summary>
+    public void RaiseCanExecuteChanged()
+    {
+        CommandManager.InvalidateRequerySuggested();
+    }
+
 }

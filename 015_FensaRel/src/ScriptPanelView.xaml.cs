@@ -131,9 +131,9 @@ namespace FensaRel
             // Indices 0 to 2 are always the three action entries, so real documents start at index
             // 3. AddToSupportDocuments and the index checks in the setter and in
             // ComboBox_SelectionChanged all rely on this layout.
-            avail.Insert(0, "➕ " + Resources.ScriptView_AddDoc);
-            avail.Insert(1, "➕ " + Resources.ScriptView_AddLink);
-            avail.Insert(2, "✎ " + Resources.ScriptView_TakeNotes);
+            avail.Insert(0, "➕ " + Properties.Resources.ScriptView_AddDoc);
+            avail.Insert(1, "➕ " + Properties.Resources.ScriptView_AddLink);
+            avail.Insert(2, "✎ " + Properties.Resources.ScriptView_TakeNotes);
 
             AvailableDocuments = new ObservableCollection<string>(avail);
 
@@ -375,7 +375,7 @@ namespace FensaRel
                 catch(Exception ex)
                 {
                     Log.Error(ex, "Failed to write web link");
-                    MessageBox.Show(Resources.Warning_FailedSaveWebLink);
+                    MessageBox.Show(Properties.Resources.Warning_FailedSaveWebLink);
                 }
             }
             else

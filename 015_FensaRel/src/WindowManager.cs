@@ -7,7 +7,7 @@ using System.Windows.Forms.Integration;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Windows.Controls;
-using CtgGUI.Ctg;
+using FensaRel.Ctg;
 using FensaRel.Framework.Internal;
 using NetParamLibCS;
 using ManikinCapabilitiesHelperCsNet;

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 
 namespace FensaRel.CirculationAndFluidsStandardMode
 {

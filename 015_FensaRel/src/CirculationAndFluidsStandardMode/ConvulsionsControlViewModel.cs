@@ -1,6 +1,6 @@
 using Zalrevel.ManikinCapabilitiesHelper;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
 using FensaRel.Controls;
 using SapsCommonResources;

@@ -60,7 +60,7 @@ namespace FensaRel.ConfigWizard
 
         public ResetServoViewModel()
         {
-            Title = Resources.ResetServo_Title;
+            Title = Properties.Resources.ResetServo_Title;
             NumPages = 3;
 
             ParameterMaker pm = ParameterMaker.sGet();

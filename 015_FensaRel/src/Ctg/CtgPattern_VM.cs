@@ -8,7 +8,7 @@ using LiquidTechnologies.Runtime;
 using ElteNoPublic.Tools;
 
 using Zalrevel.ScenarioFileLib;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 
 namespace FensaRel.Ctg
 {

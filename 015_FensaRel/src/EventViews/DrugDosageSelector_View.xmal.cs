@@ -208,7 +208,7 @@ namespace FensaRel.EventViews
 		{
 			get
 			{
-				return new Lleap.Ui.Base.Tools.RelayCommand( o =>
+				return new RelayCommand( o =>
 				{
 					Selected();
 				}, null );

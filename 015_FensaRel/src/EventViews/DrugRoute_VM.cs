@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 using FensaRel.Controls;
 using LiquidTechnologies.Runtime;
 using Zalrevel.ScenarioFileLib;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using System.ComponentModel;
 using SapsCommonResources;
 using NetDataLib;

@@ -6,7 +6,7 @@ using System.Linq.Expressions;
 using FensaRel.Controls;
 using LiquidTechnologies.Runtime;
 using Zalrevel.ScenarioFileLib;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using SapsCommonResources;
 
 namespace FensaRel.EventViews

@@ -9,7 +9,7 @@ using System;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using Zalrevel.ScenarioFileLib;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using NetClientLib;
 using System.Collections.ObjectModel;
 using FensaRel.Properties;
@@ -103,7 +103,7 @@ namespace FensaRel.EventViews
                     }
                 }
 
-                string categoryName = category != null ? category.DisplayName : Resources.NotInScenarioText;
+                string categoryName = category != null ? category.DisplayName : Properties.Resources.NotInScenarioText;
                 if(categoryName.Length > MaxCategoryNameLength)
                 {
                     categoryName = categoryName.Substring(0, MaxCategoryNameLength) + "...";
@@ -155,7 +155,7 @@ namespace FensaRel.EventViews
                 NotifyPropertyChanged(() => SelectedStandardLibraryEvent);
             }
         }
-        public string StandardEventText => Resources.StandardEventText;
+        public string StandardEventText => Properties.Resources.StandardEventText;
 
         private System.Timers.Timer _hideSelectedStandardLibraryEventTimer;
         /// <summary>
@@ -933,7 +933,7 @@ namespace FensaRel.EventViews
                     return "";
                 }
 
-                return Resources.EventViewPauseText;
+                return Properties.Resources.EventViewPauseText;
             }
         }
 

@@ -127,7 +127,7 @@ namespace FensaRel.EventViews
             // Only IsSelected changes alter Value and whether Apply is allowed.
             if(e.PropertyName == "IsSelected" && sender is EnumValue_VM)
             {
-                (ApplyCommand as Lleap.Ui.Base.Tools.RelayCommand).RaiseCanExecuteChanged();
+                (ApplyCommand as RelayCommand).RaiseCanExecuteChanged();
                 NotifyPropertyChanged(() => Value);
             }
         }
@@ -196,7 +196,7 @@ namespace FensaRel.EventViews
             set
             {
                 this.NotifyPropertyChanged<string>(() => Value);
-                (ApplyCommand as Lleap.Ui.Base.Tools.RelayCommand).RaiseCanExecuteChanged();
+                (ApplyCommand as RelayCommand).RaiseCanExecuteChanged();
             }
         }
         /// <summary>

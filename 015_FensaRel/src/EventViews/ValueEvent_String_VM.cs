@@ -76,7 +76,7 @@ namespace FensaRel.EventViews
                     // Apply availability depends on the text, so the command is re-queried on
                     // every change.
                     NotifyPropertyChanged(()=>Value);
-                    (ApplyCommand as Lleap.Ui.Base.Tools.RelayCommand).RaiseCanExecuteChanged();
+                    (ApplyCommand as RelayCommand).RaiseCanExecuteChanged();
                 }
             }
         }

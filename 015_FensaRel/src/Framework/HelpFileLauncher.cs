@@ -1,6 +1,5 @@
 using System.Net;
 using System.Windows;
-using Lleap.Ui.Base.Utilities.SystemSoundUtilities;
 
 
 

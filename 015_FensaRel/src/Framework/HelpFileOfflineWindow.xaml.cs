@@ -1,4 +1,3 @@
-using LLEAP.ScenarioCloud;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -50,7 +50,7 @@ namespace FensaRel.ManualDefib
             get
             {
                 if (_defibManager == null) return "";
-                return _defibManager.IsPacerDemand() ? Resources.PacerMode_DEMAND : Resources.PacerMode_FIX;
+                return _defibManager.IsPacerDemand() ? Properties.Resources.PacerMode_DEMAND : Properties.Resources.PacerMode_FIX;
             }
         }
 
@@ -260,8 +260,8 @@ namespace FensaRel.ManualDefib
             {
                 return new List<MenuItem>()
                 {
-                    new MenuItem() {IsChecked = _defibManager.IsPacerDemand(), Header = Resources.PacerMode_DEMAND, CommandParameter = "DEMAND", Command = PacerDemandButtonCommand},
-                    new MenuItem() {IsChecked=_defibManager.IsPacerFix(), Header=Resources.PacerMode_FIX, CommandParameter="FIX", Command = PacerFixButtonCommand} 
+                    new MenuItem() {IsChecked = _defibManager.IsPacerDemand(), Header = Properties.Resources.PacerMode_DEMAND, CommandParameter = "DEMAND", Command = PacerDemandButtonCommand},
+                    new MenuItem() {IsChecked=_defibManager.IsPacerFix(), Header=Properties.Resources.PacerMode_FIX, CommandParameter="FIX", Command = PacerFixButtonCommand} 
                 };
             }
         }
@@ -304,7 +304,7 @@ namespace FensaRel.ManualDefib
                 {
                     _leadsForSingleECG = new List<MenuItem>()
                     {
-                        new MenuItem() {Header=Resources.Leads_Pads, CommandParameter=-1, Command=SetLeadCommand}
+                        new MenuItem() {Header=Properties.Resources.Leads_Pads, CommandParameter=-1, Command=SetLeadCommand}
                     };
                     // The single ECG list is the pads entry followed by the same MenuItem objects
                     // as the both list, so both lists share items from index 1 on.

@@ -99,8 +99,8 @@ namespace FensaRel.Obstetrics
             {
                 return new RelayCommand(o =>
                 {
-                    HelpFileLauncher.ShowURL(ShowCephalicHelp ? Resources.BIRTH_SETUP_GUIDE_URL_CEPHALIC : Resources.BIRTH_SETUP_GUIDE_URL_BREECH,
-                        ShowCephalicHelp ? Resources.BIRTH_SETUP_GUIDE_CEPHALIC_OFFLINE_INFO : Resources.BIRTH_SETUP_GUIDE_BREECH_OFFLINE_INFO, null);
+                    HelpFileLauncher.ShowURL(ShowCephalicHelp ? Properties.Resources.BIRTH_SETUP_GUIDE_URL_CEPHALIC : Properties.Resources.BIRTH_SETUP_GUIDE_URL_BREECH,
+                        ShowCephalicHelp ? Properties.Resources.BIRTH_SETUP_GUIDE_CEPHALIC_OFFLINE_INFO : Properties.Resources.BIRTH_SETUP_GUIDE_BREECH_OFFLINE_INFO, null);
                 });
             }
         }
@@ -134,13 +134,13 @@ namespace FensaRel.Obstetrics
         {
             if (WaitForRightModule)
             {
-                Title = string.Format(Resources.BirthingSetupGuide_WaitingTitleFormat, GetFetalPresentationString());
-                SubTitle = string.Format(Resources.BirthingSetupGuide_WaitingSubTitleFormat, GetPuckFeaturePresentationString(), GetLidStatusPresentationString());
+                Title = string.Format(Properties.Resources.BirthingSetupGuide_WaitingTitleFormat, GetFetalPresentationString());
+                SubTitle = string.Format(Properties.Resources.BirthingSetupGuide_WaitingSubTitleFormat, GetPuckFeaturePresentationString(), GetLidStatusPresentationString());
             }
             else
             {
-                Title = Resources.BirthingSetupGuide_HelpBabyTitle;
-                SubTitle = Resources.BirthingSetupGuide_HelpBabySubTitle;
+                Title = Properties.Resources.BirthingSetupGuide_HelpBabyTitle;
+                SubTitle = Properties.Resources.BirthingSetupGuide_HelpBabySubTitle;
             }
             // Auto-close needs the lid closed and a module in the feature list that matches the
             // presentation; with no lid value the guide stays open.
@@ -168,23 +168,23 @@ namespace FensaRel.Obstetrics
                 // Cephalic is reported first when both modules are present.
                 if (features.Contains(SimulatorFeaturesEnum.CephalicModule))
                 {
-                    return Resources.BirthingSetupGuide_CephalicModule;
+                    return Properties.Resources.BirthingSetupGuide_CephalicModule;
                 }
                 if (features.Contains(SimulatorFeaturesEnum.BreechModule))
                 {
-                    return Resources.BirthingSetupGuide_BreechModule;
+                    return Properties.Resources.BirthingSetupGuide_BreechModule;
                 }
             }
-            return Resources.BirthingSetupGuide_NoModule;
+            return Properties.Resources.BirthingSetupGuide_NoModule;
         }
 
         string GetLidStatusPresentationString()
         {
             if (birthCanalLidClosed?.paramValue ?? false)
             {
-                return Resources.BirthingSetupGuide_AbdomenClosed;
+                return Properties.Resources.BirthingSetupGuide_AbdomenClosed;
             }
-            return Resources.BirthingSetupGuide_AbdomenOpen;
+            return Properties.Resources.BirthingSetupGuide_AbdomenOpen;
         }
 
         string GetFetalPresentationString()
@@ -194,11 +194,11 @@ namespace FensaRel.Obstetrics
             {
                 if (presentation == FetalPresentationEnum.Breech)
                 {
-                    return Resources.BirthingSetupGuide_BreechModule;
+                    return Properties.Resources.BirthingSetupGuide_BreechModule;
                 }
                 if (presentation == FetalPresentationEnum.Cephalic || presentation == FetalPresentationEnum.TransverseTurnedCephalic)
                 {
-                    return Resources.BirthingSetupGuide_CephalicModule;
+                    return Properties.Resources.BirthingSetupGuide_CephalicModule;
                 }
             }
             return string.Empty;

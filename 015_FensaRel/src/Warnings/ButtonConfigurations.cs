@@ -1,6 +1,5 @@
 using System;
 using FensaRel.Warnings;
-using LLEAP.ScenarioCloud;
 
 namespace FensaRel.Warnings
 {
@@ -50,7 +49,7 @@ namespace FensaRel.Warnings
     /// A Primary-style custom button takes the primary slot, and when showPrimary is set a Dismiss
     /// button moves to the custom slot.
     /// </summary>
-    public ButtonConfigurations(bool showPrimary, bool showContactZalrevel, string userGuideURLOrNull, ButtonConfiguration customButton, bool showDoNotShowAgain = false)
+    public ButtonConfigurations(bool showPrimary = true, bool showContactZalrevel = false, string userGuideURLOrNull = null, ButtonConfiguration customButton = null, bool showDoNotShowAgain = false)
     {
       UserGuideButton = (String.IsNullOrEmpty(userGuideURLOrNull)) ? null : new ButtonConfiguration() {
         Title = Properties.Resources.WarningButtonUserGuide,

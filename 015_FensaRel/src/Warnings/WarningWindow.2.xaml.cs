@@ -1,7 +1,3 @@
-using ObsaVex.Helpers;
-using ObsaVex.Nlog;
-using ObsaVex.Nlog.Contracts;
-
 using System.Windows;
 using System.Windows.Controls;
 

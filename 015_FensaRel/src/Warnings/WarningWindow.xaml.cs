@@ -10,13 +10,6 @@ using System.Windows.Input;
 
 namespace FensaRel.Warnings
 {
-  public interface IWarningWindow
-  {
-    void Close();
-    void Navigate(string url, bool closeWindowAlso = false);
-    void DoNotShowAgain(bool hide);
-  }
-
   /// <summary>
   /// Interaction logic for WarningWindow.xaml
   /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using LLEAP.ScenarioCloud;
 
 namespace FensaRel.Warnings
 {

@@ -5,7 +5,7 @@ using Lleap.Ui.Base.Bases;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using SimulatorService;
 using SimulatorService.EventArgTypes;
 using SapsCommonResources;

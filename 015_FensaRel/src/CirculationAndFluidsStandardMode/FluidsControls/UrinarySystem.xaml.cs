@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using ElteNoPublic.Tools;
 using Lleap.Ui.Base.Bases.UserControls;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using FensaRel.Properties;
 using SapsCommonResources;
 using SimulatorService;

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Zalrevel.ManikinCapabilitiesHelper;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using FensaRel.Properties;
 using Lleap.Ui.Base.Bases;
 using SapsCommonResources;

@@ -1,6 +1,6 @@
 using System;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using Lleap.Ui.Base.Bases;
 using SimulatorService.EventArgTypes;
 

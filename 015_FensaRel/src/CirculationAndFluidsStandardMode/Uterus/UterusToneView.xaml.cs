@@ -1,5 +1,5 @@
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
 using Lleap.Ui.Base.Bases;
 using Lleap.Ui.Base.Bases.UserControls;

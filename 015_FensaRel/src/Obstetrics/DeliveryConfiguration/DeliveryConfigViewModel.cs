@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using Zalrevel.ManikinCapabilitiesHelper;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using LLEAP.ScenarioCloud;
 using ObsaVex;
 using FensaRel.Properties;

@@ -425,7 +425,7 @@ namespace FensaRel.ThemeView.ViewModels
             
             newStateInfo.description = "";
             // An empty name falls back to the localised default state name.
-            newStateInfo.displayName = String.IsNullOrEmpty(Input) ? Resources.NewState : Input;
+            newStateInfo.displayName = String.IsNullOrEmpty(Input) ? Properties.Resources.NewState : Input;
             newStateInfo.handlersStarted = new string[0];
             newStateInfo.isActive = false;
             newStateInfo.mediaShown = new string[0];
@@ -485,9 +485,9 @@ namespace FensaRel.ThemeView.ViewModels
                     }
                 }
                 if (allChecked)
-                    SelectedParametersText = Resources.CreateState_AllParametersCheckedInfo;
+                    SelectedParametersText = Properties.Resources.CreateState_AllParametersCheckedInfo;
                 else if (allNotChecked)
-                    SelectedParametersText = Resources.CreateState_NoParametersCheckedInfo;
+                    SelectedParametersText = Properties.Resources.CreateState_NoParametersCheckedInfo;
                 else
                 {
                     string responses = "";
@@ -530,9 +530,9 @@ namespace FensaRel.ThemeView.ViewModels
                     }
                 }
                 if ( allChecked )
-                    ExclusiveSelectedParametersText = Resources.CreateState_AllParametersCheckedInfo;
+                    ExclusiveSelectedParametersText = Properties.Resources.CreateState_AllParametersCheckedInfo;
                 else if ( allNotChecked )
-                    ExclusiveSelectedParametersText = Resources.CreateState_NoParametersCheckedInfo;
+                    ExclusiveSelectedParametersText = Properties.Resources.CreateState_NoParametersCheckedInfo;
                 else
                 {
                     string responses = "";
@@ -561,7 +561,7 @@ namespace FensaRel.ThemeView.ViewModels
             // false for both.
             if (ValidateInput() == ValidationErrorEnum.NameEmpty)
                 {
-                    MessageBox.Show(Resources.Error_ThemeNameEmpty);
+                    MessageBox.Show(Properties.Resources.Error_ThemeNameEmpty);
                     return;
                 }
             CloseAction(true);

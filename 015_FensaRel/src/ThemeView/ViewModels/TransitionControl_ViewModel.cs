@@ -1,4 +1,4 @@
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using FensaRel.Common;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using SapsCommonResources;
 using FensaRel.Controls;
 using FensaRel.Properties;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 namespace FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls

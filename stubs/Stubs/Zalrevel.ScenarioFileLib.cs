@@ -1,0 +1,620 @@
+// Stand-in for the outside library Zalrevel.ScenarioFileLib (the scenario file model): the Enumerations class
+// FensaRel uses, and the view-item types its root Extensions read.
+// Working replacement (logic): the string form of each enum value is its name, which is the name the code
+// mirrors; FromString parses it back (unknown text gives the first value). The view-item types hold data only.
+using System;
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public static partial class Enumerations
+    {
+        private static T Parse<T>(string text) where T : struct
+        {
+            T value;
+            return Enum.TryParse(text, out value) ? value : default(T);
+        }
+
+        public enum AllResponsesEnum
+        {
+            AIRWAY_STATUS_CERVICAL_INJURY,
+            AIRWAY_STATUS_FOREIGN_BODY,
+            AIRWAY_STATUS_LARYNGOSPASM,
+            AIRWAY_STATUS_PHARYNGEAL_RELAXED,
+            AIRWAY_STATUS_PNEUMOTHORAX_LEFT,
+            AIRWAY_STATUS_PNEUMOTHORAX_RIGHT,
+            AIRWAY_STATUS_STOMA,
+            AIRWAY_STATUS_TONGUE_OEDEMA,
+            AIRWAY_STATUS_TRISMUS,
+            AirFlowBlocked,
+            AirFlowBlockedByLarynx,
+            AirwayResistance,
+            BLEEDING_ENABLED_FOUR,
+            BLEEDING_ENABLED_TWO,
+            BLEEDING_FACTOR_FOUR,
+            BLEEDING_FACTOR_TWO,
+            BLEEDING_LOCATION_FOUR,
+            BLEEDING_LOCATION_TWO,
+            BOGGY_UTERUS_ENABLED,
+            BirthingPosition,
+            Bleeding,
+            BleedingFlowLowerPortUnit,
+            BleedingFlowUpperPortUnit,
+            BleedingFlow_UnitsPerMinute,
+            BleedingLowerPort,
+            BleedingLowerPortEnabled,
+            BleedingLowerPortEnumValue,
+            BleedingLowerPortIsEnabled,
+            BleedingLowerPort_UnitsPerMinute,
+            BleedingUpperPort,
+            BleedingUpperPortEnabled,
+            BleedingUpperPortEnumValue,
+            BleedingUpperPortIsEnabled,
+            BloodLoss,
+            BrachialisPulseLeftArm,
+            BreachSkullEnableDisable,
+            BreathOk,
+            BreathingDeep,
+            BreathingGasping,
+            BreathingNoNormal,
+            BreathingNormal,
+            BreathingNotAtAll,
+            BreathingOff,
+            BreathingOn,
+            BreathingRate,
+            BreathingShallow,
+            CAPILLARY_REFILL_COMBINED,
+            CAPILLARY_REFILL_LEFT_HAND,
+            CPR_FEEDBACK,
+            CTG,
+            CTGBraxtonHicksPattern,
+            CTGFetalMovementPattern,
+            CTGTocoTime,
+            CTGUADuration,
+            CTGUAInterval,
+            CTGVEStatus,
+            CTGVEdilatation,
+            CTGVEeffacement,
+            CTG_1_PRESET,
+            CTG_BF_PresetName,
+            CTG_FHR_BaseId,
+            CTG_FHR_PresetName,
+            CTG_HISTORY_LENGTH_IN_MINUTES,
+            CTG_UAId,
+            CapillaryRefillTime,
+            CapillaryRefillTimeLeftHand,
+            CapillaryRefillTimeLeftHand_Seconds,
+            CapillaryRefillTimeSternum,
+            CapillaryRefillTimeSternum_Seconds,
+            CarotidPulse,
+            Chest_Auscultation_Bowel_PresetName,
+            Chest_Auscultation_Heart_PresetName,
+            Chest_Auscultation_LungLeft_TypePreset,
+            Chest_Auscultation_LungRight_TypePreset,
+            Compliance,
+            ContinuousPushing,
+            ContractionPhase,
+            ConvulsionType,
+            DG2_BLEEDING_AMOUNT_1000_ML,
+            DM2_TARGET_FETAL_PRESENTATION,
+            DM3_TARGET_FETAL_POSITION,
+            DM6_IS_AUTH_DELIVERING,
+            DefibBlocked,
+            DefibBlockedNoRelease,
+            DefibShock,
+            DeliverInXContractions,
+            ENLARGED_LIVER,
+            EnlargedLiver,
+            EyeBlinkRate,
+            EyesEnableDisable,
+            FalseCPR,
+            Feature_AirwayClosed,
+            Feature_FillAir,
+            Feature_ReleaseAir,
+            Feature_ResusciAnneStomach,
+            Feature_TracheostomyOpening,
+            FemoralisPulseLeftLeg,
+            FemoralisPulseRightLeg,
+            FetalPosition,
+            FetalPresentation,
+            FetalRotation,
+            FetalStation,
+            FontanelleBulge,
+            FontanelleFull,
+            FroghJuiceGeneratesFrothEnableDisable,
+            HeartArrythmia,
+            HeartArrythmiaRate,
+            HeartBlockI,
+            HeartBlockII,
+            HeartBlockIII,
+            HeartForced80Pulse,
+            HeartIschemiaII,
+            HeartIschemiaIICenter,
+            HeartIschemiaIILeft,
+            HeartIschemiaIIRight,
+            HeartOnOff,
+            HeartRate,
+            HeartSinus,
+            HeartStopped,
+            HeartStoppedConfirmed,
+            IntentionalRetraction,
+            IsDelivering,
+            Laryngospasm_Percent,
+            LiverEnlarged_Flag,
+            MandibularFontanelle_FullFlag,
+            MotionValue,
+            MuscleToneType,
+            NibpDown,
+            NibpPanadol,
+            NibpUp,
+            NoseAndEarsEnableDisable,
+            NumberOfComplainerActivate,
+            NumberOfComplainerDecrement,
+            NumberOfComplainerIncrement,
+            NumberOfComplainerReset,
+            NumberOfComplainerSet,
+            NumberOfComplainerShock,
+            Oesophagus,
+            OralEnableDisable,
+            PULSE_QUALITY_BRACHIAL_LEFT,
+            PULSE_QUALITY_BRACHIAL_RIGHT,
+            PULSE_QUALITY_CENTRAL,
+            PULSE_QUALITY_FEMORAL,
+            PULSE_QUALITY_NECK,
+            PULSE_QUALITY_PEDAL_LEFT,
+            PULSE_QUALITY_PEDAL_RIGHT,
+            PULSE_QUALITY_POPLITEAL_LEFT,
+            PULSE_QUALITY_POPLITEAL_RIGHT,
+            PULSE_QUALITY_RADIAL_LEFT,
+            PULSE_QUALITY_RADIAL_RIGHT,
+            PULSE_QUALITY_UMBILICAL_CORD,
+            PULSE_RULES_ENABLED,
+            PULSE_TARGET_CENTRAL,
+            PULSE_TARGET_FEMORAL,
+            PULSE_TARGET_LEFT_ARM,
+            PULSE_TARGET_LEFT_FOOT,
+            PULSE_TARGET_LEFT_HAND,
+            PULSE_TARGET_LEFT_LEG,
+            PULSE_TARGET_NECK,
+            PULSE_TARGET_RIGHT_ARM,
+            PULSE_TARGET_RIGHT_FOOT,
+            PULSE_TARGET_RIGHT_HAND,
+            PULSE_TARGET_RIGHT_LEG,
+            PULSE_TARGET_UMBILICAL,
+            PULSE_VALUE_CENTRAL,
+            PULSE_VALUE_FEMORAL,
+            PULSE_VALUE_LEFT_ARM,
+            PULSE_VALUE_LEFT_FOOT,
+            PULSE_VALUE_LEFT_HAND,
+            PULSE_VALUE_LEFT_LEG,
+            PULSE_VALUE_NECK,
+            PULSE_VALUE_RIGHT_ARM,
+            PULSE_VALUE_RIGHT_FOOT,
+            PULSE_VALUE_RIGHT_HAND,
+            PULSE_VALUE_RIGHT_LEG,
+            PULSE_VALUE_UMBILICAL,
+            PauseDelivering,
+            PauseIsDelivering,
+            PneumothoraxLeft,
+            PneumothoraxRight,
+            PosteriorTibialPulseLeftLeg,
+            PosteriorTibialPulseRightLeg,
+            ProvideCPRFeedbackScreenForAClient,
+            PulseCentral_GroupPulses,
+            PulseDeactivate,
+            PulseFemoral_GroupPulses,
+            PulseLeftArm_GroupPulses,
+            PulseLeftFoot_GroupPulses,
+            PulseLeftHand_GroupPulses,
+            PulseLeftLeg_GroupPulses,
+            PulseNeck_GroupPulses,
+            PulseRightArm_GroupPulses,
+            PulseRightFoot_GroupPulses,
+            PulseRightHand_GroupPulses,
+            PulseRightLeg_GroupPulses,
+            PulseUmbilicalVein_GroupPulses,
+            PulseValueCentralCarotid,
+            PulseValueCentralHeart,
+            PulseValueCentralRadial,
+            PulseValueLeftArmLeftHand,
+            PulseValueLeftArmWrist,
+            PulseValueLeftLegAnkle,
+            PulseValueLeftLegLeftFoot,
+            PulseValueRightArmRightHand,
+            PulseValueRightArmWrist,
+            PulseValueRightLegAnkle,
+            PulseValueRightLegRightFoot,
+            PulseValueUmbilical,
+            PupilConstriction,
+            PupilDilation,
+            PupilFlutter,
+            PupilGasp,
+            PupilNormalization,
+            Pushing,
+            R_Baby_Ctg,
+            RadialisPulseLeftArm,
+            RadialisPulseRightArm,
+            Resistance,
+            RespBreathingPattern,
+            RespCO2Exhalation,
+            RespChestRiseFeedback,
+            RespComp,
+            RespLungRecruitment,
+            Response_Airway_ExtraSystole,
+            Response_Airway_Pulses,
+            Response_Bp_DbpBoth_BpUnit,
+            Response_Bp_SbpBoth_BpUnit,
+            Response_Cpr_Stacking,
+            Response_Defibrillation_EnergyThreshold,
+            Response_Ecg_HeartRateUnit,
+            Response_Ecg_HeartRate_bpm,
+            Response_Icp_LeftIcp,
+            Response_Icp_Minimum,
+            Response_Icp_RightIcp,
+            Response_Lung_CprPhysiology,
+            Response_Pap_DiaBoth_Value,
+            Response_Pap_SysBoth_Value,
+            Response_Tof_FirstBoth,
+            Response_Tof_SecondBoth,
+            SILENCE_PULSES_ENABLED,
+            SIM_ASSISTEDDELIVERY,
+            SIM_CONTINUOUSPUSHING,
+            SIM_CONTRACTIONPHASE,
+            SIM_CTGUADURATION,
+            SIM_CTGUAINTENSITY,
+            SIM_CTGUAINTERVAL,
+            SIM_DELIVERINXCONTRACTIONS,
+            SIM_FETALPOSITION,
+            SIM_FETALPRESENTATION,
+            SIM_ISDELIVERING,
+            SIM_PAUSEDELIVERING,
+            SIM_SHOULDERDYSTOCIA,
+            SecretionEars,
+            SecretionEyes,
+            SecretionFroth,
+            SecretionMouth,
+            SecretionNose,
+            SecretionSweat,
+            SecretionsEnableDisable,
+            SeizureHeadSeizure,
+            SeizureIntensity_Percent,
+            SeizureLimpHead,
+            SeizureTorsoMotion,
+            ShockNoRhythm,
+            ShockSinus,
+            ShockStop,
+            ShoulderDystocia,
+            SilentPulses,
+            SkinSecretionFroth,
+            SkinSecretionMouth,
+            SkinSecretionNose,
+            SkinSecretionPupilLeft,
+            SkinSecretionPupilRight,
+            SkinSecretionStomacKub1,
+            SkinSecretionStomacKub2,
+            SpO2LowLimit,
+            SpO2Normal,
+            SpO2Value,
+            SpO2ValueFree,
+            SweatingEnableDisable,
+            TcpFormMainFetalPresentationCOMBO,
+            TransitionBreathing,
+            TransitionHeart,
+            TransitionNibp,
+            TransitionNumberOfComplainer,
+            TransitionPupil,
+            TransitionSpO2,
+            UI_BIRTH_FORCE_PUSH,
+            UI_DELIVERY_CLAMP_LOCKED,
+            UTERINE_PRESSURE_ENABLED,
+            UrineFlow,
+            UrineFlowNoneNormalHigh,
+            UrineFlowType,
+            Uterus,
+            UterusBleedingLowerPortRate,
+            UterusBleedingRateMlPerMinute,
+            UterusMassageResponse,
+            UterusTone,
+            VideoChoice,
+            ZalrevelResponsePregnantContractionPause,
+            ZalrevelResponsePregnantDeliverInXContractions,
+            Zalrevel_Response_Ecg_IsAgonal,
+            Zalrevel_Response_Ecg_Rhythm,
+            Zalrevel_Response_N20_EtBoth,
+            Zalrevel_Response_N2O_InspBoth,
+            Zalrevel_Response_O2_EtBoth,
+            Zalrevel_Response_O2_InspBoth,
+            Zalrevel_Response_RemoveFilter_Compressions,
+            Zalrevel_Response_RemoveFilter_Ventilations,
+            Zalrevel_Response_Temp_Both,
+            Zalrevel_Response_Temp_BothUnit,
+            Zalrevel_Response_Temp_TempBodyMax,
+            Zalrevel_Response_Temp_TempBodyMin,
+            Zalrevel_Response_Temp_TempRoomMax,
+            Zalrevel_Response_Temp_TempRoomMin,
+            Zalrevel_Response_Ultrasound_Endtidal_PCO2,
+            Zalrevel_Response_Ultrasound_Routine_PCO2,
+            Zalrevel_Response_UterusMassageResponse,
+            Zalrevel_Response_UterusTone,
+            ecg_Pulses_Central,
+            ecg_Pulses_Femoral,
+            ecg_Pulses_LeftArm,
+            ecg_Pulses_LeftFoot,
+            ecg_Pulses_LeftHand,
+            ecg_Pulses_LeftLeg,
+            ecg_Pulses_Neck,
+            ecg_Pulses_RightArm,
+            ecg_Pulses_RightFoot,
+            ecg_Pulses_RightHand,
+            ecg_Pulses_RightLeg,
+            ecg_Pulses_Umbilical,
+        }
+
+        public static string AllResponsesEnumToString(AllResponsesEnum value) => value.ToString();
+
+        public static AllResponsesEnum AllResponsesEnumFromString(string text) => Parse<AllResponsesEnum>(text);
+
+        public enum PulseEnum
+        {
+            None,
+            ABSENT,
+            Absent,
+            Normal,
+            Pounding,
+            Weak,
+        }
+
+        public static string PulseEnumToString(PulseEnum value) => value.ToString();
+
+        public static PulseEnum PulseEnumFromString(string text) => Parse<PulseEnum>(text);
+
+        public enum FetalPresentationEnum
+        {
+            None,
+            Anterior,
+            BREECH,
+            Breech,
+            CEPHALIC,
+            Cephalic,
+            Face_Up,
+            MentoPosterior,
+            NO_PRESENTATION,
+            OccuputFrontLeft,
+            Posterior,
+            TransverseTurnedCephalic,
+            UNSET,
+            Unknown,
+            Vertex,
+        }
+
+        public static string FetalPresentationEnumToString(FetalPresentationEnum value) => value.ToString();
+
+        public static FetalPresentationEnum FetalPresentationEnumFromString(string text) => Parse<FetalPresentationEnum>(text);
+
+        public enum PneumothoraxEnum
+        {
+            Normal,
+            Simple,
+            Tension,
+            TensionPneumothorax,
+        }
+
+        public static string PneumothoraxEnumToString(PneumothoraxEnum value) => value.ToString();
+
+        public enum ContractionPhaseEnum
+        {
+            Contracted,
+            Contracting,
+            Relaxed,
+            Relaxing,
+            Starting,
+        }
+
+        public static string ContractionPhaseEnumToString(ContractionPhaseEnum value) => value.ToString();
+
+        public static ContractionPhaseEnum ContractionPhaseEnumFromString(string text) => Parse<ContractionPhaseEnum>(text);
+
+        public enum TrendCurveEnum
+        {
+            Linear,
+            THERMistor_DeltaT_Curve_0,
+        }
+
+        public static string TrendCurveEnumToString(TrendCurveEnum value) => value.ToString();
+
+        public static TrendCurveEnum TrendCurveEnumFromString(string text) => Parse<TrendCurveEnum>(text);
+
+        public enum UrineFlowEnum
+        {
+            None,
+            DISABLED,
+            ENABLED,
+            Null,
+        }
+
+        public static string UrineFlowEnumToString(UrineFlowEnum value) => value.ToString();
+
+        public enum MuscleToneTypeEnum
+        {
+            Flaccid,
+        }
+
+        public static MuscleToneTypeEnum MuscleToneTypeEnumFromString(string text) => Parse<MuscleToneTypeEnum>(text);
+
+        public enum ConvulsionTypeEnum
+        {
+            None,
+        }
+
+        public static ConvulsionTypeEnum ConvulsionTypeEnumFromString(string text) => Parse<ConvulsionTypeEnum>(text);
+
+        public enum FetalPositionEnum
+        {
+            None,
+            BACKWARD_OBLIQUE_ANTERIOR_RIGHT,
+            Normal,
+            OA,
+            OP,
+            Occipital_Anterior,
+        }
+
+        public static string FetalPositionEnumToString(FetalPositionEnum value) => value.ToString();
+
+        public static FetalPositionEnum FetalPositionEnumFromString(string text) => Parse<FetalPositionEnum>(text);
+
+        public enum UterusMassageResponseEnum
+        {
+            NoContraction,
+            UTERUS_SOFTEN,
+        }
+
+        public static string UterusMassageResponseEnumToString(UterusMassageResponseEnum value) => value.ToString();
+
+        public static UterusMassageResponseEnum UterusMassageResponseEnumFromString(string text) => Parse<UterusMassageResponseEnum>(text);
+
+        public enum BleedingTypeEnum
+        {
+            BLEEDING_TYPE_ARTERIAL,
+            BLEEDING_TYPE_VENOUS,
+        }
+
+        public static string BleedingTypeEnumToString(BleedingTypeEnum value) => value.ToString();
+
+        public enum BasicRhythmEnum
+        {
+            Unknown,
+            ASYSTOLE,
+        }
+
+        public static string BasicRhythmEnumToString(BasicRhythmEnum value) => value.ToString();
+
+
+        public enum DoseAdjustEnum
+        {
+            Dose,
+            Rate,
+        }
+
+        public enum EyelidStatusEnum
+        {
+            EYELIDS_STATUS_DEFAULT,
+            EYELIDS_STATUS_TWITCH,
+        }
+
+        public static string EyelidStatusEnumToString(EyelidStatusEnum value) => value.ToString();
+
+        public enum SetTypeEnum
+        {
+            WriteProtect,
+        }
+
+        public static string SetTypeEnumToString(SetTypeEnum value) => value.ToString();
+
+        public enum EyeBlinkRateEnum
+        {
+            Seizure,
+        }
+
+        public enum CompositeTypeEnum
+        {
+            Zalrevel_ScenarioFileLib_Items_Composite,
+            Zalrevel_ScenarioFileLib_Items_Cpr,
+        }
+
+        public enum YesNoMaybeEnum
+        {
+            YES,
+        }
+
+        public static string YesNoMaybeEnumToString(YesNoMaybeEnum value) => value.ToString();
+
+        public enum ExtraSystoleEnum
+        {
+            Standard,
+        }
+
+        public static string ExtraSystoleEnumToString(ExtraSystoleEnum value) => value.ToString();
+
+        public enum CtgPatternTypeEnum
+        {
+            Custom,
+        }
+
+        public enum BirthingPositionEnum
+        {
+            None,
+        }
+
+        public static string BirthingPositionEnumToString(BirthingPositionEnum value) => value.ToString();
+    }
+
+    /// <summary>An event item of an events view: its id and key.</summary>
+    public interface IViewItemType
+    {
+        string Id { get; set; }
+        uint Key { get; set; }
+    }
+
+    /// <summary>The event raised when a value event is unset.</summary>
+    public class UnsetEventType : IViewItemType
+    {
+        public string Id { get; set; }
+        public uint Key { get; set; }
+        public bool ShowMainEvent { get; set; }
+    }
+
+    /// <summary>An event item that carries a value.</summary>
+    public interface IValueEventType : IViewItemType
+    {
+        UnsetEventType UnsetEvent { get; set; }
+    }
+
+    public class ViewItemType : IViewItemType
+    {
+        public string Id { get; set; }
+        public uint Key { get; set; }
+    }
+
+    public class ValueEventType : ViewItemType, IValueEventType
+    {
+        public UnsetEventType UnsetEvent { get; set; }
+    }
+
+    public class BoolEventType : ValueEventType { }
+    public class IntEventType : ValueEventType { }
+    public class DoubleEventType : ValueEventType { }
+    public class EnumEventType : ValueEventType { }
+    public class StringEventType : ValueEventType { }
+    public class EventType : ViewItemType { }
+    public class DrugEventType : ViewItemType { }
+    public class CompositeViewItemType : ViewItemType { }
+
+    /// <summary>One item of an events view: exactly one of its choices is set.</summary>
+    public class AnyViewItemType
+    {
+        public BoolEventType BoolEvent { get; set; }
+        public IntEventType IntEvent { get; set; }
+        public DoubleEventType DoubleEvent { get; set; }
+        public EnumEventType EnumEvent { get; set; }
+        public StringEventType StringEvent { get; set; }
+        public CompositeViewItemType CompositeViewItem { get; set; }
+        public EventType event_ { get; set; }
+        public DrugEventType DrugEvent { get; set; }
+
+        /// <summary>The name of the choice that is set.</summary>
+        public string ChoiceSelectedElement
+        {
+            get
+            {
+                if (BoolEvent != null) return "BoolEvent";
+                if (IntEvent != null) return "IntEvent";
+                if (DoubleEvent != null) return "DoubleEvent";
+                if (EnumEvent != null) return "EnumEvent";
+                if (StringEvent != null) return "StringEvent";
+                if (CompositeViewItem != null) return "CompositeViewItem";
+                if (event_ != null) return "Event";
+                if (DrugEvent != null) return "DrugEvent";
+                return "";
+            }
+        }
+    }
+}
