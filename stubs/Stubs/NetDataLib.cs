@@ -1,0 +1,90 @@
+// Stand-in for NetDataLib, the logging, warning and host-name helpers of the simulator link (a
+// device/server link): plain stand-in. Log and the client warning manager write to the trace
+// output and keep the local log in memory; the host name is this machine's name.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace NetDataLib
+{
+    public static class Log
+    {
+        public static void Info(string message)
+        {
+            Trace.WriteLine("INFO " + message);
+        }
+
+        public static void Warning(string message)
+        {
+            Trace.WriteLine("WARNING " + message);
+        }
+
+        public static void Error(Exception e, string message)
+        {
+            Trace.WriteLine("ERROR " + message + ": " + e);
+        }
+    }
+
+    public class ClientWarningManager
+    {
+        private static readonly ClientWarningManager instance = new ClientWarningManager();
+
+        public static ClientWarningManager get()
+        {
+            return instance;
+        }
+
+        public static ClientWarningManager Instance
+        {
+            get { return instance; }
+        }
+
+        /// <summary>The lines written to the local log.</summary>
+        public readonly List<string> LocalLog = new List<string>();
+
+        public void addDataToLocalLog(string data)
+        {
+            lock (LocalLog) { LocalLog.Add(data); }
+            Trace.WriteLine(data);
+        }
+
+        public void reportException(Exception e)
+        {
+            addDataToLocalLog("Exception: " + e);
+        }
+
+        public void reportException(Exception e, string message)
+        {
+            addDataToLocalLog(message + ": " + e);
+        }
+
+        public void reportTrace(string message)
+        {
+            addDataToLocalLog(message);
+        }
+
+        public void reportError(string message)
+        {
+            addDataToLocalLog("Error: " + message);
+        }
+    }
+
+    public static class HostNameInfo
+    {
+        public static string GetActualComputerName()
+        {
+            return Environment.MachineName;
+        }
+    }
+
+    public enum ClientType
+    {
+        CLIENT_IA, ctInstructorApplication, ctPatientMonitor, ESIOSimulationEngine, ESIOMasterApp
+    }
+
+    /// <summary>A client registered with the server.</summary>
+    public class ClientInfo
+    {
+        public ClientType ClientType { get; set; }
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for Simbox.Client, the client of the SimStore content and licence store (a cloud store):
+// plain stand-in. The store holds no content and no licences: no file is a SimStore scenario, no
+// scenario or patient case is licensed, and a patient case is known only after a test's own call
+// registers it.
+using System.Collections.Generic;
+
+namespace Simbox.Client
+{
+    /// <summary>The answer of a store call. Ok and Success are one value under two names.</summary>
+    public enum Result
+    {
+        Ok = 0,
+        Success = Ok,
+        NotLicensed,
+        NoLicense,
+        Failed
+    }
+
+    /// <summary>Another licence source asked when the store has no licence.</summary>
+    public interface ILicenseChecker
+    {
+        bool IsLicenseValid(string fileOrId);
+    }
+
+    public class PatientCaseInfo
+    {
+        public string id;
+        public string guid;
+    }
+
+    public static class SimboxManager
+    {
+        private static readonly Dictionary<string, PatientCaseInfo> patientCases = new Dictionary<string, PatientCaseInfo>();
+        private static readonly HashSet<string> licensedPatientCases = new HashSet<string>();
+
+        /// <summary>Puts a patient case into the store, licensed or not.</summary>
+        public static void RegisterPatientCase(PatientCaseInfo info, bool licensed)
+        {
+            patientCases[info.id] = info;
+            if (licensed)
+                licensedPatientCases.Add(info.id);
+        }
+
+        public static bool IsSimStoreScenario(string file)
+        {
+            return false;
+        }
+
+        public static Result CheckLicense(string file)
+        {
+            return Result.NoLicense;
+        }
+
+        public static bool CheckPatientCaseLicense(string patientId)
+        {
+            return patientId != null && licensedPatientCases.Contains(patientId);
+        }
+
+        public static PatientCaseInfo GetPatientCase(string patientId)
+        {
+            PatientCaseInfo info;
+            return patientId != null && patientCases.TryGetValue(patientId, out info) ? info : null;
+        }
+
+        public static Result LoadCommentDirect(string file, out string comment)
+        {
+            comment = null;
+            return Result.Failed;
+        }
+    }
+}
