@@ -88,3 +88,23 @@ namespace NetDataLib
         public ClientType ClientType { get; set; }
     }
 }
+
+namespace NetDataLib
+{
+    /// <summary>The airway devices the simulator reports; the int value is the device id on the link.</summary>
+    public enum Intubation
+    {
+        Unknown,
+        Endotracheal,
+        Combitube,
+        LMA,
+        LMAFastrach,
+        Extubated,
+        Nasopharyngeal,
+        Oropharyngeal,
+        SurgicalCrico,
+        NeedleCrico,
+        Orogastric,
+        Nasogastric
+    }
+}
