@@ -864,14 +864,14 @@ namespace ObsaVex
                         fileName = ((IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(file)).TargetPath;
                     }
                     // With no filter only .scx, .thx and shortcuts to them are kept. With a filter
-                    // the check is a substring test, so ".sc" in the filter also matches a file
-                    // with no extension, because "" is contained in any string.
+                    // the check is a substring test on the file's or the target's extension; a
+                    // file with no extension matches no filter.
                     if ((extensions == null && Path.GetExtension(file).Equals(".scx", StringComparison.InvariantCultureIgnoreCase))
                         || (extensions == null && Path.GetExtension(file).Equals(".thx", StringComparison.InvariantCultureIgnoreCase))
                         || (extensions == null && Path.GetExtension(file).Equals(".lnk", StringComparison.InvariantCultureIgnoreCase)
                             && (Path.GetExtension(fileName).Equals(".thx", StringComparison.InvariantCultureIgnoreCase) || Path.GetExtension(fileName).Equals(".scx", StringComparison.InvariantCultureIgnoreCase)))
-                        || (extensions != null && (extensions.ToLower().Contains(Path.GetExtension(file).ToLower())
-                        || extensions.ToLower().Contains(Path.GetExtension(fileName).ToLower()))))
+                        || (extensions != null && ((Path.GetExtension(file).Length > 0 && extensions.ToLower().Contains(Path.GetExtension(file).ToLower()))
+                        || (Path.GetExtension(fileName).Length > 0 && extensions.ToLower().Contains(Path.GetExtension(fileName).ToLower())))))
                     {
                         vetFiles.Add(file);
                     }

@@ -114,8 +114,8 @@ namespace ObsaVex
 				//Skip file stamp = 18 bytes
 				br.BaseStream.Position+=18;
 
-				Int32 UncompressedSize = br.ReadInt32();
 				Int32 CompressedSize = br.ReadInt32();
+				Int32 UncompressedSize = br.ReadInt32();
 
 				Int16 FilenameLength = br.ReadInt16();
 				Int16 ExtraLength = br.ReadInt16();
@@ -128,7 +128,7 @@ namespace ObsaVex
 					if(Encoding.UTF7.GetString(br.ReadBytes(FilenameLength)).Equals(fileToExtract))
 					{
 						//Skip the rest of the fileheader
-						br.BaseStream.Position+=(UncompressedSize-CompressedSize);
+						br.BaseStream.Position+=ExtraLength;
 				
 						string returnValue=encoding.GetString(br.ReadBytes(CompressedSize));
 
@@ -141,12 +141,12 @@ namespace ObsaVex
 						return returnValue;
 					}
 					//No name match, move to next file
-					br.BaseStream.Position+=ExtraLength+UncompressedSize;
+					br.BaseStream.Position+=ExtraLength+CompressedSize;
 				}
 				else
 				{
 					//No size match, move to next file
-					br.BaseStream.Position+=FilenameLength+ExtraLength+UncompressedSize;
+					br.BaseStream.Position+=FilenameLength+ExtraLength+CompressedSize;
 				}
 			}
 			br.Close();

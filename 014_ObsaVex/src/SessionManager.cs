@@ -124,6 +124,17 @@ namespace ObsaVex
         private LicenseType overwriteSessionLicense = LicenseType.None;
         public event Action<LicenseType> SessionLicenseChanged;
         public event BoolEventHandler ClientConfigReadyUpdated;
+
+        /// <summary>
+        /// The same server flag as ClientConfigReadyUpdated, given as a status.
+        /// </summary>
+        public enum ConfigPerformedStatus
+        {
+            ConfigCompleted,
+            ConfigNotCompleted
+        }
+        public delegate void ConfigPerformedStatusHandler(ConfigPerformedStatus status);
+        public event ConfigPerformedStatusHandler ClientConfigPerformedUpdated;
         bool? overrideIsOnTheFly;
 
         public bool IsDebriefConnected => isDebriefConnected != null && isDebriefConnected.paramValue > 0;
@@ -419,6 +430,14 @@ namespace ObsaVex
             return mInstance;
         }
 
+        public static SessionManager Instance => @get();
+
+        /// <summary>
+        /// Set by the patient monitor when it is connected straight to the link box rather than to
+        /// a session.
+        /// </summary>
+        public static bool IsPatientMonitorConnectedDirectlyToLinkbox { get; set; }
+
         /// <summary>
         /// Call this before client has connected to server - must set the session license before starting a session.
         /// </summary>
@@ -464,6 +483,8 @@ namespace ObsaVex
         {
             if (ClientConfigReadyUpdated != null && mClientConfigReadyDoc != null)
                 ClientConfigReadyUpdated(mClientConfigReadyDoc.paramValue);
+            if (ClientConfigPerformedUpdated != null && mClientConfigReadyDoc != null)
+                ClientConfigPerformedUpdated(mClientConfigReadyDoc.paramValue ? ConfigPerformedStatus.ConfigCompleted : ConfigPerformedStatus.ConfigNotCompleted);
         }
 
         public bool IsConfigReady()
@@ -489,7 +510,7 @@ namespace ObsaVex
         /// </summary>
         public static string GetApplicationParameterListName(string org)
         {
-            if (LicenseManager.UsageMode == LicenseUsageMode.Designtime)
+            if (System.ComponentModel.LicenseManager.UsageMode == LicenseUsageMode.Designtime)
                 return org;
 
             if (IsPM())
@@ -926,7 +947,7 @@ namespace ObsaVex
 
             copyProfileToServer(mergeProfileFileNames);
             copyUseractionFileAndPictureToServer(useractionFileName);
-            sessionLanguage.paramValue = new CultureInfo(Translator.SpecificLocale).Name;
+            sessionLanguage.paramValue = new CultureInfo(SapsCommonResources.Translator.SpecificLocale).Name;
             Stopwatch sw = new Stopwatch();
             sw.Start();
 
@@ -1439,7 +1460,7 @@ namespace ObsaVex
 
             // Let's give at least 5 seconds for server to give returned value of paramValue (no need to wait any longer than that).
             DateTime startTime = DateTime.Now;
-            while (shutdownRequest.paramValue != idListAsString && (DateTime.Now - startTime).TotalSeconds < 5)
+            while (shutdownRequest != null && shutdownRequest.paramValue != idListAsString && (DateTime.Now - startTime).TotalSeconds < 5)
             {
                 Application.DoEvents();
                 Thread.Sleep(100);

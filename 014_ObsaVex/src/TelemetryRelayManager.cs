@@ -416,11 +416,10 @@ namespace ObsaVex
                                     {
                                         //This should never happend
                                         Log.Info($"Cached item without id or type: {selectedFile.Name}");
-                                        ++i;
                                         selectedFile = null;
                                     }
                                 }
-                                if (candidates.Count == i || selectedFile == null)
+                                if (selectedFile == null)
                                 {
                                     return Create3GRelaySendRequestError();
                                 }
