@@ -14,7 +14,7 @@ using System.Windows.Forms;
 using UnifiedTools;
 using System.Globalization;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using System.Runtime.CompilerServices;
 
 namespace ObsaVex

@@ -6,7 +6,7 @@ using SapsCommonResources;
 
 using Zalrevel.ManikinCapabilitiesLib;
 using Zalrevel.ManikinCapabilitiesLib.PureXml.Manikin;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.Events.Models;
 using Zalrevel.ManikinCapabilitiesLib.Util;
 

@@ -532,7 +532,7 @@ namespace ObsaVex
             manikinTypeAsInt = pMaker.createServerMirrorParameter(ParameterListName, "ManikinTypeAsInt", ParameterTypes.UMA_INT, 4) as ParameterDocValue<int>;
             // A type set before connecting is pushed now. The listener is attached only
             // afterwards, and the handler is run once at the end to pick up the server's value.
-            if (manikinTypeAsInt != null && ManikinType != ManikinNameEnum.UnknownManikin)
+            if (manikinTypeAsInt != null && ManikinType != ManikinNameEnum.Unknown)
                 manikinTypeAsInt.paramValue = ManikinTypeManager.GetManikinIntFromType(ManikinType);
             manikinTypeAsInt.AddValueListener(manikinTypeChanged);
             mPauseSimulationDoc = pMaker.createServerMirrorParameter(ParameterListName, "Pause Simulation", ParameterTypes.UMA_BOOL, 4) as ParameterDocEventBool;

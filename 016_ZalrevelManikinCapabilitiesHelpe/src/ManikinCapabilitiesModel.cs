@@ -358,5 +358,21 @@ namespace Zalrevel.ManikinCapabilitiesHelper
         }
 
         #endregion
+
+        /// <summary>
+        /// Unit of each response's value for the session resources (014), read off the suffix of its id:
+        /// "Zalrevel.Response.Ecg.HeartRate_bpm" gives "bpm". Ids without a suffix have no entry.
+        /// </summary>
+        public IDictionary<string, string> GetResponseValueUnits()
+        {
+            var units = new Dictionary<string, string>();
+            foreach (ResponseType response in GetAllFeatures())
+            {
+                int underscore = response.Id == null ? -1 : response.Id.LastIndexOf('_');
+                if (underscore > response.Id?.LastIndexOf('.'))
+                    units[response.Id] = response.Id.Substring(underscore + 1);
+            }
+            return units;
+        }
     }
 }

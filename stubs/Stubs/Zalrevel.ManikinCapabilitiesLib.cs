@@ -305,3 +305,25 @@ namespace Zalrevel.ManikinCapabilitiesLib
         [XmlElement("TriggeredAlsoBySensorId")] public List<string> TriggeredAlsoBySensorId { get; set; } = new List<string>();
     }
 }
+
+namespace Zalrevel.ManikinCapabilitiesLib.PureXml.Manikin
+{
+    /// <summary>
+    /// The manikin codes a SimPad reports (014's ManikinTypeManager maps them to ManikinNameEnum). The
+    /// numbers are the stand-in's own: 0 is no manikin, the codes follow from 1.
+    /// </summary>
+    public enum SimPadManikinType
+    {
+        NONE, P77, SIMBABY2, SIMNEWB2, ALS_SIM, MCK_BASIC, MCK_ADULT_MALE, MCK_ADULT_FEMALE, MCK_CHILD, MCK_INFANT, RA_SIM,
+        SIM_JUNIOR, SIM_MOM, SIMMAN_ALS, ADV_SKILLTRAINER, SIM_NEW_B, SIM_NEW_B_ADV, BP_TRAINER, ECG_TRAINER, SOUNDS_TRAINER,
+        PREMATURE_ANNE
+    }
+}
+
+namespace Zalrevel.ManikinCapabilitiesLib.Util
+{
+    /// <summary>014 imports this namespace only; a namespace needs a type to exist in the assembly.</summary>
+    internal static class NamespaceMarker
+    {
+    }
+}
