@@ -1,15 +1,14 @@
-// Stand-in for Lleap.Common.Configs (the maker's typed configuration store) and the Option attribute of
-// Lleap.Common.ConfigsStore.Core. Working replacement (logic): Build<T>() hands out an object for a settings
-// interface; each property reads the app.config appSetting named by its Option alias (or by the property
-// name), else the Option's DefaultValue, else the type's default. Values set on the object stay in it.
+// Stand-in for Lleap.Common.Configs, the program's settings store: working replacement (logic). A
+// store reads a JSON file (default: Lleap\config.json under the local application data folder);
+// Build<T>() gives an object for a settings interface whose properties read "<Interface>.<Property>"
+// from the file and otherwise fall back to the defaults below or to the property's [Option] DefaultValue
+// (the Option attribute of Lleap.Common.ConfigsStore.Core).
 using System;
-using System.Collections.Generic;
-using System.Configuration;
-using System.Globalization;
-using System.Linq;
-using System.Reflection;
+using System.IO;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using Newtonsoft.Json.Linq;
+using Lleap.Common.Configs.SharedConfigurations;
 
 namespace Lleap.Common.ConfigsStore.Core
 {
@@ -21,66 +20,95 @@ namespace Lleap.Common.ConfigsStore.Core
     }
 }
 
+namespace Lleap.Common.Configs.SharedConfigurations
+{
+    /// <summary>The program's base folders.</summary>
+    public interface IBaseFolders
+    {
+        /// <summary>Folder for the program's data (default: Zalrevel Medical\LLEAP under local application data).</summary>
+        string DataFolder { get; }
+    }
+}
+
 namespace Lleap.Common.Configs
 {
-    using Lleap.Common.ConfigsStore.Core;
-
     public class ConfigStore
     {
-        readonly Action<string> _log;
-        readonly string _path;
+        private readonly Action<string> log;
 
-        public ConfigStore(Action<string> log, string path)
+        public string FilePath { get; private set; }
+
+        public ConfigStore() : this(null, null)
         {
-            _log = log;
-            _path = path;
+        }
+
+        public ConfigStore(Action<string> log, string filePath)
+        {
+            this.log = log;
+            FilePath = filePath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lleap", "config.json");
+        }
+
+        /// <summary>The value under a dotted key ("BootTime.lleapsus_start"), or null.</summary>
+        public string GetValue(string key)
+        {
+            try
+            {
+                if (!File.Exists(FilePath))
+                    return null;
+                JToken token = JObject.Parse(File.ReadAllText(FilePath)).SelectToken(key);
+                if (token == null)
+                    return null;
+                return token.Type == JTokenType.String ? (string)token : token.ToString(Newtonsoft.Json.Formatting.None);
+            }
+            catch (Exception e)
+            {
+                log?.Invoke("Unable to read " + key + " from " + FilePath + ": " + e.Message);
+                return null;
+            }
         }
 
         public T Build<T>() where T : class
         {
-            if (!typeof(T).IsInterface)
-                throw new ArgumentException(typeof(T).FullName + " is not an interface");
-            return (T)new SettingsProxy(typeof(T), _log).GetTransparentProxy();
+            return (T)new SettingsProxy(typeof(T), this).GetTransparentProxy();
         }
 
-        class SettingsProxy : RealProxy
+        private static object Default(Type settings, string property)
         {
-            readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-            readonly Action<string> _log;
+            if (settings == typeof(IBaseFolders) && property == "DataFolder")
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Zalrevel Medical", "LLEAP");
+            var option = (Lleap.Common.ConfigsStore.Core.OptionAttribute)Attribute.GetCustomAttribute(
+                settings.GetProperty(property), typeof(Lleap.Common.ConfigsStore.Core.OptionAttribute));
+            return option?.DefaultValue;
+        }
 
-            public SettingsProxy(Type type, Action<string> log) : base(type)
-            {
-                _log = log;
-                foreach (var itf in new[] { type }.Concat(type.GetInterfaces()))
-                    foreach (PropertyInfo p in itf.GetProperties())
-                        _values[p.Name] = ReadValue(p);
-            }
+        private class SettingsProxy : RealProxy
+        {
+            private readonly Type settings;
+            private readonly ConfigStore store;
 
-            object ReadValue(PropertyInfo p)
+            public SettingsProxy(Type settings, ConfigStore store) : base(settings)
             {
-                var option = p.GetCustomAttribute<OptionAttribute>();
-                string key = option?.Alias ?? p.Name;
-                string configured = ConfigurationManager.AppSettings[key];
-                object value = configured ?? option?.DefaultValue;
-                if (value == null)
-                    return p.PropertyType.IsValueType ? Activator.CreateInstance(p.PropertyType) : null;
-                if (configured != null)
-                    _log?.Invoke("Config " + key + " = " + configured);
-                return Convert.ChangeType(value, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType, CultureInfo.InvariantCulture);
+                this.settings = settings;
+                this.store = store;
             }
 
             public override IMessage Invoke(IMessage msg)
             {
-                var call = (IMethodCallMessage)msg;
-                string name = call.MethodName;
-                if (name.StartsWith("get_"))
-                    return new ReturnMessage(_values[name.Substring(4)], null, 0, call.LogicalCallContext, call);
-                if (name.StartsWith("set_"))
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                Type returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+                object result = null;
+                if (call.MethodName.StartsWith("get_"))
                 {
-                    _values[name.Substring(4)] = call.InArgs[0];
-                    return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+                    string property = call.MethodName.Substring(4);
+                    string text = store.GetValue(settings.Name + "." + property);
+                    if (text != null)
+                        result = returnType == typeof(string) ? text : Convert.ChangeType(text, returnType, System.Globalization.CultureInfo.InvariantCulture);
+                    else
+                        result = Default(settings, property);
                 }
-                return new ReturnMessage(new NotSupportedException(name), call);
+                if (result == null && returnType.IsValueType && returnType != typeof(void))
+                    result = Activator.CreateInstance(returnType);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
     }
