@@ -1,13 +1,31 @@
-// Stand-in for Simbox.Client (the maker's SimStore content-store client). Plain stand-in (store): no file
-// is a SimStore scenario and nothing is licensed, unless a test registers a scenario in SimStoreScenarios.
+// Stand-in for Simbox.Client, the client of the SimStore content and licence store (a cloud store):
+// plain stand-in. The store holds no content and no licences: no file is a SimStore scenario, no
+// scenario or patient case is licensed, and a scenario or patient case is known only after a test's
+// own call registers it.
 using System.Collections.Generic;
 
 namespace Simbox.Client
 {
+    /// <summary>The answer of a store call. Ok and Success are one value under two names.</summary>
     public enum Result
     {
-        Ok,
-        NotLicensed
+        Ok = 0,
+        Success = Ok,
+        NotLicensed,
+        NoLicense,
+        Failed
+    }
+
+    /// <summary>Another licence source asked when the store has no licence.</summary>
+    public interface ILicenseChecker
+    {
+        bool IsLicenseValid(string fileOrId);
+    }
+
+    public class PatientCaseInfo
+    {
+        public string id;
+        public string guid;
     }
 
     public static class SimboxManager
@@ -15,14 +33,41 @@ namespace Simbox.Client
         /// <summary>Set up by a test: path of a licensed SimStore scenario and its stored comment.</summary>
         public static readonly Dictionary<string, string> SimStoreScenarios = new Dictionary<string, string>();
 
-        public static bool IsSimStoreScenario(string path)
+        private static readonly Dictionary<string, PatientCaseInfo> patientCases = new Dictionary<string, PatientCaseInfo>();
+        private static readonly HashSet<string> licensedPatientCases = new HashSet<string>();
+
+        /// <summary>Puts a patient case into the store, licensed or not.</summary>
+        public static void RegisterPatientCase(PatientCaseInfo info, bool licensed)
         {
-            return path != null && SimStoreScenarios.ContainsKey(path);
+            patientCases[info.id] = info;
+            if (licensed)
+                licensedPatientCases.Add(info.id);
         }
 
-        public static Result LoadCommentDirect(string path, out string comment)
+        public static bool IsSimStoreScenario(string file)
         {
-            if (path != null && SimStoreScenarios.TryGetValue(path, out comment))
+            return file != null && SimStoreScenarios.ContainsKey(file);
+        }
+
+        public static Result CheckLicense(string file)
+        {
+            return Result.NoLicense;
+        }
+
+        public static bool CheckPatientCaseLicense(string patientId)
+        {
+            return patientId != null && licensedPatientCases.Contains(patientId);
+        }
+
+        public static PatientCaseInfo GetPatientCase(string patientId)
+        {
+            PatientCaseInfo info;
+            return patientId != null && patientCases.TryGetValue(patientId, out info) ? info : null;
+        }
+
+        public static Result LoadCommentDirect(string file, out string comment)
+        {
+            if (file != null && SimStoreScenarios.TryGetValue(file, out comment))
                 return Result.Ok;
             comment = "";
             return Result.NotLicensed;

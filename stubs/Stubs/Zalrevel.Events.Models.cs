@@ -385,3 +385,18 @@ namespace Zalrevel.Events.Models
         public ManikinLifetimeMetrics ManikinLifetimeMetrics { get; set; }
     }
 }
+
+namespace Zalrevel.Events.Models
+{
+    /// <summary>Devices other than airways that the simulator reports (014's OtherDeviceManager); the int value is the device id.</summary>
+    public enum OtherDevice
+    {
+        DeviceTubeHolder,
+        DeviceMagillForceps,
+        DeviceSuction,
+        DeviceNasogastricTube,
+        DeviceOrogastricTube,
+        DeviceForeignBody,
+        DeviceIncentiveSpirometer
+    }
+}
