@@ -7,16 +7,16 @@ using System.ComponentModel;
 using Zalrevel.ScenarioFileLib;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
-using FensaRel.Base;
 using FensaRel.Ctg;
 using System.Windows.Input;
 using NetClientLib;
+using NetParamLibCS;
 using System.IO;
 using ObsaVex;
 
 namespace FensaRel
 {
-    public class CtgLibraryViewModel : PropertyChangedBase
+    public partial class CtgLibraryViewModel : PropertyChangedBase
     {
         private static string ParameterListName = SessionManager.GetApplicationParameterListName("CL");
 
@@ -75,6 +75,7 @@ namespace FensaRel
             _customTonus = new CtgUaTonus();
             _customTonus.Id = "Custom";
             _customTonus.Value = 0;
+            PropertyChanged += NotifySettingsUpdated;
         }
 
         public void SetupParameters()
@@ -437,6 +438,7 @@ namespace FensaRel
             {
                 if (e.PropertyName == "Value")
                 {
+                    SettingsUpdated?.Invoke();
                     // This is a debounce. Each new edit cancels the pending worker and starts a
                     // new one, so during a slider drag only the last value, once it has been
                     // stable for about 500 ms (50 × 10 ms), is written to the doc.

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ElteNoPublic.Base.UserControls;
 using FensaRel.Ctg;
-using ScenarioNode;
 
 namespace FensaRel
 {

@@ -15,14 +15,52 @@ namespace FensaRel
    //---------------------------------------------------------------
    // Library
    //---------------------------------------------------------------
-   private CtgLibraryViewModel         _library         = new CtgLibraryViewModel();
+   private CtgLibraryViewModel         _library;
    public  CtgLibraryViewModel         Library          => _library;
 
-   public CtgOptions_VM()
+   public CtgOptions_VM() : this(new CtgLibraryViewModel())
    {}
 
+   public CtgOptions_VM(CtgLibraryViewModel library)
+   {
+      _library = library;
+   }
+
+   //---------------------------------------------------------------
+   // Synchronized sound (chosen with the options, applied by the caller)
+   //---------------------------------------------------------------
+   public System.Collections.ObjectModel.ObservableCollection<string> SynchSounds { get; } = new System.Collections.ObjectModel.ObservableCollection<string>();
+
+   private bool _isSynchSoundEnabled;
+   public bool IsSynchSoundEnabled
+   {
+      get { return _isSynchSoundEnabled; }
+      set { _isSynchSoundEnabled = value; NotifyPropertyChanged(nameof(IsSynchSoundEnabled)); }
+   }
+
+   private string _selectedSynchSound;
+   public string SelectedSynchSound
+   {
+      get { return _selectedSynchSound; }
+      set { _selectedSynchSound = value; NotifyPropertyChanged(nameof(SelectedSynchSound)); }
+   }
+
+   private string _soundClarification;
+   public string SoundClarification
+   {
+      get { return _soundClarification; }
+      set { _soundClarification = value; NotifyPropertyChanged(nameof(SoundClarification)); }
+   }
+
+   private bool _compressedView = true;
+   public bool CompressedView
+   {
+      get { return _compressedView; }
+      set { _compressedView = value; NotifyPropertyChanged(nameof(CompressedView)); }
+   }
+
    //-----------------------------------------------------------------
-   public void SetupParameters()
+   public virtual void SetupParameters()
    {
       try
       {

@@ -3,12 +3,13 @@ using Lleap.Ui.Base.Tools;
 using NetParamLibCS;
 using System;
 using System.ComponentModel;
-using CtgGUI.Ctg;
+using FensaRel.Ctg;
 using System.Windows.Threading;
 using ElteNo;
 using ObsaVex;
 using CtgGUI;
 using NetClientLib;
+using LicenseManager = System.ComponentModel.LicenseManager;
 
 namespace FensaRel
 {
@@ -95,7 +96,7 @@ namespace FensaRel
             }
         }
 
-        private CtgGraph_VM _ctgDisplay = new CtgGraph_VM(false);
+        private CtgGraph_VM _ctgDisplay = new CtgGraph_VM();
         public CtgGraph_VM CtgDisplay
         {
             get { return _ctgDisplay; }

@@ -1,4 +1,4 @@
-using CtgGUI.Ctg;
+using FensaRel.Ctg;
 using Lleap.Ui.Base.Bases.UserControls;
 using System.ComponentModel;
 using System.Windows;

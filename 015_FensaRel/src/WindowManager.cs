@@ -71,8 +71,9 @@ namespace FensaRel
 				foreach (var assembly in assemblies)
 				{
 					var types = assembly.GetTypes();
-					// Any type whose name ends with "_View" is kept, whatever its base type.
-					viewTypes.AddRange(types.Where(type => type.Name.EndsWith(ViewEnding) && !viewTypes.Contains(type)));
+					// Any type whose name ends with "View" is kept, whatever its base type (most views
+					// are X_View; CtgOptions_VM's is CtgOptionsView).
+					viewTypes.AddRange(types.Where(type => type.Name.EndsWith("View") && !viewTypes.Contains(type)));
 				}
 			}
 
@@ -93,7 +94,7 @@ namespace FensaRel
 			{
 				// Matching is on the full name ending with ".Name", so a type with no namespace
 				// never matches and the first match across both assemblies wins.
-				if (viewType.ToString().EndsWith("." + expectedViewName))
+				if (viewType.ToString().EndsWith("." + expectedViewName) || viewType.ToString().EndsWith("." + expectedViewName.Replace(ViewEnding, "View")))
 				{
 					// Requires a public parameterless constructor.
 					return Activator.CreateInstance(viewType);

@@ -223,9 +223,10 @@ namespace Zalrevel.ScenarioFileLib
             Starting,
         }
 
-        public static string ContractionPhaseEnumToString(ContractionPhaseEnum value) => value.ToString();
+        // The simulator's contraction-phase strings are upper case ("RELAXING"), as FensaRel's obstetrics code compares them.
+        public static string ContractionPhaseEnumToString(ContractionPhaseEnum value) => value.ToString().ToUpperInvariant();
 
-        public static ContractionPhaseEnum ContractionPhaseEnumFromString(string text) => Parse<ContractionPhaseEnum>(text);
+        public static ContractionPhaseEnum ContractionPhaseEnumFromString(string text) => Enum.TryParse(text, true, out ContractionPhaseEnum value) ? value : default(ContractionPhaseEnum);
 
         public enum TrendCurveEnum
         {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using FensaRel.Base;
 using FensaRel.Properties;
 using ObsaVex;
 using NetParamLibCS;

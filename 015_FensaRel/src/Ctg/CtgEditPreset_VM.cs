@@ -286,7 +286,7 @@ namespace FensaRel.Ctg
 			SimpleQuery_VM vm = new SimpleQuery_VM();
 			// Non-custom types are saved as presets and custom ones as patterns, each with its own
 			// prompt wording.
-			if (Pattern.SelectedPatternType != Zalrevel.ScenarioFileLib.Enumerations.CtgPatternTypeEnum.Custom)
+			if (Pattern.SelectedPatternType == PatternType.Preset)
 			{
 				vm.Title	= Translator.gettextTranslate("DialogTitle_SavePresetAs");
 				vm.Question	= Translator.gettextTranslate("EFMEdit_SavePresetAs");

@@ -10,7 +10,6 @@ using ObsaVex;
 using CtgStreaming;
 
 using ElteNoPublic.Tools;
-using ElteNoPublic.Settings;
 
 namespace FensaRel.Ctg
 {
@@ -351,7 +350,7 @@ namespace FensaRel.Ctg
 
                         // Only the patient monitor limits the height, to half the screen width;
                         // the other regions reset it to 10000, which acts as no limit.
-                        if (Tools.IsPatientMonitor) // force a square ratio
+                        if (ElteNoPublic.Tools.Tools.IsPatientMonitor) // force a square ratio
                             MaxGridHeight = SystemParameters.PrimaryScreenWidth / 2d;
                         
                         break;

@@ -1,8 +1,5 @@
 using CtgStreaming;
-using Zalrevel.ControlBox.CtgControls;
-using ElteNoAndUtil;
 using ElteNoPublic;
-using ElteNoPublic.Theme;
 using ElteNoPublic.Tools;
 using FensaRel.Properties;
 using Microsoft.Win32;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using ElteNo;
 using ElteNoPublic.Tools;
 using ObsaVex;
@@ -13,9 +13,8 @@ using System.Windows.Threading;
 using CtgGUI;
 using FensaRel.Framework;
 using FensaRel.Obstetrics.ClampServices;
-using Lleap.EventHub.Handler.Services;
+using LleapEventHubHandler = Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 using Lleap.Ui.Base.Tools;
-using Microsoft.Xaml.Behaviors.Core;
 using UnifiedTools;
 using UnifiedTranslation;
 using static Zalrevel.ScenarioFileLib.Enumerations;

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using SimulatorService;
 using Lleap.Ui.Base.Bases.UserControls;
 using FensaRel.Obstetrics.Timeline;
-using FensaRel.Obstetrics.BirthingAnimation.Enumerations;
-using FensaRel.Obstetrics.SimulatorOutcomes;
 using Zalrevel.ManikinCapabilitiesLib;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using System.Runtime.CompilerServices;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using LLEAP.ScenarioCloud;
 using ObsaVex;
@@ -19,7 +19,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 	/// </summary>
 	public class DeliveryConfigViewModel : PropertyChangedBase
 	{
-		public CtgGUI.CtgLibraryViewModel CTGLibrary
+		public CtgLibraryViewModel CTGLibrary
 		{
 			get => ctgLibrary;
 			private set
@@ -147,7 +147,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 			set { deliverWithinText = value; NotifyPropertyChanged(nameof(DeliverWithinText)); }
 		}
 
-		public CtgGUI.CtgLibraryPattern SelectedUaPreset
+		public CtgLibraryPattern SelectedUaPreset
 		{
 			get => selectedUAPreset;
 			set
@@ -537,7 +537,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 		private int minDeliverInX = 3;
 
 		bool nonClientUpdate = false;
-		CtgGUI.CtgLibraryViewModel ctgLibrary;
+		CtgLibraryViewModel ctgLibrary;
 		bool isContinuousPushing = false;
 		bool isAssistedDelivery = false;
 		bool isBreech = false;
@@ -553,7 +553,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 		string configTitleText = string.Empty;
 		string deliverWithinText = string.Empty;
 
-		CtgGUI.CtgLibraryPattern selectedUAPreset;
+		CtgLibraryPattern selectedUAPreset;
 		string contractionDurationSecondsText;
 		string contractionIntervalMinutesText;
 		string contractionIntervalSecondsText;
@@ -591,7 +591,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 		{
 		}
 
-		public void UpdateConfigFromSimulation(CtgGUI.CtgLibraryViewModel library, LiveDeliveryConfigurationData liveData)
+		public void UpdateConfigFromSimulation(CtgLibraryViewModel library, LiveDeliveryConfigurationData liveData)
 		{
 			ContractionDurationSeconds = liveData.LiveDurationSeconds;
 			ContractionIntervalSeconds = liveData.LiveIntervalSeconds;
@@ -707,7 +707,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 			return contractions;
 		}
 
-		CtgGUI.CtgLibraryPattern customUA;
+		CtgLibraryPattern customUA;
 		void SelectCustomPresetIfNeeded()
 		{
 			// Edits that come from applying a preset do not count as user changes.
@@ -732,7 +732,7 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 						var p = ctgLibrary.UaPresets.Where(preset => preset.Id == "Custom");
 						if (p.Count() == 0)
 						{
-							customUA = new CtgGUI.CtgLibraryPattern
+							customUA = new CtgLibraryPattern
 							{
 								Id = "Custom",
 								Data = "",

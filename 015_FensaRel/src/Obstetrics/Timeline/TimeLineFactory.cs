@@ -1,5 +1,5 @@
 using static Zalrevel.ScenarioFileLib.Enumerations;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using System.Collections.Generic;
 using FensaRel.Properties;
 
@@ -33,11 +33,11 @@ namespace FensaRel.Obstetrics.Timeline
     {
       var isSimMom = manikinType == ManikinNameEnum.SimMom;
 
-      if (!isBreech && !isSimMom)
+      if (!isBreech && isSimMom)
         return CreateSimMomNonBreechTimeLine(animConfig, timelineStates);
 
 
-      if (!isSimMom)
+      if (isSimMom)
         return CreateSimMomBreechTimeLine(animConfig, timelineStates);
 
       if (!isBreech)
@@ -77,7 +77,7 @@ namespace FensaRel.Obstetrics.Timeline
         if (data.IsAssistedDelivery && !data.IsDelivering) //NPD-1256
           vm.SetVisibleState(false, false);
         else
-          vm.SetVisibleState(vm.CalculatedIsVisible(data), vm.CalculatedIsActive(data));
+          vm.SetVisibleState(vm.CalculatedIsVisible(data, null, CONTRACTIONS_CROWNING), vm.CalculatedIsActive(data, null, CONTRACTIONS_CROWNING));
     }
     /// <summary>
     /// Shows the instrument step only for assisted deliveries with at least CONTRACTIONS_CROWNING
