@@ -9,7 +9,7 @@ namespace FensaRel
     using NetParamLibCS;
     using ObsaVex;
 
-    using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+    using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
     using Zalrevel.ManikinCapabilitiesHelper;
     using static Zalrevel.ScenarioFileLib.Enumerations;
 

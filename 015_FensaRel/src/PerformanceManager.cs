@@ -3,7 +3,7 @@
 using Zalrevel.ManikinCapabilitiesHelper;
 using ElteNoPublic.Tools;
 
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 using static Zalrevel.ScenarioFileLib.Enumerations;
 

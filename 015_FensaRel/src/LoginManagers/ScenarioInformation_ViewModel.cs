@@ -15,7 +15,7 @@ using System.ComponentModel;
 using Zalrevel.ScenarioFile;
 using Zalrevel.ScenarioFileLib;
 using Zalrevel.ManikinCapabilities;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 using ElteNoPublic.Tools;
 using FensaRel.Framework;

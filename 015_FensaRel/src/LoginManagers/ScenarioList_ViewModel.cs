@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ScenarioFileLib;
 using ElteNoPublic.Tools;
 using FensaRel.Help;

@@ -4,7 +4,7 @@ using FensaRel.EventViews;
 using FensaRel.Framework;
 using FensaRel.Properties;
 using ObsaVex;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using NetClientLib;
 using NetDataLib;
 using NetParamLibCS;

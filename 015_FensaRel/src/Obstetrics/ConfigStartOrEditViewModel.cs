@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using ElteNo;
 using ElteNoPublic.Tools;
 using ObsaVex;

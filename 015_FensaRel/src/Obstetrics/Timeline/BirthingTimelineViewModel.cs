@@ -2,7 +2,7 @@ using CtgGUI;
 using ElteNo;
 using ElteNoPublic.Tools;
 using FensaRel.Obstetrics.BirthingAnimation;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using Lleap.Ui.Base.Bases;
 using NetClientLib;

@@ -1,5 +1,5 @@
 using static Zalrevel.ScenarioFileLib.Enumerations;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using System.Collections.Generic;
 using FensaRel.Properties;
 
