@@ -1,0 +1,138 @@
+// Stand-in for NetClientLib (client side of the simulator link, a device/server link): the members only the
+// instructor program (012) calls, beside NetClientLib.cs. Plain stand-in over the same in-memory server. The
+// partial class extends NetClientManager in NetClientLib.cs (declared partial when the two files are combined).
+using System;
+using System.Collections.Generic;
+using NetDataLib;
+using NetFileLib.Wcf.Client;
+using NetRpcLib;
+using NetRpcLib.Wcf;
+
+namespace NetClientLib
+{
+    public delegate void ModifyWindowPropertiesCallback(string windowId, SetWindowPropertyEnum visible, SetWindowPropertyEnum floating,
+        SetWindowPropertyEnum active, SetWindowPropertyEnum enabled, SetWindowPropertyEnum selected);
+
+    public partial class NetClientManager
+    {
+        ModifyWindowPropertiesCallback modifyWindowProperties;
+        Action<string> modifyWindowLayout;
+        Action<FileTransferClient.TransferDirection, string, long, long> transferProgress;
+        readonly Dictionary<string, string> userDefinedVariables = new Dictionary<string, string>();
+        string debriefingSystemHost;
+
+        /// <summary>The mode the in-memory server runs the session in (set by a test to run a patient case).</summary>
+        public ExecutionMode ExecutionMode = ExecutionMode.Scenario;
+
+        /// <summary>Whether the running session is a bleeding session (set by a test).</summary>
+        public bool BleedingSession;
+
+        /// <summary>Comments, instructor feedback and bookmarks written to the session log.</summary>
+        public readonly List<string> SessionLog = new List<string>();
+
+        /// <summary>Whether this client has been stopped (connection lost) or terminated (program closing).</summary>
+        public bool ClientStopped { get; private set; }
+
+        public ExecutionMode getExecutionMode()
+        {
+            return ExecutionMode;
+        }
+
+        public bool isBleedingSession()
+        {
+            return BleedingSession;
+        }
+
+        /// <summary>The host name of the server; the in-memory server runs on this computer.</summary>
+        public string getServerHostName()
+        {
+            return ServerConnectionOk ? HostNameInfo.GetBonjourAndAliveDataName() : "";
+        }
+
+        /// <summary>A variable the scenario defines (e.g. "Zalrevel_LayoutMode"); null when it has none.</summary>
+        public string GetUserDefinedVariableValue(string name)
+        {
+            string value;
+            return userDefinedVariables.TryGetValue(name, out value) ? value : null;
+        }
+
+        /// <summary>Sets a scenario variable, as a loaded scenario would.</summary>
+        public void SetUserDefinedVariableValue(string name, string value)
+        {
+            userDefinedVariables[name] = value;
+        }
+
+        public void logComment(string comment)
+        {
+            lock (SessionLog) SessionLog.Add(comment);
+        }
+
+        public void logInstructorFeedback(string messageKey, LogArgument[] arguments)
+        {
+            lock (SessionLog) SessionLog.Add(messageKey);
+        }
+
+        public void registerSessionBookmark()
+        {
+            lock (SessionLog) SessionLog.Add("Bookmark");
+        }
+
+        /// <summary>Takes this client (instructor station) as the session's debrief system; false without a server.</summary>
+        public bool SetDebriefingSystem(string hostName, bool remote)
+        {
+            if (!ServerConnectionOk)
+                return false;
+            debriefingSystemHost = hostName;
+            return true;
+        }
+
+        public void ReleaseDebriefingSystem(string sessionId)
+        {
+            debriefingSystemHost = null;
+        }
+
+        /// <summary>Jobs queued while the link was down are sent again; the in-memory server loses none.</summary>
+        public void addOldJobs()
+        {
+            ClientStopped = false;
+        }
+
+        public void stopClient()
+        {
+            ClientStopped = true;
+        }
+
+        public void terminateClient()
+        {
+            ClientStopped = true;
+        }
+
+        public void SetModifyWindowPropertiesCallback(ModifyWindowPropertiesCallback callback)
+        {
+            modifyWindowProperties = callback;
+        }
+
+        public void SetModifyWindowLayoutCallback(Action<string> callback)
+        {
+            modifyWindowLayout = callback;
+        }
+
+        public void SetTransferProgressCallback(Action<FileTransferClient.TransferDirection, string, long, long> callback)
+        {
+            transferProgress = callback;
+        }
+
+        /// <summary>The server (a scenario) asks the program to show, hide, float, activate or select a pane.</summary>
+        public void ServerModifiesWindowProperties(string windowId, SetWindowPropertyEnum visible, SetWindowPropertyEnum floating,
+            SetWindowPropertyEnum active, SetWindowPropertyEnum enabled, SetWindowPropertyEnum selected)
+        {
+            modifyWindowProperties?.Invoke(windowId, visible, floating, active, enabled, selected);
+        }
+
+        /// <summary>The server (a scenario) asks the program to load a window layout file.</summary>
+        public void ServerModifiesWindowLayout(string layoutFile)
+        {
+            modifyWindowLayout?.Invoke(layoutFile);
+        }
+    }
+}
