@@ -20,6 +20,7 @@ namespace NetClientLib
         Action<FileTransferClient.TransferDirection, string, long, long> transferProgress;
         readonly Dictionary<string, string> userDefinedVariables = new Dictionary<string, string>();
         string debriefingSystemHost;
+        readonly Dictionary<string, object> components = new Dictionary<string, object>();
 
         /// <summary>The mode the in-memory server runs the session in (set by a test to run a patient case).</summary>
         public ExecutionMode ExecutionMode = ExecutionMode.Scenario;
@@ -107,6 +108,12 @@ namespace NetClientLib
             ClientStopped = true;
         }
 
+        /// <summary>Registers a network component (a pane control) under its name; a later one of the same name replaces it.</summary>
+        public void AddComponent(string name, object component)
+        {
+            components[name ?? ""] = component;
+        }
+
         public void SetModifyWindowPropertiesCallback(ModifyWindowPropertiesCallback callback)
         {
             modifyWindowProperties = callback;
@@ -133,6 +140,25 @@ namespace NetClientLib
         public void ServerModifiesWindowLayout(string layoutFile)
         {
             modifyWindowLayout?.Invoke(layoutFile);
+        }
+    }
+
+    /// <summary>Keeps the parameter lists the clients created; SaveParameterLists stores their current values.</summary>
+    public class ParameterManager
+    {
+        static readonly ParameterManager instance = new ParameterManager();
+
+        public static ParameterManager sGet()
+        {
+            return instance;
+        }
+
+        /// <summary>How often the lists were saved (the in-memory server keeps every value already).</summary>
+        public int SaveCount { get; private set; }
+
+        public void SaveParameterLists()
+        {
+            SaveCount++;
         }
     }
 }

@@ -31,8 +31,9 @@ namespace NetRpcLib.Wcf
 
 namespace NetRpcLib.Sessions
 {
-    /// <summary>Placeholder: the program imports this namespace (MainWindowLib) but uses none of its types.</summary>
-    public class SessionInfo
+    /// <summary>Placeholder: the program imports this namespace (MainWindowLib) but uses none of its types, and an
+    /// empty namespace is not visible to another assembly.</summary>
+    internal class NamespacePlaceholder
     {
     }
 }
