@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 
 using ObsaVex;
-using Global;
 using NetDataLib;
 using avs2_lib.Parameters;
 using ElteNo.Startup;
@@ -252,7 +251,7 @@ namespace InstructorApplication
                 System.Threading.Thread.CurrentThread.Name = "UI thread";
                 Application.Current.DispatcherUnhandledException += new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(OnDispatcherUnhandledException);
                 
-                MainWindowLib.WriteInitialLog();
+                Global.MainWindowLib.WriteInitialLog();
                 KeyboardLib.SetupKeyboardHook();
 
                 var window0 = new MainWindow(LleapSimulationEventHubHandlerService.Instance());

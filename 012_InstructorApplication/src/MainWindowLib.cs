@@ -1,5 +1,4 @@
 using ElteNoPublic.Tools;
-using InstructorApplication.UserControls.WindowAds;
 using Lleap.EventHub.Handler;
 using Lleap.EventHub.Main;
 using Microsoft.Win32;

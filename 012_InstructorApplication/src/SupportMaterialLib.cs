@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using NetParamLibCS;
 using NetClientLib;
-using InstructorApplication.UserControls.WindowAds;
 using ObsaVex;
 
 namespace InstructorApplication
