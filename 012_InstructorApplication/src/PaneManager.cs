@@ -58,7 +58,7 @@ namespace InstructorApplication
 
         ManualModeEyeControl manualModeEyeControl;
 
-        CirculationAndFluidsStatus circulationAndFluidsStatus;
+        ElteNo.CirculationAndFluidsStatus circulationAndFluidsStatus;
 
         CommentControl commentControl;
         TrendsControl trendsControl;
@@ -72,7 +72,7 @@ namespace InstructorApplication
         ConvulsionsPane convulsionsPane;
         FluidsPane fluidsPane;
 
-        AirwayStatus airwayStatus;
+        ElteNo.AirwayStatus airwayStatus;
         ThemeControlPane themeControlPane;
 
         // this is needed so we can see when the language is updated
@@ -304,7 +304,7 @@ namespace InstructorApplication
 
             if (airwayStatus == null)
             {
-                airwayStatus = new AirwayStatus(parent);
+                airwayStatus = new ElteNo.AirwayStatus(parent);
                 airwayStatus.Name = "AirwayStatus";
             }
             // A new wrapper is made on each Setup call, so restrictions are applied here for every
@@ -434,7 +434,7 @@ namespace InstructorApplication
 
             if (circulationAndFluidsStatus == null)
             {
-                circulationAndFluidsStatus = new CirculationAndFluidsStatus(parent);
+                circulationAndFluidsStatus = new ElteNo.CirculationAndFluidsStatus(parent);
                 circulationAndFluidsStatus.Name = "AutoCirculationFluids";
             }
             PaneBase circulationAndFluidsStatusPane = Wrap(circulationAndFluidsStatus);
