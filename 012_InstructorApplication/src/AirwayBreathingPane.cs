@@ -1,11 +1,11 @@
 using System;
 using FensaRel;
 using FensaRel.UserControls.Wpf.Interfaces;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using UnifiedLogLib;
 using ObsaVex;
 using Zalrevel.ScenarioFile;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesHelper;
 using NetClientLib;
 

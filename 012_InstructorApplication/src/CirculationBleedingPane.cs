@@ -1,11 +1,11 @@
 using FensaRel;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using System.Windows;
 using FensaRel.UserControls.Wpf.Interfaces;
 using System.Windows.Controls;
 using Zalrevel.ManikinCapabilitiesHelper;
 using ObsaVex;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using Zalrevel.ScenarioFile;
 using NetClientLib;
 

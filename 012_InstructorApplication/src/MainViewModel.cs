@@ -15,7 +15,7 @@ using InstructorApplication.Dialogs;
 using InstructorApplication.Misc;
 using Lleap.EventHub.Handler.Services.LleapSimulationEventHubHandler;
 using ElteNoPublic.Tools;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesHelper;
 using Zalrevel.Startup;
 using FensaRel.ConfigWizard;

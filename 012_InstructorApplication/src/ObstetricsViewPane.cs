@@ -1,4 +1,4 @@
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using FensaRel;
 using ObsaVex;
 using NetClientLib;

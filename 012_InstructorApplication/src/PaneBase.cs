@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using ElteNoPublic.Tools;
 using FensaRel;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 namespace InstructorApplication
 {

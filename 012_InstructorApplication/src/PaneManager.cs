@@ -5,7 +5,7 @@ namespace InstructorApplication
     using FensaRel.PRIVIVIK;
     using Zalrevel.Events.Models;
     using Zalrevel.ManikinCapabilitiesHelper;
-    using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+    using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
     using Zalrevel.Startup;
     using ElteNo;
     using InstructorApplication.Panes;

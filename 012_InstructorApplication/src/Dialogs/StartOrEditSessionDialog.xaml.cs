@@ -1,5 +1,5 @@
 using InstructorApplication.Properties;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ScenarioFileLib;
 using Zalrevel.Startup;
 using ElteNoPublic.Base.Windows;

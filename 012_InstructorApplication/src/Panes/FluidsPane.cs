@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using FensaRel;
 using ObsaVex;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ScenarioFileLib.Enumerations;
+using static Zalrevel.ScenarioFileLib.Enumerations;
 using NetClientLib;
 using Xceed.Wpf.AvalonDock.Layout;
 
