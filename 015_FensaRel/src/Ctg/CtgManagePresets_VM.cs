@@ -39,7 +39,13 @@ namespace FensaRel.Ctg
 
         public ObservableCollection<CtgPattern_VM> Patterns { get; } = new ObservableCollection<CtgPattern_VM>();
 
-        public CtgPreviewMonitor_VM Preview { get; } = new CtgPreviewMonitor_VM();
+        private CtgPreviewMonitor_VM _preview;
+
+        /// <summary>Made when first shown (the preview is a graph).</summary>
+        public CtgPreviewMonitor_VM Preview
+        {
+            get { return _preview ?? (_preview = new CtgPreviewMonitor_VM()); }
+        }
 
         /// <summary>The local patterns as CtgPatterns XML.</summary>
         public string LocalPatterns { get; private set; }
@@ -119,7 +125,6 @@ namespace FensaRel.Ctg
             else
                 Patterns.Add(pattern);
             LocalPatterns = ToXml();
-            SelectedPattern = pattern;
         }
 
         public ICommand NewCommand => new RelayCommand(o => Edit(null, false, null));
