@@ -457,6 +457,14 @@ namespace FensaRel
 
         #region Constructor
         /// <summary>
+        /// As the program's obstetrics pane creates it: with its own CTG library and no
+        /// synchronized-sound control or installation action handed in.
+        /// </summary>
+        public Obstetrics_VM() : this(new CtgLibraryViewModel(), null, null)
+        {
+        }
+
+        /// <summary>
         /// This viewmodel keeps track of birthingtimelineviewmodel, animationviewmodel, and controls any other elements needed to render birthing page.
         /// </summary>
         /// <param name="ctgLibrary"></param>
@@ -810,6 +818,19 @@ namespace FensaRel
             UpdateButtonStates();
         }
 
+        /// <summary>Closing the program closes the delivery configuration window and stops the birth animation.</summary>
+        public void PrepareToClose()
+        {
+            CloseBirthSetupEditor();
+            BirthingAnimationViewModel.Dispose();
+        }
+
+        /// <summary>The configuration title is made in code, so a new language makes it again.</summary>
+        public void LanguageUpdated()
+        {
+            UpdateConfigTitleText(true);
+        }
+
         public void CloseBirthSetupEditor()
 		{
             if (configWindow != null)
@@ -1154,10 +1175,10 @@ namespace FensaRel
         {
 			try
             {
-				// Only SaveAndDeliver writes values to the simulation. Save only freezes the
+				// Only Activate writes values to the simulation. Save only freezes the
 				// window so the next edit keeps the operator's unsaved inputs rather than
 				// reloading live values.
-				if (result == DeliveryConfigWindow.DeliveryConfigWindowResult.SaveAndDeliver)
+				if (result == DeliveryConfigWindow.DeliveryConfigWindowResult.Activate)
                 {
                     ctgLibrary.ClearCombinedPresets(); // we no longer support combined presets in the library - we want this, but it might have a side-effect
                     DeliveryConfigViewModel configViewModel = deliveryConfigWindowViewModel.DeliveryConfigViewModel;
