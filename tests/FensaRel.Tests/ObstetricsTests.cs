@@ -177,5 +177,19 @@ namespace FensaRel.Tests
             shown.paramValue = false;
             Assert.That(raised, Is.EqualTo(new[] { true, false }));
         }
+
+        [Test]
+        public void Timeline_SimMomGetsItsOwnShortLayout()
+        {
+            var config = new Lleap.Common.Configs.ConfigStore().Build<FensaRel.Obstetrics.BirthingAnimation.IBirthingAnimationConfig>();
+            var states = new BirthingStates();
+
+            var simMom = TimeLineFactory.CreateTimeLine(false, config, states, Zalrevel.ManikinCapabilitiesLib.Enumerations.ManikinNameEnum.SimMom);
+            var other = TimeLineFactory.CreateTimeLine(false, config, states, Zalrevel.ManikinCapabilitiesLib.Enumerations.ManikinNameEnum.Victoria);
+
+            Assert.That(simMom[0].ContractionTarget, Is.EqualTo(TimeLineFactory.CONTRACTIONS_OA_OP_PRE_CROWNING_SIMMOM));
+            Assert.That(other[0].ContractionTarget, Is.EqualTo(TimeLineFactory.CONTRACTIONS_OA_OP_PRE_CROWNING));
+            Assert.That(other.Count, Is.GreaterThan(simMom.Count));
+        }
     }
 }
