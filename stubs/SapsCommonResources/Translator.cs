@@ -7,10 +7,10 @@ namespace SapsCommonResources
 {
     public static partial class Translator
     {
-        /// <summary>Two-letter language of the user interface, e.g. "en".</summary>
+        /// <summary>Two-letter language of the user interface, e.g. "en" (also for the invariant culture).</summary>
         public static string Locale
         {
-            get { return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName; }
+            get { return new CultureInfo(SpecificLocale).TwoLetterISOLanguageName; }
         }
 
         /// <summary>Specific culture name of the user interface, e.g. "en-US".</summary>
