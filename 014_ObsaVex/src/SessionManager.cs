@@ -377,6 +377,18 @@ namespace ObsaVex
             }
         }
 
+        /// <summary>
+        /// True for a birthing manikin: one the capabilities give the pregnancy responses (labour
+        /// contractions) to.
+        /// </summary>
+        public bool ManikinIsPregnant
+        {
+            get
+            {
+                return ManikinCapabilitiesModel.@get().HasFeature(Zalrevel.ScenarioFileLib.Enumerations.AllResponsesEnum.ZalrevelResponsePregnantDeliverInXContractions, manikinType);
+            }
+        }
+
         public string ManikinFirmWareVersion
         {
             get { return manikinFirmWareVersion; }

@@ -1,0 +1,24 @@
+using SapsCommonResources;
+
+namespace ObsaVex
+{
+    /// <summary>
+    /// The oxygen devices the simulator reports by RFID; the int value is the device id on the
+    /// link.
+    /// </summary>
+    public enum OxygenTherapy
+    {
+    }
+
+    public class VentilationAndOxygenTherapyManager
+    {
+        /// <summary>
+        /// The text of an oxygen device, under the translation key "OxygenTherapy_&lt;id&gt;" as for
+        /// the airway devices.
+        /// </summary>
+        public static string getOxygenMaskNameByType(OxygenTherapy type)
+        {
+            return Translator.gettextTranslate("OxygenTherapy_" + (int)type, false);
+        }
+    }
+}
