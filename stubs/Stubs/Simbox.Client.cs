@@ -1,7 +1,7 @@
 // Stand-in for Simbox.Client, the client of the SimStore content and licence store (a cloud store):
-// plain stand-in. The store holds no content and no licences: no file is a SimStore scenario, no
-// scenario or patient case is licensed, and a patient case is known only after a test's own call
-// registers it.
+// plain stand-in. The store holds no content and no licences: no file is a SimStore scenario and no
+// scenario or patient case is licensed, unless a test's own call registers a SimStore scenario (with
+// its comment) or a patient case.
 using System.Collections.Generic;
 
 namespace Simbox.Client
@@ -12,8 +12,7 @@ namespace Simbox.Client
         Ok = 0,
         Success = Ok,
         NotLicensed,
-        NoLicense,
-        Failed
+        NoLicense
     }
 
     /// <summary>Another licence source asked when the store has no licence.</summary>
@@ -30,6 +29,9 @@ namespace Simbox.Client
 
     public static class SimboxManager
     {
+        /// <summary>Set up by a test: path of a SimStore scenario and its stored comment.</summary>
+        public static readonly Dictionary<string, string> SimStoreScenarios = new Dictionary<string, string>();
+
         private static readonly Dictionary<string, PatientCaseInfo> patientCases = new Dictionary<string, PatientCaseInfo>();
         private static readonly HashSet<string> licensedPatientCases = new HashSet<string>();
 
@@ -43,7 +45,7 @@ namespace Simbox.Client
 
         public static bool IsSimStoreScenario(string file)
         {
-            return false;
+            return file != null && SimStoreScenarios.ContainsKey(file);
         }
 
         public static Result CheckLicense(string file)
@@ -64,8 +66,10 @@ namespace Simbox.Client
 
         public static Result LoadCommentDirect(string file, out string comment)
         {
-            comment = null;
-            return Result.Failed;
+            if (file != null && SimStoreScenarios.TryGetValue(file, out comment))
+                return Result.Ok;
+            comment = "";
+            return Result.NotLicensed;
         }
     }
 }

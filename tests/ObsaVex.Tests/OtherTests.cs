@@ -73,6 +73,11 @@ namespace ObsaVex.Tests
             }
             Assert.That(ScenarioExtractor.getComment(file), Is.EqualTo("Line one\r\nLine two"));
             Assert.That(() => ScenarioExtractor.getComment(Path.Combine(folder, "case.zip")), Throws.Exception);
+
+            string simStore = Path.Combine(folder, "store.scx");
+            Simbox.Client.SimboxManager.SimStoreScenarios[simStore] = "From\tstore";
+            Assert.That(ScenarioExtractor.getComment(simStore), Is.EqualTo("From\r\nstore"));
+            Simbox.Client.SimboxManager.SimStoreScenarios.Remove(simStore);
         }
 
         /// <summary>A stored zip entry: local header with the given extra field length, name and data.</summary>
