@@ -307,5 +307,61 @@ namespace NetClientLib
         {
             return ServerParameterStore.Get<int>(name);
         }
+
+        public double easyGetDouble(string name, string scope = "")
+        {
+            return ServerParameterStore.Get<double>(name);
+        }
+
+        /// <summary>The running profile's value of the setting, kept in the server store under its name.</summary>
+        public double getProfileDefaultDouble(string name)
+        {
+            return ServerParameterStore.Get<double>(name);
+        }
+
+        /// <summary>The stand-in server runs on this machine.</summary>
+        public string getServerHostName()
+        {
+            return NetDataLib.HostNameInfo.GetActualComputerName();
+        }
+
+        /// <summary>Comments and events sent to the session log, in order.</summary>
+        public readonly List<string> SessionLog = new List<string>();
+
+        public void logComment(string comment)
+        {
+            SessionLog.Add(comment);
+        }
+
+        public void eventOccurred(NetRpcLib.EventValue eventValue)
+        {
+            SessionLog.Add(eventValue.eventId);
+        }
+
+        /// <summary>User-defined variables of the scenario, kept in the server store under their names.</summary>
+        public string GetUserDefinedVariableValue(string name)
+        {
+            return ServerParameterStore.Get<string>(name);
+        }
+
+        public void SetUserDefinedVariableValue(string name, string value)
+        {
+            ServerParameterStore.Set(ServerParameterStore.Entry(name), value, this);
+        }
+
+        /// <summary>The stand-in store always mirrors every variable, so subscribing changes nothing.</summary>
+        public void SetUserDefinedVariableSubscription(string name, bool subscribe)
+        {
+        }
+
+        public void stopClient()
+        {
+            ServerConnectionOk = false;
+        }
+
+        public void terminateClient()
+        {
+            ServerConnectionOk = false;
+        }
     }
 }

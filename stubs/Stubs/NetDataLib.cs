@@ -67,6 +67,55 @@ namespace NetDataLib
         {
             addDataToLocalLog("Error: " + message);
         }
+
+        /// <summary>The warnings and errors the client shows; the lost/restored pairs follow the connections.</summary>
+        public enum warning_enum
+        {
+            SW_PARSING_ERROR,
+            PMLostConnection, PMRestoredConnectionWithSimulationEngine,
+            SdkLostConnection, SdkRestoredConnectionWithSimulationEngine,
+            SimViewerLostConnection, SimViewerRestoredConnectionWithSimulationEngine,
+            LinkBoxLostConnection, LinkBoxRestoredConnectionWithSimulationEngine,
+            LinkboxManikinLostConnection, LinkboxManikinRestoredConnectionWithSimulatorband,
+            CTGLostConnection, CTGRestoredConnectionWithSimulationEngine
+        }
+
+        public class WarningEventArgs : EventArgs
+        {
+            public warning_enum Warning { get; set; }
+            public string Title { get; set; }
+            public string Text { get; set; }
+        }
+
+        /// <summary>Raised for every warning and error reported with a warning_enum.</summary>
+        public event EventHandler<WarningEventArgs> WarningEvent;
+
+        public void reportWarning(warning_enum warning, string text)
+        {
+            Report(warning, text);
+        }
+
+        public void reportError(warning_enum warning, string text)
+        {
+            Report(warning, text);
+        }
+
+        private void Report(warning_enum warning, string text)
+        {
+            addDataToLocalLog(warning + ": " + text);
+            WarningEvent?.Invoke(this, new WarningEventArgs { Warning = warning, Title = warning.ToString(), Text = text });
+        }
+
+        /// <summary>Which warning priorities are written to the system log: all of them.</summary>
+        public readonly WarningBehaviours warningBehaviours = new WarningBehaviours();
+
+        public class WarningBehaviours
+        {
+            public bool LogWarning(string priority)
+            {
+                return true;
+            }
+        }
     }
 
     public static class HostNameInfo
