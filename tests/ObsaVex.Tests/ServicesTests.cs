@@ -186,10 +186,12 @@ namespace ObsaVex.Tests
             Server.Set("ManikinTypeAsInt", ManikinTypeManager.GetManikinIntFromType(ManikinNameEnum.SimNewB3G));
             Assert.That(SessionManager.get().ManikinType, Is.EqualTo(ManikinNameEnum.SimNewB3G));
             Assert.That(SessionManager.get().allowSimplifiedVentilationReporting(), Is.False);
+            Assert.That(SessionManager.get().ManikinIsPregnant, Is.False);
 
             SessionManager.get().ManikinType = ManikinNameEnum.SimMom;
             Assert.That(Server.Get<int>("ManikinTypeAsInt"), Is.EqualTo(ManikinTypeManager.GetManikinIntFromType(ManikinNameEnum.SimMom)));
             Assert.That(SessionManager.get().allowSimplifiedVentilationReporting(), Is.True);
+            Assert.That(SessionManager.get().ManikinIsPregnant, Is.True);
         }
     }
 }
