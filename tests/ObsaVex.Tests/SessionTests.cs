@@ -199,6 +199,17 @@ namespace ObsaVex.Tests
         }
 
         [Test]
+        public void ShutdownRequestNamesThisHostAndItsTargets()
+        {
+            // The request carries this host, so this client's own listener leaves it alone.
+            session.RequestShutdown(new List<string> { "simulator3g" });
+            Assert.That(Server.Get<string>("SAPS_ShutdownRequest"), Is.EqualTo("<Req><Host>" + System.Environment.MachineName + "</Host><Shutdown>simulator3g</Shutdown></Req>"));
+            Assert.That(session.Has3GShutdownBeenRequested(), Is.True);
+            session.RequestShutdown(new List<string> { "pm" });
+            Assert.That(session.Has3GShutdownBeenRequested(), Is.False);
+        }
+
+        [Test]
         public void DebriefStatusFromTheServer()
         {
             session.updateDebriefStatusFromString("<SimViewStatus />");
