@@ -93,7 +93,7 @@ namespace NetClientLib
         internal static void Set(ParameterEntry entry, object value, object sender)
         {
             PropertyChangedEventHandler[] listeners;
-            lock (entries)
+            lock (entry)
             {
                 if (Equals(entry.Value, value))
                     return;
