@@ -1,7 +1,7 @@
 // Stand-in for Simbox.Client, the client of the SimStore content and licence store (a cloud store):
-// plain stand-in. The store holds no content and no licences: no file is a SimStore scenario, no
-// scenario or patient case is licensed, and a scenario or patient case is known only after a test's
-// own call registers it.
+// plain stand-in. The store holds no content and no licences: no file is a SimStore scenario and no
+// scenario or patient case is licensed, unless a test's own call registers a SimStore scenario (with
+// its comment) or a patient case.
 using System.Collections.Generic;
 
 namespace Simbox.Client
@@ -12,8 +12,7 @@ namespace Simbox.Client
         Ok = 0,
         Success = Ok,
         NotLicensed,
-        NoLicense,
-        Failed
+        NoLicense
     }
 
     /// <summary>Another licence source asked when the store has no licence.</summary>
@@ -30,7 +29,7 @@ namespace Simbox.Client
 
     public static class SimboxManager
     {
-        /// <summary>Set up by a test: path of a licensed SimStore scenario and its stored comment.</summary>
+        /// <summary>Set up by a test: path of a SimStore scenario and its stored comment.</summary>
         public static readonly Dictionary<string, string> SimStoreScenarios = new Dictionary<string, string>();
 
         private static readonly Dictionary<string, PatientCaseInfo> patientCases = new Dictionary<string, PatientCaseInfo>();
