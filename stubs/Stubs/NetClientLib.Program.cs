@@ -18,7 +18,6 @@ namespace NetClientLib
         ModifyWindowPropertiesCallback modifyWindowProperties;
         Action<string> modifyWindowLayout;
         Action<FileTransferClient.TransferDirection, string, long, long> transferProgress;
-        readonly Dictionary<string, string> userDefinedVariables = new Dictionary<string, string>();
         string debriefingSystemHost;
         readonly Dictionary<string, object> components = new Dictionary<string, object>();
 
@@ -28,12 +27,6 @@ namespace NetClientLib
         /// <summary>Whether the running session is a bleeding session (set by a test).</summary>
         public bool BleedingSession;
 
-        /// <summary>Comments, instructor feedback and bookmarks written to the session log.</summary>
-        public readonly List<string> SessionLog = new List<string>();
-
-        /// <summary>Whether this client has been stopped (connection lost) or terminated (program closing).</summary>
-        public bool ClientStopped { get; private set; }
-
         public ExecutionMode getExecutionMode()
         {
             return ExecutionMode;
@@ -42,30 +35,6 @@ namespace NetClientLib
         public bool isBleedingSession()
         {
             return BleedingSession;
-        }
-
-        /// <summary>The host name of the server; the in-memory server runs on this computer.</summary>
-        public string getServerHostName()
-        {
-            return ServerConnectionOk ? HostNameInfo.GetBonjourAndAliveDataName() : "";
-        }
-
-        /// <summary>A variable the scenario defines (e.g. "Zalrevel_LayoutMode"); null when it has none.</summary>
-        public string GetUserDefinedVariableValue(string name)
-        {
-            string value;
-            return userDefinedVariables.TryGetValue(name, out value) ? value : null;
-        }
-
-        /// <summary>Sets a scenario variable, as a loaded scenario would.</summary>
-        public void SetUserDefinedVariableValue(string name, string value)
-        {
-            userDefinedVariables[name] = value;
-        }
-
-        public void logComment(string comment)
-        {
-            lock (SessionLog) SessionLog.Add(comment);
         }
 
         public void logInstructorFeedback(string messageKey, LogArgument[] arguments)
@@ -95,18 +64,8 @@ namespace NetClientLib
         /// <summary>Jobs queued while the link was down are sent again; the in-memory server loses none.</summary>
         public void addOldJobs()
         {
-            ClientStopped = false;
         }
 
-        public void stopClient()
-        {
-            ClientStopped = true;
-        }
-
-        public void terminateClient()
-        {
-            ClientStopped = true;
-        }
 
         /// <summary>Registers a network component (a pane control) under its name; a later one of the same name replaces it.</summary>
         public void AddComponent(string name, object component)

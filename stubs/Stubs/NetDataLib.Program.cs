@@ -19,14 +19,6 @@ namespace NetDataLib
         TOGGLE
     }
 
-    public partial class ClientWarningManager
-    {
-        /// <summary>A technical alert as the warning list shows it.</summary>
-        public class WarningEventArgs : EventArgs
-        {
-        }
-    }
-
     public static partial class HostNameInfo
     {
         /// <summary>The name this computer announces on the network (upper/lower case as the system has it).</summary>

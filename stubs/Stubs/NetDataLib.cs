@@ -25,7 +25,7 @@ namespace NetDataLib
         }
     }
 
-    public class ClientWarningManager
+    public partial class ClientWarningManager
     {
         private static readonly ClientWarningManager instance = new ClientWarningManager();
 
@@ -118,7 +118,7 @@ namespace NetDataLib
         }
     }
 
-    public static class HostNameInfo
+    public static partial class HostNameInfo
     {
         public static string GetActualComputerName()
         {
@@ -132,7 +132,7 @@ namespace NetDataLib
     }
 
     /// <summary>A client registered with the server.</summary>
-    public class ClientInfo
+    public partial class ClientInfo
     {
         public ClientType ClientType { get; set; }
     }
