@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using System.Resources;
 using System.Windows;
 using System.Windows.Media.Animation;
-using Utils;
 
 namespace FensaRel
 {

@@ -9,7 +9,7 @@ namespace FensaRel
     using NetParamLibCS;
     using ObsaVex;
 
-    using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+    using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
     using Zalrevel.ManikinCapabilitiesHelper;
     using static Zalrevel.ScenarioFileLib.Enumerations;
 
@@ -1448,10 +1448,9 @@ namespace FensaRel
             string direction = ventilate ? this.BagMaskVentilationDirection : this.BreathingDirectionParam;
             int breathSteps = 15;
             int exhaleMinimum = 35;
-            double volumePerStep = maxVolume / breathSteps;
-            // volumePerStep comes from integer division before widening, so 363/15 gives 24 and
-            // 288/15 gives 19, not 24.2 and 19.2. Example: ventilate with max(left,right)=100
-            // gives step 100/24 = 4 (truncated), then 5 after the +1 below.
+            double volumePerStep = (double)maxVolume / breathSteps;
+            // 363/15 gives 24.2 and 288/15 gives 19.2. Example: ventilate with max(left,right)=100
+            // gives step 100/24.2 = 4 (truncated), then 5 after the +1 below.
             int step = (int)(Math.Max(left, right) / volumePerStep);
             if (step > 0)
             {
@@ -1502,14 +1501,12 @@ namespace FensaRel
             int offset = 5;
 
             int exhaleMinimum = 35;
-            // Both divisions are integer divisions done before widening. 288/10 gives 28, 363/10
-            // gives 36, and 15/10 gives 1, so on SimMom/SimPad every ventilated volume unit is a
-            // full step.
-            double volumePerStepSpon = maxVolumeSpon / (breathSteps - offset);
-            double volumePerStepVent = maxVolumeVent / (breathSteps - offset);
+            // 288/10 gives 28.8, 363/10 gives 36.3, and 15/10 gives 1.5 on SimMom/SimPad.
+            double volumePerStepSpon = (double)maxVolumeSpon / (breathSteps - offset);
+            double volumePerStepVent = (double)maxVolumeVent / (breathSteps - offset);
 
             // Each step starts at offset 5, so zero volume yields exactly 5. Example: spontaneous
-            // max 100 gives 100/28 = 3, plus 5, which is 8.
+            // max 100 gives 100/28.8 = 3, plus 5, which is 8.
             int stepSpon = (int)(Math.Max(leftSpon, rightSpon) / volumePerStepSpon) + offset;
             int stepVent = (int)(Math.Max(leftVent, rightVent) / volumePerStepVent) + offset;
 
@@ -1534,7 +1531,7 @@ namespace FensaRel
             }
 
             // After the offset the lowest moving step is 6, bumped to 7. Example: ventilated 100
-            // on a standard manikin gives 100/36 = 2, plus 5 is 7, plus 1 is 8. Anything reaching
+            // on a standard manikin gives 100/36.3 = 2, plus 5 is 7, plus 1 is 8. Anything reaching
             // 15 is clamped.
             if (step > 0)
             {

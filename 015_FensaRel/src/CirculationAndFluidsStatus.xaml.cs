@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Lleap.Ui.Base.Bases.UserControls;
 
 namespace FensaRel

@@ -13,7 +13,7 @@ using scanner_protocol;
 using ElteNoPublic.Base.UserControls;
 using FensaRel.Controls;
 using static Zalrevel.ScenarioFileLib.Enumerations;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesHelper;
 using SapsCommonResources;
 using FensaRel.Properties;

@@ -1,4 +1,4 @@
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Lleap.Ui.Base.Bases.UserControls;
 using System.Windows;
 using System.Windows.Controls;

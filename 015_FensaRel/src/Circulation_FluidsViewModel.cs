@@ -5,7 +5,7 @@ using System.Resources;
 using System.Windows.Input;
 using Lleap.Ui.Base.Tools;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using System.Windows;
 using NetClientLib;

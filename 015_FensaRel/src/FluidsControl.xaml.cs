@@ -12,7 +12,7 @@ using Properties = FensaRel.Properties;
 using UrineFlowEnum = Zalrevel.ScenarioFileLib.Enumerations.UrineFlowEnum;
 using Zalrevel.ManikinCapabilitiesHelper;
 using static Zalrevel.ScenarioFileLib.Enumerations;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using FensaRel.CirculationAndFluidsStandardMode.FluidsControls;
 
 namespace FensaRel

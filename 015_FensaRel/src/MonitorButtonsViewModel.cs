@@ -4,7 +4,7 @@ using System.Linq;
 using System.Resources;
 using System.Windows.Threading;
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using SapsCommonResources;
 using SimulatorService;

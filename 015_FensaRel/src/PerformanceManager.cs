@@ -2,8 +2,9 @@
 
 using Zalrevel.ManikinCapabilitiesHelper;
 using ElteNoPublic.Tools;
+using Log = ElteNoPublic.Tools.Log;
 
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 using static Zalrevel.ScenarioFileLib.Enumerations;
 

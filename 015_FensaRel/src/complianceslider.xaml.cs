@@ -1,4 +1,4 @@
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using FensaRel.Properties;
 using Lleap.Ui.Base.Bases.UserControls;
 using SimulatorService.Events;

@@ -111,7 +111,7 @@ namespace NetClientLib
     }
 
     /// <summary>One mirror of a server parameter; it can be used as any of the parameter types.</summary>
-    internal class ServerMirrorParameter : ParameterDocValue<bool>, ParameterDocValue<int>, ParameterDocValue<string>,
+    internal partial class ServerMirrorParameter : ParameterDocValue<bool>, ParameterDocValue<int>, ParameterDocValue<string>,
         ParameterDocValue<double>, ParameterDocEventBool, ParameterVariableInteger, ParameterVariableDouble, ParameterVariableEnum
     {
         private readonly ServerParameterStore.ParameterEntry entry;
@@ -163,12 +163,12 @@ namespace NetClientLib
 
         public string GetNameByIntValue(int value)
         {
-            return value.ToString(CultureInfo.InvariantCulture);
+            return EnumValueName(entry.Name, value);
         }
     }
 
     /// <summary>The session and file calls of the link, served by the in-memory server.</summary>
-    public class NetClientManager : INetClient
+    public partial class NetClientManager : INetClient
     {
         private static readonly NetClientManager instance = new NetClientManager();
 

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 
 namespace FensaRel.CirculationAndFluidsStandardMode

@@ -1,5 +1,5 @@
 using Zalrevel.ManikinCapabilitiesHelper;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
 using FensaRel.Controls;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Lleap.Ui.Base.Bases.UserControls;
 using ObsaVex;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lleap.Ui.Base.Bases;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls;
 using Zalrevel.ManikinCapabilitiesHelper;
 using static Zalrevel.ScenarioFileLib.Enumerations;

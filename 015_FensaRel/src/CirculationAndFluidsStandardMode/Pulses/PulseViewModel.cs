@@ -1,5 +1,5 @@
 using System;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using Lleap.Ui.Base.Bases;
 using SimulatorService.EventArgTypes;

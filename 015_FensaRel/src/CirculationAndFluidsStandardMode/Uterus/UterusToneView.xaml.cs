@@ -1,4 +1,4 @@
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
 using Lleap.Ui.Base.Bases;

@@ -5,7 +5,7 @@ using FensaRel.Controls;
 using FensaRel.Properties;
 using Zalrevel.ManikinCapabilitiesHelper;
 using static Zalrevel.ScenarioFileLib.Enumerations;
-using Zalrevel.ManikinCapabilitiesLib.Enumerations;
+using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 namespace FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls
 {
