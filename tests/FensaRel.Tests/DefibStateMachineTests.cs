@@ -8,8 +8,8 @@ namespace FensaRel.Tests
     /// <summary>The defibrillator's state machine and its tick-driven repeater.</summary>
     public class DefibStateMachineTests
     {
-        private enum State { Off, Idle, Charging, Charged }
-        private enum Trigger { PowerOn, Charge, Ready, PowerOff }
+        public enum State { Off, Idle, Charging, Charged }
+        public enum Trigger { PowerOn, Charge, Ready, PowerOff }
 
         private static StateMachine<State, Trigger> Machine()
         {

@@ -17,6 +17,8 @@ namespace FensaRel.Tests
         [OneTimeSetUp]
         public void SetUpManager()
         {
+            // Guideline setting 2 is a custom guideline; this profile names none of its values.
+            ((ParameterDocValue<int>)Mirror("CPRfeedback")).paramValue = 2;
             manager = PerformanceManager.Instance;
             manager.SetupParameters();
         }
@@ -29,7 +31,7 @@ namespace FensaRel.Tests
             manager.CompAvgChange += handler;
             try
             {
-                // The profile names no guideline values, so the defaults 100-120/min and 50-60 mm apply.
+                // The custom guideline has no values, so the defaults 100-120/min and 50-60 mm apply.
                 ((ParameterDocValue<int>)Mirror("Average compression depth")).paramValue = 55;
                 ((ParameterDocValue<int>)Mirror("Average compression rate")).paramValue = 130;
             }
