@@ -6,6 +6,7 @@ namespace FensaRel
 	public enum AirwayManikinMode
 	{
 		AirwayBreathing,
-		AirwayStatus
+		AirwayStatus,
+		Apneic
 	}
 }

@@ -1,7 +1,6 @@
 using Zalrevel.ManikinCapabilitiesHelper;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
-using Zalrevel.UI.Common;
 using ElteNoPublic;
 using FensaRel.LogView;
 using ObsaVex;
@@ -9,7 +8,6 @@ using SapsCommonResources;
 using SimulatorApi;
 using SimulatorService;
 using SimulatorService.Enumerations;
-using SimulatorService.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -59,7 +59,7 @@ namespace SimulatorService
     }
 
     /// <summary>Airway and breathing of the simulator.</summary>
-    public class AirwayService : ServiceBase
+    public partial class AirwayService : ServiceBase
     {
         /// <summary>Rates above this count as high.</summary>
         private const double HighRespRate = 40;

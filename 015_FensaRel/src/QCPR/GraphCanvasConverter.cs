@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using Zalrevel.SimMan.Sync.Forms;
-using EventHanderHook;
 using System.Windows.Data;
 using System.Windows.Shapes;
 using System.Windows;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows;
-using Zalrevel.SimMan.Sync.Forms;
-using EventHanderHook;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 

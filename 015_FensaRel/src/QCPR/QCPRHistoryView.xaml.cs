@@ -1,4 +1,3 @@
-using EventHanderHook;
 using System.Windows.Controls;
 using System.Windows;
 

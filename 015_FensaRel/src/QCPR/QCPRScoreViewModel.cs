@@ -1,6 +1,4 @@
-using Zalrevel.SimMan.Sync.Util;
 using System;
-using System.Web.UI.WebControls;
 using System.Windows.Media;
 
 namespace FensaRel.QCPR

@@ -1,0 +1,9 @@
+// Stand-in for SapsCommonResources (more of its Translator): translation of response values. Working
+// replacement (logic) with the identity translation, as the rest of this stand-in: the value is shown as given.
+namespace SapsCommonResources
+{
+    public static partial class Translator
+    {
+        public static string responseValueTranslate(string response, string value) { return value; }
+    }
+}
