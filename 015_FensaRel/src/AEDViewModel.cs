@@ -11,7 +11,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using UnifiedLogLib;
 using static Lleap.Ui.Base.Base_VM;
 
 namespace FensaRel

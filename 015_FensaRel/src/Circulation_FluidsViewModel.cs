@@ -15,7 +15,6 @@ using Lleap.EventHub.Handler;
 
 using EventEventArgs = Lleap.EventHub.EventEventArgs;
 
-using UnifiedLogLib;
 using NetDataLib;
 using SimulatorService;
 using SimulatorService.Events;

@@ -74,7 +74,7 @@ namespace Lleap.Ui.Base.Bases.UserControls
 
 namespace Lleap.Ui.Base.Bases.Windows
 {
-    public class LleapBaseWindow : Window
+    public partial class LleapBaseWindow : Window
     {
         private readonly ILleapEventHubHandlerService eventHubService;
 

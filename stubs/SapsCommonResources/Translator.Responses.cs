@@ -1,9 +1,11 @@
-// Stand-in for SapsCommonResources (more of its Translator): translation of response values. Working
+// Stand-in for SapsCommonResources (more of its Translator): translation of response values and plain keys. Working
 // replacement (logic) with the identity translation, as the rest of this stand-in: the value is shown as given.
 namespace SapsCommonResources
 {
     public static partial class Translator
     {
         public static string responseValueTranslate(string response, string value) { return value; }
+
+        public static string gettextTranslate(string key) { return gettextTranslate(key, false); }
     }
 }

@@ -3,6 +3,7 @@ using Lleap.Ui.Base.Bases.Windows;
 using NetParamLibCS;
 using FensaRel.Properties;
 using SapsCommonResources;
+using Translator = SapsCommonResources.Translator;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,11 +1,10 @@
-using AndroidAppStateMachine;
-using CommunicationsAbstraction;
 using ElteNoPublic.Tools;
 using FensaRel.Properties;
 using NetClientLib;
 using NetParamLibCS;
 using NetRpcLib;
 using SapsCommonResources;
+using Translator = SapsCommonResources.Translator;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -163,7 +162,7 @@ namespace FensaRel.ManualDefib
 
             DefibMonitorVolume = 5;
             ShockCount = 0;
-            localizedSoundsFolder = ElteNoPublic.DefibHelper.getLocalizedSoundsFolder();
+            localizedSoundsFolder = DefibHelper.getLocalizedSoundsFolder();
 
             // A failed open also releases the waiting playlist thread, so it does not block for
             // the full 5 s. In that case soundsDelayInMs keeps its previous value.

@@ -1,6 +1,5 @@
 using NetClientLib;
 using ObsaVex;
-using FensaRel.Manikins;
 
 namespace FensaRel.ManualDefib
 {

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using FensaRel.User_Controls;
 using FensaRel.Volume;
 using ObsaVex;
 

@@ -1,4 +1,3 @@
-using FensaRel.User_Controls;
 using Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 using System;
 using System.Windows;

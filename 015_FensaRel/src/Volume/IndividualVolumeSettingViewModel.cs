@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Windows.Media.Imaging;
 using FensaRel.Framework;
 using ObsaVex;
-using Lleap.Ui.Base.Bases.ViewmodelBases;
 using NetParamLibCS;
 
 namespace FensaRel.Volume

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using FensaRel.AlarmHandling;
 using FensaRel.ManualDefib;
 
 namespace FensaRel.Volume

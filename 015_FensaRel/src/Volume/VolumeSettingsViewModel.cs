@@ -4,7 +4,6 @@ using ObsaVex;
 using NetClientLib;
 using NetParamLibCS;
 using ObsaVex;
-using Lleap.Ui.Base.Bases.ViewmodelBases;
 using FensaRel.Framework;
 using System.Linq.Expressions;
 
