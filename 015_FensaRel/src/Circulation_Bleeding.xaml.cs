@@ -9,9 +9,10 @@ using ElteNoPublic;
 using ElteNoPublic.Base;
 using ObsaVex;
 using NetDataLib;
-using scanner_protocol;
 using ElteNoPublic.Base.UserControls;
 using FensaRel.Controls;
+using FensaRel.ConfigWizard;
+using ManikinCapabilitiesHelperCsNet;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using Zalrevel.ManikinCapabilitiesHelper;
@@ -88,7 +89,8 @@ namespace FensaRel
             Circulation_FluidsManager.Instance.BleedingFactorChangedFromServer += Instance_BleedingFactorChangedFromServer;
             Circulation_FluidsManager.Instance.FontanellesChangedFromServer += Instance_FontanellesChangedFromServer;
             Circulation_FluidsManager.Instance.EnlargedLiverChangedFromServer += Instance_EnlargedLiverChangedFromServer;
-            Circulation_FluidsManager.Instance.BoggyUterusChangedFromServer += Instance_BoggyUterusChangedFromServer;
+            Circulation_FluidsManager.Instance.BoggyUterusChangedFromServer += (s, a) => Instance_BoggyUterusChangedFromServer(s,
+                new BoggyUterusEventArgs(Circulation_FluidsManager.Instance.CurrentBoggyUterusValue, Circulation_FluidsManager.Instance.CurrentUterusPressureValue));
             Circulation_FluidsManager.Instance.CapillaryRefillTimeChangedFromServer += Instance_CapillaryRefillTimeChangedFromServer;
 
             sliderRightFoot.PreviewMouseUp += slider_PreviewMouseUp;
@@ -1267,7 +1269,11 @@ namespace FensaRel
                                                                       this.LowerPortIsVenous,
                                                                       this.UpperPortIsVenous,
                                                                       0,
-                                                                     this.EnableBleedingControls));
+                                                                     this.EnableBleedingControls,
+                                                                     Circulation_FluidsManager.Instance.UterusBleedingMlPerMin,
+                                                                     Circulation_FluidsManager.Instance.BloodLossMl,
+                                                                     Circulation_FluidsManager.Instance.BloodTankLossMl,
+                                                                     Circulation_FluidsManager.Instance.BloodTankStartVolumeMl));
                 }
                 catch (Exception excep)
                 {

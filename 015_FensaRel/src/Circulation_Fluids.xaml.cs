@@ -7,6 +7,19 @@ namespace FensaRel
 {
     public partial class Circulation_Fluids : LleapBaseUserControl
     {
+        /// <summary>The forms of the pulse, bleeding and secretion change events the panes subscribe to.</summary>
+        public delegate void PulseChangeHandler(object sender, PulseEventArgs args);
+        public delegate void BleedingChangeHandler(object sender, BleedingEventArgs args);
+        public delegate void SecretionsChangeHandler(object sender, SecretionsEventArgs args);
+
+        /// <summary>
+        /// Subscribed to by the hosting pane; this control sends its changes through the simulator services of its
+        /// view model, so it raises none of them itself.
+        /// </summary>
+        public event PulseChangeHandler PulsesChanged;
+        public event BleedingChangeHandler BleedingChanged;
+        public event SecretionsChangeHandler SecretionsChanged;
+
         #region Fields
 
         private readonly Circulation_FluidsViewModel viewModel;

@@ -957,6 +957,29 @@ namespace FensaRel
         }
         private ParameterDocValue<string> uterusMassageResponse;
 
+        /// <summary>The uterus massage response as the server string (the boggy-uterus setting of older panes).</summary>
+        public string CurrentBoggyUterusValue
+        {
+            get { return this.uterusMassageResponse?.paramValue; }
+            set
+            {
+                if (this.uterusMassageResponse != null)
+                    this.uterusMassageResponse.paramValue = value;
+            }
+        }
+
+        /// <summary>The uterus tone percent as text (the uterus-pressure setting of older panes).</summary>
+        public string CurrentUterusPressureValue
+        {
+            get { return UterusTone.ToString(); }
+            set
+            {
+                int tone;
+                if (int.TryParse(value, out tone))
+                    UterusTone = tone;
+            }
+        }
+
         public int UterusTone
         {
             get

@@ -10,18 +10,16 @@ using static Zalrevel.ScenarioFileLib.Enumerations;
 using System.Windows;
 using NetClientLib;
 using SapsCommonResources;
-using Lleap.EventHub.Business;
 using Lleap.EventHub.Handler;
 
-using EventEventArgs = Lleap.EventHub.EventEventArgs;
 
 using NetDataLib;
 using SimulatorService;
 using SimulatorService.Events;
 using SimulatorService.EventArgTypes;
 using SimulatorService.Circulation;
+using FensaRel.CirculationAndFluidsStandardMode;
 using ManikinCapabilitiesHelperCsNet;
-using Microsoft.Xaml.Behaviors.Media;
 
 
 

@@ -9,6 +9,9 @@ namespace FensaRel
     /// </summary>
     public class SecretionsEventArgs : EventArgs
     {
+        /// <summary>Urine collected in the bag, in ml, as the simulator reports it with the secretions.</summary>
+        public double BagUrineVolume { get; set; }
+
         private bool secretionEyesEnabled;
 
         public bool SecretionEyesEnabled
@@ -308,6 +311,13 @@ namespace FensaRel
     /// </summary>
     public class PulseEventArgs : EventArgs
     {
+        /// <summary>Every site with a normal pulse.</summary>
+        public static PulseEventArgs CreateDefaultPulseEventArgs()
+        {
+            return new PulseEventArgs(PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal,
+                PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal, PulseEnum.Normal);
+        }
+
 
         private PulseEnum pulseCentral;
         private PulseEnum pulseNeck;

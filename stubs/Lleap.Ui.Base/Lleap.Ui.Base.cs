@@ -19,12 +19,12 @@ namespace Lleap.Ui.Base
 
 namespace Lleap.Ui.Base.Bases
 {
-    /// <summary>INotifyPropertyChanged base; the name is given as a string or as a property expression.</summary>
+    /// <summary>INotifyPropertyChanged base; the name is given as a string (by default the calling member) or as a property expression.</summary>
     public class PropertyChangedBase : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public void NotifyPropertyChanged(string propertyName)
+        public void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

@@ -1,28 +1,24 @@
-// Stand-in for NetClientLib (more of the simulator link): reporting events to the session log. Plain stand-in
-// (server): the in-memory server keeps the events it was sent, in order.
-using System.Collections.Generic;
+// Stand-in for NetClientLib (more of the simulator link): composite events and instructor feedback sent to the session log. Plain
+// stand-in (server): the entries go to the same SessionLog as eventOccurred's.
 using NetRpcLib;
 
 namespace NetClientLib
 {
     public partial class NetClientManager
     {
-        /// <summary>The event ids the server received, composite events with their sub-event ids after them.</summary>
-        public readonly List<string> ReceivedEvents = new List<string>();
-
-        public void eventOccurred(EventValue value)
-        {
-            lock (ReceivedEvents) { ReceivedEvents.Add(value.eventId); }
-        }
-
         public void compositeEventsChecked(int eventKey, string eventId, EventKeyAndValues[] subEvents)
         {
-            lock (ReceivedEvents)
-            {
-                ReceivedEvents.Add(eventId);
-                foreach (EventKeyAndValues subEvent in subEvents)
-                    ReceivedEvents.Add(subEvent.eventId + "=" + string.Join(",", subEvent.values));
-            }
+            SessionLog.Add(eventId);
+            foreach (EventKeyAndValues subEvent in subEvents)
+                SessionLog.Add(subEvent.eventId + "=" + string.Join(",", subEvent.values));
+        }
+
+        /// <summary>Instructor feedback for the session log; {name} placeholders are filled from the arguments.</summary>
+        public void logInstructorFeedback(string text, LogArgument[] arguments)
+        {
+            foreach (LogArgument argument in arguments)
+                text = text.Replace("{" + argument.name + "}", argument.value);
+            SessionLog.Add(text);
         }
     }
 }

@@ -770,6 +770,7 @@ namespace Zalrevel.ScenarioFileLib
             ecg_Pulses_RightHand,
             ecg_Pulses_RightLeg,
             ecg_Pulses_Umbilical,
+            _HIDDEN_MUTED_VAL,
         }
 
         /// <summary>How a scenario sets a response.</summary>

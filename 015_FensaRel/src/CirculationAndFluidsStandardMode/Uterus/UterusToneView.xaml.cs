@@ -3,7 +3,6 @@ using static Zalrevel.ScenarioFileLib.Enumerations;
 using ElteNoPublic.Tools;
 using Lleap.Ui.Base.Bases;
 using Lleap.Ui.Base.Bases.UserControls;
-using Lleap.Ui.Base.Stores;
 using SapsCommonResources;
 using System;
 using System.Windows;
@@ -93,22 +92,22 @@ namespace FensaRel.CirculationAndFluidsStandardMode.Uterus
 
         public static readonly DependencyProperty UterusDataProperty = DependencyProperty.Register(
             "UterusData",
-            typeof(SimulatorService.EventArgTypes.UterusEventArgs),
+            typeof(UterusEventArgs),
             typeof(UterusToneView),
             new UIPropertyMetadata(null, (sender, args) => {
                 try
                 {
                     (sender as UterusToneView)._viewModel.UpdateFromArgs(
-                        args.NewValue as SimulatorService.EventArgTypes.UterusEventArgs);
+                        args.NewValue as UterusEventArgs);
                 } catch (Exception err)
                 {
                     Log.Error(err, "Error on uterus data change");
                 }
             }));
 
-        public SimulatorService.EventArgTypes.UterusEventArgs UterusData
+        public UterusEventArgs UterusData
         {
-            get => (SimulatorService.EventArgTypes.UterusEventArgs)GetValue(UterusDataProperty);
+            get => (UterusEventArgs)GetValue(UterusDataProperty);
             set => SetValue(UterusDataProperty, value);
         }
 

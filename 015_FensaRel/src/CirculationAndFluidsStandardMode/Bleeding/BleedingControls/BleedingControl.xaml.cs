@@ -1,4 +1,3 @@
-using ZalrevelControlsWPF;
 using NetParamLibCS;
 using NetClientLib;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using FensaRel.Framework;
 using FensaRel.Properties;
 using ObsaVex;
 
-using LLEAP.ScenarioCloud;
 using Lleap.Ui.Base.Bases;
 
 using SimulatorService;
