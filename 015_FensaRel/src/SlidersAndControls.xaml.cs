@@ -529,6 +529,12 @@ namespace FensaRel
             }
         }
 
+        /// <summary>Shows the custom entry: the airway no longer matches a named preset.</summary>
+        public void clearPresetSelection()
+        {
+            selectAirwayPreset(AirwayService.AirwayPresetEnum.Preset_None);
+        }
+
         void presetCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The preset parameter may not exist yet while the manikin is being set up; until it
