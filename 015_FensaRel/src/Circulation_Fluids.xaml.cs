@@ -47,6 +47,46 @@ namespace FensaRel
             viewModel.SetupParameters();
         }
 
+        /// <summary>The sections the hosting pane shows or collapses by the manikin's capabilities.</summary>
+        public ControlVisibleState BleedingControlsVisibleState
+        {
+            get { return viewModel.BleedingBorderVisibility ? ControlVisibleState.Visible : ControlVisibleState.Collapsed; }
+            set { viewModel.BleedingBorderVisibility = value != ControlVisibleState.Collapsed; }
+        }
+
+        public ControlVisibleState SecretionControlsVisibleState
+        {
+            get { return viewModel.SecretionsVisibility ? ControlVisibleState.Visible : ControlVisibleState.Collapsed; }
+            set { viewModel.SecretionsVisibility = value != ControlVisibleState.Collapsed; }
+        }
+
+        public ControlVisibleState FontanellesControlsVisibleState
+        {
+            get { return viewModel.FontanelleVisibility ? ControlVisibleState.Visible : ControlVisibleState.Collapsed; }
+            set { viewModel.FontanelleVisibility = value != ControlVisibleState.Collapsed; }
+        }
+
+        /// <summary>The hosting pane's replay of user choices: the choice at the index of each list, as if picked.</summary>
+        public void SimulateUserChangedConvulsions(int index)
+        {
+            viewModel.SelectedConvulsionType = viewModel.ConvulsionTypes[index].Type;
+        }
+
+        public void SimulateUserChangedTorsoMotion(int index)
+        {
+            viewModel.SelectedTorsoMotion = viewModel.TorsoMotionItems[index].Value;
+        }
+
+        public void SimulateUserChangedMuscleTone(int index)
+        {
+            viewModel.SelectedMuscleTone = viewModel.MuscleToneItems[index].Type;
+        }
+
+        public void SimulateUserChangedFontanelle(bool full)
+        {
+            viewModel.FontanelleBulge = full;
+        }
+
         public void UpdateGUIFromCapabilities(ManikinNameEnum manikin)
         {
             viewModel?.UpdateGUIFromCapabilities(manikin);
