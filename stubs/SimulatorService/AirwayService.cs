@@ -104,9 +104,7 @@ namespace SimulatorService
             foreach (string name in new[] { "LungCompliance_Percent", "LungResistanceLeft_Percent", "LungResistanceRight_Percent" })
                 Listen(Airway + name, () => ResistanceComplianceChange?.Invoke(ComplianceParam, ResistanceLeftParam, ResistanceRightParam));
             foreach (string name in new[] { "SAPS_Spontaneous_Breath_Volume_Left_Lung", "SAPS_Spontaneous_Breath_Volume_Right_Lung", "VlungLeft", "VlungRight", "bagMaskVentilationDirection", "breathingDirection" })
-                Listen(name, () => BreathAnimationStepChange?.Invoke(AirwayStatusManager.Instance.breathAnimationCombinedStepConverter(
-                    Param<ParameterDocValue<int>>("SAPS_Spontaneous_Breath_Volume_Left_Lung").paramValue, Param<ParameterDocValue<int>>("SAPS_Spontaneous_Breath_Volume_Right_Lung").paramValue,
-                    Param<ParameterDocValue<int>>("VlungLeft").paramValue, Param<ParameterDocValue<int>>("VlungRight").paramValue)));
+                Listen(name, RaiseBreathStep);
             Listen("Stomach inflation/main", () => StomachInflationDetectedChange?.Invoke(StomachInflationDetectedParam));
             Listen("intubationMistakeBool", () => RightStemIntubationDetectedChange?.Invoke(Param<ParameterDocValue<bool>>("intubationMistakeBool").paramValue));
             Listen("bagMaskVentilationRunning", () => BagMaskVentilationRunningChange?.Invoke(Param<ParameterDocValue<bool>>("bagMaskVentilationRunning").paramValue));
@@ -118,6 +116,24 @@ namespace SimulatorService
             Listen(Airway + "StomachDistention.ReleaseAir", () => stomachDistentionReleaseAirEvent?.Invoke());
             Listen("lungRecruitmentBool", () => LungRecruitmentFlagChange?.Invoke(Param<ParameterDocValue<bool>>("lungRecruitmentBool").paramValue));
             Listen("Scenario Started", () => { if (!Param<ParameterDocValue<bool>>("Scenario Started").paramValue) PrepareForNewSessionChangedEvent?.Invoke(); });
+        }
+
+        /// <summary>The animation step as AirwayStatusManager computes it (it reads the breathing directions it mirrors).</summary>
+        private void RaiseBreathStep()
+        {
+            if (BreathAnimationStepChange == null)
+                return;
+            try
+            {
+                BreathAnimationStepChange(AirwayStatusManager.Instance.breathAnimationCombinedStepConverter(
+                    Param<ParameterDocValue<int>>("SAPS_Spontaneous_Breath_Volume_Left_Lung").paramValue, Param<ParameterDocValue<int>>("SAPS_Spontaneous_Breath_Volume_Right_Lung").paramValue,
+                    Param<ParameterDocValue<int>>("VlungLeft").paramValue, Param<ParameterDocValue<int>>("VlungRight").paramValue));
+            }
+            catch (Exception e)
+            {
+                // Until AirwayStatusManager is set up it has no direction parameters to read.
+                NetDataLib.ClientWarningManager.get().reportException(e);
+            }
         }
 
         private void RaiseAirwayIssue()
