@@ -94,6 +94,33 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void BagMaskVentilation_ReportedWhenAVolumeCrossesTheThresholdUnlessTheExternalLungRuns()
+        {
+            var reports = new List<bool>();
+            AirwayStatusManager.BagMaskVentilationRunningChangeHandler handler = (s, running) => reports.Add(running);
+            var left = (ParameterVariableInteger)Mirror("VlungLeft");
+            var externalLung = (ParameterDocValue<int>)Mirror("External lung mode");
+            left.paramValue = 0;
+            manager.BagMaskVentilationRunningChange += handler;
+            try
+            {
+                externalLung.paramValue = 1;
+                left.paramValue = 100;
+                left.paramValue = 0;
+                Assert.That(reports, Is.Empty);
+
+                externalLung.paramValue = 0;
+                left.paramValue = 37;
+                Assert.That(reports, Is.EqualTo(new[] { true }));
+            }
+            finally
+            {
+                manager.BagMaskVentilationRunningChange -= handler;
+                left.paramValue = 0;
+            }
+        }
+
+        [Test]
         public void BreathStepConverter_UsesTheFractionalVolumePerStep()
         {
             var direction = (ParameterVariableEnum)Mirror("bagMaskVentilationDirection");
