@@ -1,15 +1,7 @@
-// Stand-in for SapsCommonResources (more of it: the one-argument gettext lookup and the GUI dialog titles the
+// Stand-in for SapsCommonResources (more of it: the GUI dialog titles the
 // CTG and delivery screens use; plain stand-in, every key is its own text).
 namespace SapsCommonResources
 {
-    public static partial class Translator
-    {
-        public static string gettextTranslate(string key)
-        {
-            return key;
-        }
-    }
-
     public static class GUITranslations
     {
         public static string DialogTitle_EFMEditor
