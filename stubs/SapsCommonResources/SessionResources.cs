@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace SapsCommonResources
 {
-    public class SessionResources
+    public partial class SessionResources
     {
         private static readonly SessionResources instance = new SessionResources();
 

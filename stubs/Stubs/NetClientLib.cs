@@ -168,7 +168,7 @@ namespace NetClientLib
     }
 
     /// <summary>The session and file calls of the link, served by the in-memory server.</summary>
-    public class NetClientManager : INetClient
+    public partial class NetClientManager : INetClient
     {
         private static readonly NetClientManager instance = new NetClientManager();
 

@@ -68,9 +68,11 @@ namespace Zalrevel.ManikinCapabilitiesLib
             return Enum.GetNames(typeof(ManikinNameEnum)).ToList();
         }
 
-        /// <summary>The manikin of this exact name; any other string throws ArgumentException.</summary>
+        /// <summary>The manikin of this exact name; any other string throws LtInvalidValueException (an ArgumentException).</summary>
         public static ManikinNameEnum ManikinNameEnumFromString(string name)
         {
+            if (name == null || !Enum.IsDefined(typeof(ManikinNameEnum), name))
+                throw new LiquidTechnologies.Runtime.LtInvalidValueException("Not a manikin name: " + name);
             return (ManikinNameEnum)Enum.Parse(typeof(ManikinNameEnum), name, false);
         }
 

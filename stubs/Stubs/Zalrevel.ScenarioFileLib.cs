@@ -803,7 +803,7 @@ namespace Zalrevel.ScenarioFileLib
 
 namespace Zalrevel.ScenarioFileLib
 {
-    public class SingleValueResponseType
+    public partial class SingleValueResponseType
     {
         [XmlAttribute] public string Id { get; set; }
         [XmlAttribute] public string Value { get; set; }
@@ -830,7 +830,7 @@ namespace Zalrevel.ScenarioFileLib
         public ResponsesType Responses { get; set; }
     }
 
-    public class ExecutionElementType
+    public partial class ExecutionElementType
     {
         [XmlAttribute] public int StorageId { get; set; }
         public EntryResponseType EntryResponse { get; set; }
@@ -842,7 +842,7 @@ namespace Zalrevel.ScenarioFileLib
         public List<ExecutionElementType> ExecutionElementCol { get; set; } = new List<ExecutionElementType>();
     }
 
-    public class EventViewType
+    public partial class EventViewType
     {
         public FramesType Frames { get; set; }
     }

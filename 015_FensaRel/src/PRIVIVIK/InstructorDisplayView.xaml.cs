@@ -15,6 +15,7 @@ using NetParamLibCS;
 using System.Windows.Threading;
 using ObsaVex;
 using Zalrevel.ScenarioFile;
+using Log = ElteNoPublic.Tools.Log;
 using Zalrevel.ScenarioFileLib;
 using SapsCommonResources;
 

@@ -1,0 +1,36 @@
+// Stand-in for SapsCommonResources.SessionResources (outside resources): members FensaRel's session and
+// scenario panes call (issue 10). Working replacement (logic) for the package reader: a scenario package
+// is a zip file, and its patient file is the entry named patient.xml (any folder, any case); a plain
+// XML file is its own content. Texts are plain stand-ins: a key is its own text.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace SapsCommonResources
+{
+    public partial class SessionResources
+    {
+        /// <summary>The patient XML of a scenario package, or null when the package has none.</summary>
+        public static string GetPatientFileAsString(string packagePath)
+        {
+            if (string.IsNullOrEmpty(packagePath) || !File.Exists(packagePath))
+                return null;
+            try
+            {
+                using (ZipArchive zip = ZipFile.OpenRead(packagePath))
+                {
+                    ZipArchiveEntry entry = zip.Entries.FirstOrDefault(e => string.Equals(e.Name, "patient.xml", StringComparison.OrdinalIgnoreCase));
+                    if (entry == null)
+                        return null;
+                    using (var reader = new StreamReader(entry.Open()))
+                        return reader.ReadToEnd();
+                }
+            }
+            catch (InvalidDataException)
+            {
+                return File.ReadAllText(packagePath);
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+// Stand-in for Zalrevel.ScenarioFileLib (the maker's scenario-file data binding): the types FensaRel's
+// session and scenario panes read (issue 10). Working replacement (logic): XML data classes bound with
+// XmlSerializer; Zalrevel.ScenarioFile.ClassFactory creates them from a package's XML text.
+using System.Xml.Serialization;
+
+namespace Zalrevel.ScenarioFileLib
+{
+    /// <summary>A text that the session language translates; its text is the element's content.</summary>
+    public class TranslatableStringType
+    {
+        [XmlText] public string PrimitiveValue { get; set; }
+    }
+
+    /// <summary>The patient of a scenario package (the patient file).</summary>
+    public class ScenarioPatient
+    {
+        public string Name { get; set; }
+        public double Age { get; set; }
+        public string AgeUnit { get; set; }
+        public double Weight { get; set; }
+        public string WeightUnit { get; set; }
+        public double Height { get; set; }
+        public string HeightUnit { get; set; }
+        public string Sex { get; set; }
+        public TranslatableStringType LearnerBrief { get; set; }
+
+        public bool ShowAgeInLearnerBrief { get; set; }
+        public bool ShowWeightInLearnerBrief { get; set; }
+        public bool ShowHeightInLearnerBrief { get; set; }
+        public bool ShowSexInLearnerBrief { get; set; }
+        public bool ShowNameInLearnerBrief { get; set; }
+        public bool ShowPictureInLearnerBrief { get; set; }
+        [XmlIgnore] public bool ShowAgeInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowWeightInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowHeightInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowSexInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowNameInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowPictureInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool IsValidShowAgeInLearnerBrief => ShowAgeInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowWeightInLearnerBrief => ShowWeightInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowHeightInLearnerBrief => ShowHeightInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowSexInLearnerBrief => ShowSexInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowNameInLearnerBrief => ShowNameInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowPictureInLearnerBrief => ShowPictureInLearnerBriefSpecified;
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public partial class SingleValueResponseType
+    {
+        /// <summary>The value the response sets (the Value attribute).</summary>
+        [XmlIgnore] public string NewValue { get => Value; set => Value = value; }
+        [XmlAttribute] public Enumerations.SetTypeEnum SetType { get; set; }
+    }
+
+    public class ExitResponseType
+    {
+        public ResponsesType Responses { get; set; }
+    }
+
+    public partial class ExecutionElementType
+    {
+        public TranslatableStringType DisplayName { get; set; }
+        public ExitResponseType ExitResponse { get; set; }
+    }
+
+    /// <summary>The execution elements of one handler of an events view.</summary>
+    public class HandlerExecutionElementsType
+    {
+        [XmlElement("ExecutionElement")]
+        public System.Collections.Generic.List<ExecutionElementType> ExecutionElementCol { get; set; } = new System.Collections.Generic.List<ExecutionElementType>();
+    }
+
+    public class HandlersType
+    {
+        [XmlElement("Handler")]
+        public System.Collections.Generic.List<HandlerExecutionElementsType> HandlerCol { get; set; } = new System.Collections.Generic.List<HandlerExecutionElementsType>();
+    }
+
+    public partial class EventViewType
+    {
+        public TranslatableStringType DisplayName { get; set; }
+        public HandlersType Handlers { get; set; }
+    }
+}
