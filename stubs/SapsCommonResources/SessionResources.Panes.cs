@@ -34,3 +34,27 @@ namespace SapsCommonResources
         }
     }
 }
+
+namespace SapsCommonResources
+{
+    public partial class SessionResources
+    {
+        /// <summary>The scenario's own texts: comment scales (grade key to text), none until a scenario gives them.</summary>
+        public ScenarioTextResources Resources { get; } = new ScenarioTextResources();
+
+        /// <summary>The same comment scales as Resources.CommentScales.</summary>
+        public System.Collections.Generic.Dictionary<string, string> CommentScales => Resources.CommentScales;
+
+        /// <summary>A session text with its arguments; the key is its own text, true when a text was found.</summary>
+        public bool Translate(string key, string arguments, out string text)
+        {
+            text = key;
+            return key != null;
+        }
+    }
+
+    public class ScenarioTextResources
+    {
+        public System.Collections.Generic.Dictionary<string, string> CommentScales { get; } = new System.Collections.Generic.Dictionary<string, string>();
+    }
+}

@@ -38,3 +38,17 @@ namespace NetClientLib
         }
     }
 }
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        /// <summary>Log elements changed by the instructor (graded), by id: the XML last sent.</summary>
+        public readonly Dictionary<int, string> ChangedLogElements = new Dictionary<int, string>();
+
+        public void changeLogElement(int id, string logElementXml)
+        {
+            ChangedLogElements[id] = logElementXml;
+        }
+    }
+}

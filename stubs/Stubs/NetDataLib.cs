@@ -25,7 +25,7 @@ namespace NetDataLib
         }
     }
 
-    public class ClientWarningManager
+    public partial class ClientWarningManager
     {
         private static readonly ClientWarningManager instance = new ClientWarningManager();
 

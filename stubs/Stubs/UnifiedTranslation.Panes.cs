@@ -30,3 +30,12 @@ namespace UnifiedTranslation
         public CultureInfo LookupLanguage { get; set; }
     }
 }
+
+namespace UnifiedTranslation
+{
+    public static partial class Translator
+    {
+        /// <summary>Which label set the agent texts use (e.g. "HAL"), as the simulator's agent label tells.</summary>
+        public static string AGT_LabelUsed { get; set; }
+    }
+}

@@ -12,6 +12,8 @@ using Zalrevel.ScenarioFileLib;
 using Zalrevel.ManikinCapabilitiesHelper;
 using System.Windows;
 using Zalrevel.UnifiedLogLib.Enumerations;
+using EventType = Zalrevel.UnifiedLogLib.EventType;
+using DrugEventType = Zalrevel.UnifiedLogLib.DrugEventType;
 using System.Windows.Media;
 
 namespace FensaRel.LogView
