@@ -737,13 +737,13 @@ namespace FensaRel.LogView
                     args[arg.Name] = arg.Value;
                 }
             }
-            FensaRel.Resources.Resources.TranslateInstructorFeedback(item.Feedback.PrimitiveValue, args, ref resValue);
+            LogTranslator.TranslateInstructorFeedback(item.Feedback.PrimitiveValue, args, ref resValue);
 
             // Bookmark feedback uses its own translation and replaces the text from
             // TranslateInstructorFeedback.
             if (item.Feedback.PrimitiveValue == "BOOKMARK")
             {
-                FensaRel.Resources.Resources.Translate("InstructorFeedback_BOOKMARK", null, out resValue);
+                LogTranslator.Translate("InstructorFeedback_BOOKMARK", null, out resValue);
                 // Special video bookmark icon
                 vm.Image = "/FensaRel;component/Resources/marker_bookmark.png";
                 vm.IsVideoBookmark = true;
@@ -760,7 +760,7 @@ namespace FensaRel.LogView
             vm.EventId = item.EventId;
             string resource = null;
             string translatation = "";
-            FensaRel.Resources.Resources.TranslateEvent(item.EventId, resource, out translatation);
+            LogTranslator.TranslateEvent(item.EventId, resource, out translatation);
             vm.Text = translatation;
             return vm;
         }
@@ -779,17 +779,17 @@ namespace FensaRel.LogView
             vm.Alias = item.IsValidAlias ? item.Alias : null;
             string resource = item.IsValidAlias ? item.Alias : null;
             string translatation = "";
-            FensaRel.Resources.Resources.TranslateEvent(item.EventId, resource, out translatation);
+            LogTranslator.TranslateEvent(item.EventId, resource, out translatation);
             vm.Text = translatation;
 
             // Also handle event values
             string units = "";
-            FensaRel.Resources.Resources.TranslateEventValueUnit(item.EventId, out units);
+            LogTranslator.TranslateEventValueUnit(item.EventId, out units);
 
             foreach (string value in item.EventValueCol)
             {
                 string evValue = "";
-                FensaRel.Resources.Resources.TranslateEventValue(item.EventId, value, out evValue);
+                LogTranslator.TranslateEventValue(item.EventId, value, out evValue);
                 // Alarm limit values are stored in base units and converted to the user's profile
                 // units. These values are parsed with the invariant culture, so the server sends
                 // them with a "." separator.
@@ -866,13 +866,13 @@ namespace FensaRel.LogView
             ParseGrades(vm, item as IGradeableLogItemType);
 
             string rValue = "EVENTLOG_PARAMETER_VALUES_CHANGED";
-            FensaRel.Resources.Resources.TranslatePresentation(rValue, ref rValue);
+            LogTranslator.TranslatePresentation(rValue, ref rValue);
             vm.Text = rValue;
 
             foreach (ParameterValueType paramValue in item.ParameterValueCol)
             {
                 string paramid = paramValue.ParamId;
-                FensaRel.Resources.Resources.TranslateResponse(paramid, ref paramid);
+                LogTranslator.TranslateResponse(paramid, ref paramid);
                 string value = TranslateAndConvertForUnits(paramValue.ParamId, paramValue.ParamValue);
 
                 // Add mapped value, if applicable
@@ -890,7 +890,7 @@ namespace FensaRel.LogView
                         if (mapped == paramValue.ParamValue && mapped != choice)
                         {
                             string mappingValue = "";
-                            FensaRel.Resources.Resources.TranslateResponseValue(paramValue.ParamId + "_Mapping", choice, false, ref mappingValue);
+                            LogTranslator.TranslateResponseValue(paramValue.ParamId + "_Mapping", choice, false, ref mappingValue);
                             string units = paramValue.ParamId.EndsWith("_Percent") ? " %" : "";
                             value = mappingValue + " (" + value + units + ")";
                         }
@@ -913,7 +913,7 @@ namespace FensaRel.LogView
         private LogElementBase_VM ParseParameters(ParameterValuesType item, string text)
         {
             LogElementParameters_VM vm = new LogElementParameters_VM();
-            FensaRel.Resources.Resources.Translate(text, null, out text);
+            LogTranslator.Translate(text, null, out text);
             vm.Text = text;
             vm.IsNotInScenario = false;
 
@@ -921,7 +921,7 @@ namespace FensaRel.LogView
             {
                 string value = TranslateAndConvertForUnits(paramValue.ParamId, paramValue.ParamValue);
                 string paramId = paramValue.ParamId;                
-                FensaRel.Resources.Resources.TranslateResponse(paramId, ref paramId);                
+                LogTranslator.TranslateResponse(paramId, ref paramId);                
                 vm.AddParameter(paramId, value, paramValue.ParamId, paramValue.ParamValue);
             }
             vm.IsOpen = false;
@@ -931,7 +931,7 @@ namespace FensaRel.LogView
         private LogElementBase_VM ParesUdvValues(UserDefinedVariablesType item, string text)
         {
             LogElementParameters_VM vm = new LogElementParameters_VM();
-            FensaRel.Resources.Resources.Translate(text, null, out text);
+            LogTranslator.Translate(text, null, out text);
             vm.Text = text;
             vm.IsNotInScenario = false;
 
@@ -958,18 +958,18 @@ namespace FensaRel.LogView
                     args[arg.Name] = arg.Value;
                 }
             }
-            FensaRel.Resources.Resources.TranslateSessionWithArgs(item.Message.PrimitiveValue, args, out text);
+            LogTranslator.TranslateSessionWithArgs(item.Message.PrimitiveValue, args, out text);
             
             if (item.Arguments != null)
             {
                 foreach (NameValueType arg in item.Arguments.NameValueCol)
                 {
                     string argValue = arg.Value;
-                    FensaRel.Resources.Resources.TranslateSession(argValue, out argValue);
+                    LogTranslator.TranslateSession(argValue, out argValue);
 
                     string argName = "ARGUMENT_" + arg.Name;
                     string argNameTranslation;
-                    FensaRel.Resources.Resources.TranslateSession(argName, out argNameTranslation);
+                    LogTranslator.TranslateSession(argName, out argNameTranslation);
                     // An argument is listed only when a translation exists for "ARGUMENT_" plus
                     // its name; an unchanged name means no translation.
                     if (argName != argNameTranslation)
@@ -1074,7 +1074,7 @@ namespace FensaRel.LogView
             {
                 ua = item.Alias;
             }
-            FensaRel.Resources.Resources.TranslateFormattedDrug(vm.DrugId, vm.RouteId, dose, concentration, vm.IsStartedValid, vm.HasStarted, vm.CapTotal, ua, ref resvalue);
+            LogTranslator.TranslateFormattedDrug(vm.DrugId, vm.RouteId, dose, concentration, vm.IsStartedValid, vm.HasStarted, vm.CapTotal, ua, ref resvalue);
             vm.Text = resvalue;
 
             return vm;
@@ -1084,7 +1084,7 @@ namespace FensaRel.LogView
         {
             LogElementInstructorFeedback_VM vm = new LogElementInstructorFeedback_VM();
             string rValue = "FastForwardStopLogText";
-            FensaRel.Resources.Resources.Translate(rValue, null, out rValue);
+            LogTranslator.Translate(rValue, null, out rValue);
             vm.Text = rValue;
             vm.IsNotInScenario = false;
             return vm;
@@ -1103,17 +1103,17 @@ namespace FensaRel.LogView
             int seconds = item.Seconds - hours * 60 * 60 - minutes * 60;
 
             string hfmt = "";
-            FensaRel.Resources.Resources.Translate("FastForwardStartLogHoursFormatting", null, out hfmt);
+            LogTranslator.Translate("FastForwardStartLogHoursFormatting", null, out hfmt);
             hfmt = string.Format(hfmt, hours) + " ";
 
             string mfmt = "";
-            FensaRel.Resources.Resources.Translate("FastForwardStartLogMinutesFormatting", null, out mfmt);
+            LogTranslator.Translate("FastForwardStartLogMinutesFormatting", null, out mfmt);
             mfmt = string.Format(mfmt, minutes) + " ";
             
             string sfmt = "";
-            FensaRel.Resources.Resources.Translate("FastForwardStartLogSecondsFormatting", null, out sfmt);
+            LogTranslator.Translate("FastForwardStartLogSecondsFormatting", null, out sfmt);
             sfmt = string.Format(sfmt, seconds) + " ";
-            FensaRel.Resources.Resources.Translate("FastForwardStartLogFormattingText", null, out resFormat);
+            LogTranslator.Translate("FastForwardStartLogFormattingText", null, out resFormat);
 
             resFormat = string.Format(resFormat, ((hours > 0 ? hfmt : "") + (minutes > 0 ? mfmt : "") + (seconds > 0 ? sfmt : "")));
             // Values of 65535 seconds or more replace the composed duration text with the
@@ -1121,7 +1121,7 @@ namespace FensaRel.LogView
             // discarded in that case.
             if (item.Seconds >= 65535)
             {
-                FensaRel.Resources.Resources.Translate("FastForwardStartInfiniteText", null, out resFormat);
+                LogTranslator.Translate("FastForwardStartInfiniteText", null, out resFormat);
             }
             vm.Text = resFormat;
             vm.IsNotInScenario = false;
@@ -1152,7 +1152,7 @@ namespace FensaRel.LogView
             }
             else
             {
-                FensaRel.Resources.Resources.TranslateResponseValue(paramId, translatedValue, false, ref translatedValue);
+                LogTranslator.TranslateResponseValue(paramId, translatedValue, false, ref translatedValue);
             }
             return translatedValue;
         }

@@ -274,7 +274,7 @@ namespace FensaRel.SimStore2020SupportMaterial
         public string Temperature
         {
             get { return _temperture; }
-            set { _temperture = value; NotifyPropertyChanged("Temparature"); }
+            set { _temperture = value; NotifyPropertyChanged("Temperature"); }
         }
 
         public string Weight

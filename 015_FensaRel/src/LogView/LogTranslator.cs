@@ -2,14 +2,15 @@ using System.Collections.Generic;
 using System.Text;
 using SapsCommonResources;
 
-namespace FensaRel.Resources
+namespace FensaRel.LogView
 {
     /// <summary>
-    /// The log view's translator: turns the ids and keys of a session log into the texts shown, through the
+    /// The log view's translator (called as FensaRel.Resources.Resources, a name that as a namespace would hide
+    /// Properties.Resources from the files that write a bare Resources.X): turns the ids and keys of a session log into the texts shown, through the
     /// program's translation tables (SapsCommonResources for presentation and drug texts, UnifiedTranslation for
     /// session, event and response texts). Arguments of a text replace their "{name}" place holders.
     /// </summary>
-    public static class Resources
+    public static class LogTranslator
     {
         public static bool Translate(string key, Dictionary<string, string> args, out string text)
         {

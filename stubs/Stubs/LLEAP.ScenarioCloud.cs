@@ -1,0 +1,232 @@
+// Stand-in for LLEAP.ScenarioCloud, the maker's cloud scenario store (login, sync, licences, downloaded content):
+// a plain stand-in for the cloud. Nobody is logged in and no scenario is licensed; no content is synchronised,
+// so the store knows only the scenarios a test adds with AddLocalScenario, as a sync would have left them.
+// Working replacement (logic) for the local content: each scenario has a folder under ContentFolder named by
+// its id, holding its files and SupportMaterial.json, which ScenarioSupportMaterial reads (Newtonsoft.Json).
+// Texts in that file are objects by culture ({"en": "..", "de-DE": ".."}); a block text is a list of blocks
+// ({"style": "h3"|"normal", "listItem": "bullet", "children": [{"text": ".."}]}).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using LLEAP.ScenarioCloud.API_Dataformat;
+using Newtonsoft.Json;
+
+namespace LLEAP.ScenarioCloud
+{
+    public class ScenarioCloudManager
+    {
+        static readonly ScenarioCloudManager instance = new ScenarioCloudManager();
+
+        public static ScenarioCloudManager Get() => instance;
+
+        readonly List<ScenarioSimplified> localScenarios = new List<ScenarioSimplified>();
+
+        /// <summary>The downloaded content on this computer.</summary>
+        public ContentManager _ContentManager { get; } = new ContentManager();
+
+        /// <summary>Makes a downloaded scenario known, as a finished sync would.</summary>
+        public void AddLocalScenario(ScenarioSimplified scenario)
+        {
+            localScenarios.Add(scenario);
+        }
+
+        /// <summary>The downloaded scenario whose folder holds the scenario file at path; null for any other file.</summary>
+        public ScenarioSimplified FindScenarioByPath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            string folder = Path.GetFullPath(Path.GetDirectoryName(path));
+            return localScenarios.FirstOrDefault(s => string.Equals(Path.GetFullPath(_ContentManager.GetScenarioFolder(s)), folder, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>Where downloaded scenarios and their support material lie.</summary>
+    public class ContentManager
+    {
+        public string ContentFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ScenarioCloud", "Content");
+
+        public string GetScenarioFolder(ScenarioSimplified scenario) => Path.Combine(ContentFolder, scenario.id);
+
+        public string GetScenarioFile(ScenarioSimplified scenario, string fileName) => Path.Combine(GetScenarioFolder(scenario), fileName);
+
+        public string GetSupportMaterialFilename(ScenarioSimplified scenario) => GetScenarioFile(scenario, "SupportMaterial.json");
+    }
+
+    public static class Log
+    {
+        public static void Error(string message, string details)
+        {
+            Trace.WriteLine("ERROR " + message + ": " + details);
+        }
+    }
+}
+
+namespace LLEAP.ScenarioCloud.API_Dataformat
+{
+    /// <summary>A scenario of a cloud collection as the store lists it.</summary>
+    public class ScenarioSimplified
+    {
+        public string id { get; set; }
+        public string name { get; set; }
+    }
+
+    /// <summary>A text in several languages.</summary>
+    public class LocalString : Dictionary<string, string>
+    {
+        /// <summary>The text of the culture, else of its language, else English, else the first; null when empty.</summary>
+        public string getLanguageString(string culture) => LanguageLookup.Find(this, culture);
+    }
+
+    /// <summary>A block text in several languages.</summary>
+    public class LocalBlockContent : Dictionary<string, List<LocalBlockItemList>>
+    {
+        public List<LocalBlockItemList> getLanguageItem(string culture) => LanguageLookup.Find(this, culture);
+    }
+
+    static class LanguageLookup
+    {
+        internal static T Find<T>(Dictionary<string, T> texts, string culture) where T : class
+        {
+            T text;
+            if (culture != null && texts.TryGetValue(culture, out text)) return text;
+            string language = culture?.Split('-')[0];
+            if (language != null && texts.TryGetValue(language, out text)) return text;
+            if (texts.TryGetValue("en", out text)) return text;
+            return texts.Values.FirstOrDefault();
+        }
+    }
+
+    public class BlockSpan
+    {
+        public string text { get; set; }
+    }
+
+    /// <summary>One block of a text: a heading, a paragraph or a list item.</summary>
+    public class LocalBlockItemList
+    {
+        public string style { get; set; }
+        public string listItem { get; set; }
+        public List<BlockSpan> children { get; set; } = new List<BlockSpan>();
+
+        public void ToHTML(ScenarioSimplified scenario, StringBuilder html)
+        {
+            string text = WebUtility.HtmlEncode(string.Concat(children.Select(c => c.text)));
+            string tag = listItem != null ? "li" : style != null && style.Length == 2 && style[0] == 'h' ? style : "p";
+            html.Append('<').Append(tag).Append('>').Append(text).Append("</").Append(tag).Append('>');
+        }
+    }
+
+    public class MinMax
+    {
+        public int min { get; set; }
+        public int max { get; set; }
+    }
+
+    public class CoDeveloper
+    {
+        public string logo { get; set; }
+    }
+
+    public class SupportMaterialNamedIcon
+    {
+        public LocalString name { get; set; }
+        public string iconURL { get; set; }
+        public string link { get; set; }
+    }
+
+    public class Asset
+    {
+        [JsonProperty("_ref")] public string _ref { get; set; }
+    }
+
+    public class AssetReference
+    {
+        public Asset asset { get; set; }
+    }
+
+    public class FileWithChecksum
+    {
+        public string name { get; set; }
+        public AssetReference checksumFile { get; set; }
+    }
+
+    public class ProgressionAttachment
+    {
+        public string title { get; set; }
+        public AssetReference file { get; set; }
+    }
+
+    public class ValueWithUnit
+    {
+        public double age { get; set; }
+        public double weight { get; set; }
+        public double height { get; set; }
+        public double temperature { get; set; }
+        public string unit { get; set; }
+    }
+
+    public class PatientOverview
+    {
+        public string name { get; set; }
+        public AssetReference patientPicture { get; set; }
+        public ValueWithUnit age { get; set; }
+        public ValueWithUnit weight { get; set; }
+        public ValueWithUnit height { get; set; }
+        public ValueWithUnit temperature { get; set; }
+        public string race { get; set; }
+        public string gender { get; set; }
+        public string religion { get; set; }
+        public string majorSupport { get; set; }
+        public string allergies { get; set; }
+        public string immunizations { get; set; }
+        public int heartRate { get; set; }
+        public string bloodPressure { get; set; }
+        public string spO2 { get; set; }
+        public string heartRhythm { get; set; }
+        public int respirationRate { get; set; }
+    }
+
+    /// <summary>The support material of one scenario.</summary>
+    public class ScenarioSupportMaterialInformation
+    {
+        public LocalString name { get; set; }
+        public LocalString subtitle { get; set; }
+        public CoDeveloper coDevOne { get; set; }
+        public MinMax simulationTime { get; set; }
+        public MinMax debriefingTime { get; set; }
+        public LocalString level { get; set; }
+        public string patientType { get; set; }
+        public LocalString targetGroups { get; set; }
+        public LocalString location { get; set; }
+        public LocalBlockContent summary { get; set; }
+        public LocalBlockContent learningObjectives { get; set; }
+        public LocalBlockContent educationalInformation { get; set; }
+        public LocalBlockContent furtherReading { get; set; }
+        public LocalBlockContent participants { get; set; }
+        public LocalBlockContent equipmentList { get; set; }
+        public LocalBlockContent preparationAndSetup { get; set; }
+        public LocalBlockContent roleInformation { get; set; }
+        public List<SupportMaterialNamedIcon> additionalSimulationEquipment { get; set; }
+        public List<SupportMaterialNamedIcon> simulationDevices { get; set; }
+        public List<SupportMaterialNamedIcon> simulationModes { get; set; }
+        public PatientOverview patientOverview { get; set; }
+        public List<FileWithChecksum> guidedReflectionAttachments { get; set; }
+        public LocalString scenarioProgressionImageTitle { get; set; }
+        public string scenarioProgressionImage { get; set; }
+        public List<ProgressionAttachment> scenarioProgressionAttachments { get; set; }
+    }
+
+    public class ScenarioSupportMaterial
+    {
+        public ScenarioSupportMaterialInformation scenario { get; set; }
+
+        public static ScenarioSupportMaterial CreateFromJSON(string path)
+        {
+            return JsonConvert.DeserializeObject<ScenarioSupportMaterial>(File.ReadAllText(path));
+        }
+    }
+}
