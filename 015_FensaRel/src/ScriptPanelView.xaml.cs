@@ -19,6 +19,7 @@ using System.Collections.ObjectModel;
 using FensaRel.Properties;
 using ElteNoPublic.Base.UserControls;
 using NetDataLib;
+using Log = ElteNoPublic.Tools.Log;
 
 namespace FensaRel
 {

@@ -1,8 +1,61 @@
-// Stand-in for ElteNoPublic (the maker's shared UI library): namespaces FensaRel's session and scenario panes
-// import and take nothing from (issue 10). Plain stand-in: a namespace needs a type to exist in the assembly.
+// Stand-in for ElteNoPublic (the maker's shared UI library): members FensaRel's session and scenario panes use
+// (issue 10). Plain stand-in (device): the WLAN list of this computer has no network, so no connected network is
+// found. Namespaces the panes import and take nothing from hold one empty internal class each.
+using System;
+using System.Collections.Generic;
+
 namespace ElteNoPublic.Resources
 {
     internal static class NamespaceMarker
     {
+    }
+}
+
+namespace ElteNoPublic.SimulatorDiscovery
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace ElteNoPublic.Wlan
+{
+    [Flags]
+    public enum WlanNetworkStatusFlags
+    {
+        None = 0,
+    }
+
+    /// <summary>A wireless network the computer sees.</summary>
+    public interface IWlanNetwork
+    {
+        bool IsConnected { get; }
+
+        /// <summary>Signal strength in percent, 0-100.</summary>
+        int GetSignalStrength();
+
+        IEnumerable<string> GetInfo();
+    }
+
+    public interface IWlanNetworkList : IDisposable
+    {
+        IEnumerable<IWlanNetwork> GetAvailableNetworks(ref WlanNetworkStatusFlags status);
+    }
+
+    public static class WlanFactory
+    {
+        /// <summary>The networks a test sets; none by default.</summary>
+        public static List<IWlanNetwork> Networks { get; } = new List<IWlanNetwork>();
+
+        public static IWlanNetworkList CreateWlanNetworkList() => new NetworkList();
+
+        sealed class NetworkList : IWlanNetworkList
+        {
+            public IEnumerable<IWlanNetwork> GetAvailableNetworks(ref WlanNetworkStatusFlags status) => Networks.ToArray();
+
+            public void Dispose()
+            {
+            }
+        }
     }
 }

@@ -45,6 +45,13 @@ namespace SapsCommonResources
         /// <summary>The same comment scales as Resources.CommentScales.</summary>
         public System.Collections.Generic.Dictionary<string, string> CommentScales => Resources.CommentScales;
 
+        /// <summary>A session text: the key is its own text.</summary>
+        public bool TranslateSession(string key, out string text)
+        {
+            text = key;
+            return key != null;
+        }
+
         /// <summary>A session text with its arguments; the key is its own text, true when a text was found.</summary>
         public bool Translate(string key, string arguments, out string text)
         {
@@ -55,6 +62,16 @@ namespace SapsCommonResources
 
     public class ScenarioTextResources
     {
+        /// <summary>A session text with its "{name}" place holders filled from args; the key is its own text.</summary>
+        public bool TranslateSessionWithArgs(string key, System.Collections.Generic.Dictionary<string, string> args, out string text)
+        {
+            text = key;
+            if (text != null && args != null)
+                foreach (var arg in args)
+                    text = text.Replace("{" + arg.Key + "}", arg.Value);
+            return key != null;
+        }
+
         public System.Collections.Generic.Dictionary<string, string> CommentScales { get; } = new System.Collections.Generic.Dictionary<string, string>();
     }
 }

@@ -19,6 +19,11 @@ namespace NetClientLib
             userDefinedVariableChoices[name] = choices;
         }
 
+        public void SetUserDefinedVariableValue(string name, string value)
+        {
+            userDefinedVariables[name] = value;
+        }
+
         public void SetUserDefinedVariableSubscription(string name, bool subscribe)
         {
             if (subscribe) userDefinedVariableSubscriptions.Add(name);
@@ -49,6 +54,48 @@ namespace NetClientLib
         public void changeLogElement(int id, string logElementXml)
         {
             ChangedLogElements[id] = logElementXml;
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    /// <summary>Reports the end of a file transfer: the file, the caller's data and whether it succeeded.</summary>
+    public delegate void FileTransferCompleted(string file, object data, bool success);
+
+    public partial class NetClientManager
+    {
+        /// <summary>Uploads a file to the session folder of the server and reports the outcome.</summary>
+        public void uploadFile(string localPath, string remotePath, FileTransferCompleted completed, object data)
+        {
+            completed?.Invoke(localPath, data, uploadFileAndWait(localPath, remotePath));
+        }
+
+        /// <summary>Downloads a file of the session folder and reports the outcome.</summary>
+        public void downloadFile(string remotePath, string localPath, FileTransferCompleted completed, object data)
+        {
+            completed?.Invoke(localPath, data, downloadFileAndWait(remotePath, localPath));
+        }
+
+        /// <summary>
+        /// The files of the server under a folder ("{Session}" is the session folder, so "{Session}..\X" is the
+        /// server's X) whose names match the pattern, by path relative to the server root.
+        /// </summary>
+        public string[] getFilesInDirectory(string folder, bool recursive, string pattern)
+        {
+            string root = folder.Replace("{Session}..\\", "").Replace("{Session}", "CurrentSession").TrimEnd('\\') + "\\";
+            var regex = new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var found = new List<string>();
+            foreach (string file in serverFiles.Keys)
+            {
+                string f = file.Replace('/', '\\');
+                if (!f.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                string rest = f.Substring(root.Length);
+                if ((recursive || !rest.Contains("\\")) && regex.IsMatch(System.IO.Path.GetFileName(rest)))
+                    found.Add(file);
+            }
+            return found.ToArray();
         }
     }
 }

@@ -5,6 +5,14 @@ using System.Collections.Generic;
 
 namespace NetDataLib
 {
+    public static partial class Log
+    {
+        public static void Error(string message)
+        {
+            System.Diagnostics.Trace.WriteLine("ERROR " + message);
+        }
+    }
+
     public partial class ClientWarningManager
     {
         public readonly WarningBehaviours warningBehaviours = new WarningBehaviours();

@@ -7,7 +7,7 @@ using System.Diagnostics;
 
 namespace NetDataLib
 {
-    public static class Log
+    public static partial class Log
     {
         public static void Info(string message)
         {

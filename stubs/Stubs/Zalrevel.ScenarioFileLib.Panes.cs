@@ -84,3 +84,60 @@ namespace Zalrevel.ScenarioFileLib
         public HandlersType Handlers { get; set; }
     }
 }
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public class InputDialogButtonsType
+    {
+        [XmlElement("Text")] public System.Collections.Generic.List<string> TextCol { get; set; } = new System.Collections.Generic.List<string>();
+    }
+
+    public class ReporterRoleIdsType
+    {
+        [XmlElement("ReporterRoleId")] public System.Collections.Generic.List<uint> ReporterRoleIdCol { get; set; } = new System.Collections.Generic.List<uint>();
+    }
+
+    /// <summary>
+    /// A dialog the running scenario shows to the instructor (and/or the patient monitor):
+    /// <c>&lt;InputDialog DialogName=".." ShowOnInstructorClient="true"&gt;&lt;Title&gt;..&lt;/Title&gt;&lt;Content&gt;..&lt;/Content&gt;
+    /// &lt;Buttons&gt;&lt;Text&gt;OK&lt;/Text&gt;&lt;/Buttons&gt;&lt;/InputDialog&gt;</c>.
+    /// </summary>
+    [XmlRoot("InputDialog")]
+    public class InputDialogType
+    {
+        [XmlAttribute] public string DialogName { get; set; }
+        [XmlAttribute] public bool AllowMultipleRegistrators { get; set; }
+        [XmlAttribute] public bool ContentIsHtml { get; set; }
+        [XmlAttribute] public bool ShowOnPM { get; set; }
+        [XmlAttribute] public bool ShowOnInstructorClient { get; set; }
+        [XmlAttribute] public bool UseTextInput { get; set; }
+        [XmlAttribute] public uint ColorIndex { get; set; }
+        [XmlIgnore] public bool ColorIndexSpecified { get; set; }
+        [XmlIgnore] public bool IsValidColorIndex => ColorIndexSpecified;
+        [XmlAttribute] public string MediaFileName { get; set; }
+        [XmlIgnore] public bool IsValidMediaFileName => MediaFileName != null;
+        [XmlAttribute] public uint MediaHeight { get; set; }
+        [XmlIgnore] public bool MediaHeightSpecified { get; set; }
+        [XmlIgnore] public bool IsValidMediaHeight => MediaHeightSpecified;
+        [XmlAttribute] public uint MediaWidth { get; set; }
+        [XmlIgnore] public bool MediaWidthSpecified { get; set; }
+        [XmlIgnore] public bool IsValidMediaWidth => MediaWidthSpecified;
+        [XmlAttribute] public bool PauseWhileShown { get; set; }
+        [XmlIgnore] public bool PauseWhileShownSpecified { get; set; }
+        [XmlIgnore] public bool IsValidPauseWhileShown => PauseWhileShownSpecified;
+        public TranslatableStringType Title { get; set; }
+        public TranslatableStringType Content { get; set; }
+        public InputDialogButtonsType Buttons { get; set; }
+        public ReporterRoleIdsType ReporterRoleIds { get; set; }
+
+        public void FromXml(string xml)
+        {
+            InputDialogType read;
+            using (var reader = new System.IO.StringReader(xml))
+                read = (InputDialogType)new XmlSerializer(typeof(InputDialogType)).Deserialize(reader);
+            foreach (var p in typeof(InputDialogType).GetProperties())
+                if (p.CanWrite)
+                    p.SetValue(this, p.GetValue(read));
+        }
+    }
+}

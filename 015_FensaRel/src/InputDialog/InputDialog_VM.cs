@@ -11,6 +11,7 @@ using Lleap.Ui.Base.Bases;
 using CommonResourcesWPF;
 using Lleap.Sapi.Lib.BufferExchangingInterface;
 using NetParamLibCS;
+using Translator = SapsCommonResources.Translator;
 using NetClientLib;
 using SapsCommonResources;
 using Lleap.Ui.Base.Tools;
@@ -430,7 +431,7 @@ namespace FensaRel.InputDialog
 
         private static string ParameterListName = SessionManager.GetApplicationParameterListName("CL");
 
-        public bool isPM = SessionManager.isPatientMonitor();
+        public bool isPM = SessionManager.get().isPatientMonitor();
         IDialog dialog = null;
         public Point PM_Pos = new Point();
         public Size PM_Size = new Size();

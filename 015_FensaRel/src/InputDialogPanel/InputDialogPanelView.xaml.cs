@@ -23,6 +23,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using UnifiedLogLib;
 using FensaRel.InputDialog;
+using ObsaVex;
 
 namespace FensaRel.InputDialogPanel
 {

@@ -13,6 +13,7 @@ using Lleap.Ui.Base.Bases;
 using Lleap.Ui.Base.Tools;
 using NetClientLib;
 using NetParamLibCS;
+using Translator = SapsCommonResources.Translator;
 
 namespace FensaRel.InstructorInfo
 {

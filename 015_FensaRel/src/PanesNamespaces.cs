@@ -1,0 +1,7 @@
+// Namespaces that files of the session and scenario panes import and take nothing from; a namespace needs a type
+// to exist in the assembly.
+namespace FensaRel.HardwareStatus { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.EventViews.LogicControls { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.ViewModels { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.ButtonPopup.Alphanumeric_PopupButton { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.Resource { internal static class PanesNamespaceMarker { } }

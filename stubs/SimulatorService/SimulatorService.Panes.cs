@@ -1,0 +1,22 @@
+// Stand-in for SimulatorService (compiled into FensaRel): namespaces FensaRel's input-dialog panel imports and
+// takes nothing from (issue 10). Plain stand-in: each holds one empty internal class.
+namespace SimulatorService.DataClasses
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace SimulatorService.SimulatorChanges
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace SimulatorService.Tools
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
