@@ -5,3 +5,7 @@ namespace FensaRel.EventViews.LogicControls { internal static class PanesNamespa
 namespace FensaRel.ViewModels { internal static class PanesNamespaceMarker { } }
 namespace FensaRel.ButtonPopup.Alphanumeric_PopupButton { internal static class PanesNamespaceMarker { } }
 namespace FensaRel.Resource { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.Common { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.ThemeView.Util { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.ThemeView.Validations { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.UserControls.ViewModels { internal static class PanesNamespaceMarker { } }

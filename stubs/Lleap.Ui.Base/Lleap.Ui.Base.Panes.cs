@@ -13,3 +13,10 @@ namespace Lleap.Ui.Base.Bases.Logic
     {
     }
 }
+
+namespace Lleap.Ui.Base.Bases.ViewModels
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -1,5 +1,6 @@
 // Stand-in for outside libraries FensaRel's session and scenario panes import and take nothing from (issue 10):
-// CommonResourcesWPF, Lleap.Sapi, UnifiedLogLib, OwconDefinition, SimulatorCloudWPF, NetClientConnectionLib,
+// CommonResourcesWPF, Lleap.Sapi, UnifiedLogLib, OwconDefinition, SimulatorCloudWPF, NetClientConnectionLib, UserControlsWPF,
+// Zalrevel.ScenarioFileLib.Validation, Lleap.EventHub.Abstractions,
 // Zalrevel.ValidationLib and LiquidTechnologies.Runtime.QuickXml. Plain stand-in: a namespace needs a type to
 // exist in the assembly, so each holds one empty internal class.
 namespace CommonResourcesWPF { internal static class NamespaceMarker { } }
@@ -10,3 +11,6 @@ namespace SimulatorCloudWPF.CloudHelpers { internal static class NamespaceMarker
 namespace NetClientConnectionLib { internal static class NamespaceMarker { } }
 namespace Zalrevel.ValidationLib { internal static class NamespaceMarker { } }
 namespace LiquidTechnologies.Runtime.QuickXml { internal static class NamespaceMarker { } }
+namespace UserControlsWPF.ViewModels { internal static class NamespaceMarker { } }
+namespace Zalrevel.ScenarioFileLib.Validation { internal static class NamespaceMarker { } }
+namespace Lleap.EventHub.Abstractions { internal static class NamespaceMarker { } }

@@ -32,7 +32,7 @@ using System.Windows.Controls;
 using FensaRel.ThemeView.Validations;
 using NetClientLib;
 using System.Windows.Forms;
-using NetParamLibCS.ParameterTypes;
+using static NetParamLibCS.ParameterTypes;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
