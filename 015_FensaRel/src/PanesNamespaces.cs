@@ -9,3 +9,5 @@ namespace FensaRel.Common { internal static class PanesNamespaceMarker { } }
 namespace FensaRel.ThemeView.Util { internal static class PanesNamespaceMarker { } }
 namespace FensaRel.ThemeView.Validations { internal static class PanesNamespaceMarker { } }
 namespace FensaRel.UserControls.ViewModels { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.Help { internal static class PanesNamespaceMarker { } }
+namespace FensaRel.Utils.MessageBoxes { internal static class PanesNamespaceMarker { } }

@@ -11,6 +11,13 @@ namespace ElteNoPublic.Resources
     }
 }
 
+namespace ElteNoPublic.iOSMessages
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
 namespace ElteNoPublic.SimulatorDiscovery
 {
     internal static class NamespaceMarker

@@ -20,3 +20,17 @@ namespace Lleap.Ui.Base.Bases.ViewModels
     {
     }
 }
+
+namespace Lleap.Ui.Base.Helper
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Lleap.Ui.Base.Controls
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

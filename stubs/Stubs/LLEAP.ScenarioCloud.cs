@@ -67,6 +67,14 @@ namespace LLEAP.ScenarioCloud
 
 namespace LLEAP.ScenarioCloud.API_Dataformat
 {
+    /// <summary>A collection (bought package) of cloud scenarios.</summary>
+    public class CollectionSimplified
+    {
+        public string _id { get; set; }
+        public string name { get; set; }
+        public List<ScenarioSimplified> scenarios { get; set; } = new List<ScenarioSimplified>();
+    }
+
     /// <summary>A scenario of a cloud collection as the store lists it.</summary>
     public class ScenarioSimplified
     {

@@ -1,6 +1,6 @@
 // Stand-in for NetClientLib (the simulator link): members FensaRel's session and scenario panes call
-// (issue 10). Plain stand-in (server): user-defined variables are kept in memory by name; a test sets them
-// with SetUserDefinedVariable as the running scenario would.
+// (issue 10). Plain stand-in (server): the choices of a user-defined variable are kept in memory by name; a
+// test sets a variable and its choices with SetUserDefinedVariable as the running scenario would.
 using System;
 using System.Collections.Generic;
 
@@ -8,38 +8,19 @@ namespace NetClientLib
 {
     public partial class NetClientManager
     {
-        private readonly Dictionary<string, string> userDefinedVariables = new Dictionary<string, string>(StringComparer.Ordinal);
         private readonly Dictionary<string, string[]> userDefinedVariableChoices = new Dictionary<string, string[]>(StringComparer.Ordinal);
-        private readonly HashSet<string> userDefinedVariableSubscriptions = new HashSet<string>(StringComparer.Ordinal);
 
         /// <summary>Sets a user-defined variable of the running scenario, with its choices.</summary>
         public void SetUserDefinedVariable(string name, string value, params string[] choices)
         {
-            userDefinedVariables[name] = value;
+            SetUserDefinedVariableValue(name, value);
             userDefinedVariableChoices[name] = choices;
-        }
-
-        public void SetUserDefinedVariableValue(string name, string value)
-        {
-            userDefinedVariables[name] = value;
-        }
-
-        public void SetUserDefinedVariableSubscription(string name, bool subscribe)
-        {
-            if (subscribe) userDefinedVariableSubscriptions.Add(name);
-            else userDefinedVariableSubscriptions.Remove(name);
         }
 
         public string[] GetUserDefinedVariableChoices(string name)
         {
             string[] choices;
             return userDefinedVariableChoices.TryGetValue(name, out choices) ? choices : new string[0];
-        }
-
-        public string GetUserDefinedVariableValue(string name)
-        {
-            string value;
-            return userDefinedVariables.TryGetValue(name, out value) ? value : "";
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for NetRpcLib (the simulator link's remote-call data classes): the patient-state classes FensaRel's
-// theme view reads and writes (issue 10). Plain stand-in (server data): fields only.
+// theme view reads and writes, and the patient cases of the scenario list (issue 10). Plain stand-in (server
+// data): fields only.
 namespace NetRpcLib
 {
     /// <summary>One response value a patient state sets.</summary>
@@ -31,5 +32,19 @@ namespace NetRpcLib
         public string[] vocalSoundsPlayed = new string[0];
         public string[] trendsStarted = new string[0];
         public string[] handlersStarted = new string[0];
+    }
+
+    /// <summary>A patient case of the simulator's patient library.</summary>
+    public class PatientDescription
+    {
+        public string id;
+        public string name;
+        public string shortDescription;
+        public string group;
+        public string licenseDescription;
+        public string binaryFileName;
+        public string introduction;
+        public string generalLearningObjectives;
+        public string specificLearningObjectives;
     }
 }

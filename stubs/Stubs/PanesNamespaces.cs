@@ -1,6 +1,6 @@
 // Stand-in for outside libraries FensaRel's session and scenario panes import and take nothing from (issue 10):
 // CommonResourcesWPF, Lleap.Sapi, UnifiedLogLib, OwconDefinition, SimulatorCloudWPF, NetClientConnectionLib, UserControlsWPF,
-// Zalrevel.ScenarioFileLib.Validation, Lleap.EventHub.Abstractions,
+// Zalrevel.ScenarioFileLib.Validation, Lleap.EventHub.Abstractions, LllConfigs.Api, LLEAP.ScenarioCloud.DataClasses,
 // Zalrevel.ValidationLib and LiquidTechnologies.Runtime.QuickXml. Plain stand-in: a namespace needs a type to
 // exist in the assembly, so each holds one empty internal class.
 namespace CommonResourcesWPF { internal static class NamespaceMarker { } }
@@ -14,3 +14,5 @@ namespace LiquidTechnologies.Runtime.QuickXml { internal static class NamespaceM
 namespace UserControlsWPF.ViewModels { internal static class NamespaceMarker { } }
 namespace Zalrevel.ScenarioFileLib.Validation { internal static class NamespaceMarker { } }
 namespace Lleap.EventHub.Abstractions { internal static class NamespaceMarker { } }
+namespace LllConfigs.Api { internal static class NamespaceMarker { } }
+namespace LLEAP.ScenarioCloud.DataClasses { internal static class NamespaceMarker { } }

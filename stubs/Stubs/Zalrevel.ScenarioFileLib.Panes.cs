@@ -12,7 +12,7 @@ namespace Zalrevel.ScenarioFileLib
     }
 
     /// <summary>The patient of a scenario package (the patient file).</summary>
-    public class ScenarioPatient
+    public partial class ScenarioPatient
     {
         public string Name { get; set; }
         public double Age { get; set; }
@@ -139,5 +139,112 @@ namespace Zalrevel.ScenarioFileLib
                 if (p.CanWrite)
                     p.SetValue(this, p.GetValue(read));
         }
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public class NamesType
+    {
+        [XmlElement("Name")] public System.Collections.Generic.List<string> NameCol { get; set; } = new System.Collections.Generic.List<string>();
+    }
+
+    public class LearningObjectivesType
+    {
+        [XmlElement("LearningObjective")] public System.Collections.Generic.List<TranslatableStringType> LearningObjectiveCol { get; set; } = new System.Collections.Generic.List<TranslatableStringType>();
+    }
+
+    public class ZalrevelEquipmentType
+    {
+        [XmlElement("ZalrevelEquipmentNeeded")] public System.Collections.Generic.List<string> ZalrevelEquipmentNeededCol { get; set; } = new System.Collections.Generic.List<string>();
+    }
+
+    public class EquipmentCheckListType
+    {
+        [XmlElement("EquipmentNeeded")] public System.Collections.Generic.List<TranslatableStringType> EquipmentNeededCol { get; set; } = new System.Collections.Generic.List<TranslatableStringType>();
+    }
+
+    public class UsedRolesType
+    {
+        [XmlElement("Role")] public System.Collections.Generic.List<TranslatableStringType> RoleCol { get; set; } = new System.Collections.Generic.List<TranslatableStringType>();
+    }
+
+    public class ReporterRoleType
+    {
+        public TranslatableStringType Name { get; set; }
+    }
+
+    public class ReporterRolesType
+    {
+        [XmlElement("ReporterRole")] public System.Collections.Generic.List<ReporterRoleType> ReporterRoleCol { get; set; } = new System.Collections.Generic.List<ReporterRoleType>();
+    }
+
+    /// <summary>
+    /// The scenario information the scenario panes read. These elements are read from the document's other
+    /// elements (Other), so that reading and writing the document (ToXmlFile) keeps them as they were.
+    /// </summary>
+    public partial class ScenarioInfo
+    {
+        static readonly System.Collections.Generic.Dictionary<string, XmlSerializer> serializers = new System.Collections.Generic.Dictionary<string, XmlSerializer>();
+
+        System.Xml.XmlElement Element(string name)
+        {
+            if (Other != null)
+                foreach (System.Xml.XmlElement e in Other)
+                    if (e.LocalName == name)
+                        return e;
+            return null;
+        }
+
+        string Text(string name) => Element(name)?.InnerText;
+
+        T Read<T>(string name) where T : class
+        {
+            System.Xml.XmlElement e = Element(name);
+            if (e == null)
+                return null;
+            XmlSerializer s;
+            lock (serializers)
+                if (!serializers.TryGetValue(typeof(T).FullName + "/" + name, out s))
+                    serializers[typeof(T).FullName + "/" + name] = s = new XmlSerializer(typeof(T), new XmlRootAttribute(name));
+            return (T)s.Deserialize(new System.Xml.XmlNodeReader(e));
+        }
+
+        [XmlIgnore] public string TargetedManikin => Text("TargetedManikin") ?? "";
+        [XmlIgnore] public NamesType AllowedManikins => Read<NamesType>("AllowedManikins");
+        [XmlIgnore] public string ScenarioType => Text("ScenarioType") ?? "";
+        [XmlIgnore] public TranslatableStringType ShortDescription => Read<TranslatableStringType>("ShortDescription");
+        [XmlIgnore] public LearningObjectivesType LearningObjectives => Read<LearningObjectivesType>("LearningObjectives");
+        [XmlIgnore] public SingleValueResponsesType Configurations => Read<SingleValueResponsesType>("Configurations");
+        [XmlIgnore] public ZalrevelEquipmentType ZalrevelEquipment => Read<ZalrevelEquipmentType>("ZalrevelEquipment");
+        [XmlIgnore] public EquipmentCheckListType EquipmentCheckList => Read<EquipmentCheckListType>("EquipmentCheckList");
+        [XmlIgnore] public UsedRolesType UsedRoles => Read<UsedRolesType>("UsedRoles");
+        [XmlIgnore] public ReporterRolesType ReporterRoles => Read<ReporterRolesType>("ReporterRoles");
+        [XmlIgnore] public int MinimumExecuterVersion => int.TryParse(Text("MinimumExecuterVersion"), out int v) ? v : 0;
+        [XmlIgnore] public bool IsValidEstimatedMinutesToRun => Element("EstimatedMinutesToRun") != null;
+        [XmlIgnore] public string EstimatedMinutesToRun => Text("EstimatedMinutesToRun");
+        [XmlIgnore] public string EditorVersion => Text("EditorVersion");
+        [XmlIgnore] public bool IsValidAuthor => Element("Author") != null;
+        [XmlIgnore] public string Author => Text("Author");
+        [XmlIgnore] public bool IsValidVersion => Element("Version") != null;
+        [XmlIgnore] public string Version => Text("Version");
+        [XmlIgnore] public string DefaultLanguage => Text("DefaultLanguage");
+        [XmlIgnore] public System.Collections.Generic.List<string> AlternativeLanguageCol
+        {
+            get
+            {
+                var languages = new System.Collections.Generic.List<string>();
+                if (Other != null)
+                    foreach (System.Xml.XmlElement e in Other)
+                        if (e.LocalName == "AlternativeLanguage")
+                            languages.Add(e.InnerText);
+                return languages;
+            }
+        }
+    }
+
+    public partial class ScenarioPatient
+    {
+        public string PictureFile { get; set; }
     }
 }

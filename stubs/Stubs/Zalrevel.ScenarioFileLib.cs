@@ -868,7 +868,7 @@ namespace Zalrevel.ScenarioFileLib
     }
 
     [XmlRoot("ScenarioInfo")]
-    public class ScenarioInfo
+    public partial class ScenarioInfo
     {
         public SingleValueResponsesType VitalSigns { get; set; }
         [XmlAnyElement] public XmlElement[] Other { get; set; }

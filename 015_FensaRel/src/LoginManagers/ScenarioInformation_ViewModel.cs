@@ -14,7 +14,6 @@ using System.ComponentModel;
 
 using Zalrevel.ScenarioFile;
 using Zalrevel.ScenarioFileLib;
-using Zalrevel.ManikinCapabilities;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 using ElteNoPublic.Tools;
