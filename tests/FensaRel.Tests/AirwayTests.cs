@@ -139,6 +139,21 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void RespRate_StampsEachBandOnlyWhenEnteringIt()
+        {
+            var rate = (ParameterVariableDouble)Mirror("respRate");
+            rate.paramValue = 50;
+            System.DateTime enteredHigh = manager.LastHighRespRateTime;
+            Assert.That(enteredHigh, Is.GreaterThanOrEqualTo(manager.LastLowRespRateTime));
+
+            System.Threading.Thread.Sleep(20);
+            rate.paramValue = 60;
+            Assert.That(manager.LastHighRespRateTime, Is.EqualTo(enteredHigh), "still high: the entry time stays");
+            rate.paramValue = 12;
+            Assert.That(manager.LastLowRespRateTime, Is.GreaterThan(enteredHigh));
+        }
+
+        [Test]
         public void Presets_TriggerGoesToTheServerAndComesBackAsItsEvent()
         {
             int cantIntubate = 0, cantVentilate = 0;
