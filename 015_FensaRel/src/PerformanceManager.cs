@@ -2,6 +2,7 @@
 
 using Zalrevel.ManikinCapabilitiesHelper;
 using ElteNoPublic.Tools;
+using Log = ElteNoPublic.Tools.Log;
 
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
