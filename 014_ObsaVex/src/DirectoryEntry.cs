@@ -7,7 +7,7 @@ namespace ObsaVex
     /// One node of a case list (see FolderManager.GetCases): a scenario file, a shortcut, or a
     /// folder whose entries are in next.
     /// </summary>
-    public class DirectoryEntry
+    public partial class DirectoryEntry
     {
         public string path = "";
         public string relativePath = "";

@@ -10,3 +10,23 @@ namespace SapsCommonResources
         }
     }
 }
+
+namespace SapsCommonResources
+{
+    public static partial class Translator
+    {
+        public static string patientNameTranslate(string name) => name;
+        public static string patientShortDescriptionTranslate(string description) => description;
+        public static string patientGroupTranslate(string group) => group;
+    }
+}
+
+namespace SapsCommonResources
+{
+    public static partial class Translator
+    {
+        public static string patientIntroductionTranslate(string text) => text;
+        public static string patientGeneralLearningObjectivesTranslate(string text) => text;
+        public static string patientSpecificLearningObjectivesTranslate(string text) => text;
+    }
+}

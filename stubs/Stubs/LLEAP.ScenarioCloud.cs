@@ -1,6 +1,7 @@
 // Stand-in for LLEAP.ScenarioCloud, the maker's cloud scenario store (login, sync, licences, downloaded content):
-// a plain stand-in for the cloud. Nobody is logged in and no scenario is licensed; no content is synchronised,
-// so the store knows only the scenarios a test adds with AddLocalScenario, as a sync would have left them.
+// a plain stand-in for the cloud. Nobody is logged in and no scenario is licensed unless a test's own call licenses
+// it (AddLicense); no content is synchronised, so the store knows only the scenarios a test adds with
+// AddLocalScenario, as a sync would have left them. The manager is also the licence checker for patient cases.
 // Working replacement (logic) for the local content: each scenario has a folder under ContentFolder named by
 // its id, holding its files and SupportMaterial.json, which ScenarioSupportMaterial reads (Newtonsoft.Json).
 // Texts in that file are objects by culture ({"en": "..", "de-DE": ".."}); a block text is a list of blocks
@@ -17,13 +18,89 @@ using Newtonsoft.Json;
 
 namespace LLEAP.ScenarioCloud
 {
-    public class ScenarioCloudManager
+    public class ScenarioCloudManager : Simbox.Client.ILicenseChecker
     {
         static readonly ScenarioCloudManager instance = new ScenarioCloudManager();
 
         public static ScenarioCloudManager Get() => instance;
 
         readonly List<ScenarioSimplified> localScenarios = new List<ScenarioSimplified>();
+        readonly HashSet<string> licensed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Licenses a scenario id, scenario file or patient case, as a bought subscription would (a test's own call).</summary>
+        public void AddLicense(string scenarioIdOrFile)
+        {
+            licensed.Add(scenarioIdOrFile);
+        }
+
+        /// <summary>The cloud cannot be reached: nobody is logged in.</summary>
+        public bool IsLoggedIn => false;
+
+        public bool _SyncInProgress { get; private set; }
+
+        public bool StartedApplicationFromScenarioCloud { get; set; }
+
+        public DateTime LastSynched { get; private set; }
+
+        public LoginData _LoginData { get; } = new LoginData();
+
+        public string GetUserDisplayName() => _LoginData.SignInName;
+
+        public void UpdateLoginInformationAndSubscription(bool refresh)
+        {
+        }
+
+        /// <summary>The login window cannot reach the cloud, so the user stays logged out.</summary>
+        public void Login()
+        {
+        }
+
+        /// <summary>The login panel would be placed in the given panel; the cloud is not reachable, so only loaded is told.</summary>
+        public void AttachLoginUIToPanel(object panel, Action<object> loggedIn, Action loaded)
+        {
+            loaded?.Invoke();
+        }
+
+        /// <summary>Reminder windows appear only for a logged-in user.</summary>
+        public void CheckNagWindows(Action<Action<int>, Action> syncWithProgress)
+        {
+        }
+
+        /// <summary>There is nothing to fetch: the sync reports completion at once.</summary>
+        public void Sync(Action<SyncProgress> progress)
+        {
+            _SyncInProgress = true;
+            progress?.Invoke(new SyncProgress { TotalProgressPercent = 100 });
+            _SyncInProgress = false;
+            LastSynched = DateTime.Now;
+        }
+
+        public void ReloadLocalData()
+        {
+        }
+
+        /// <summary>Scenarios an organisation forces on this computer: none.</summary>
+        public List<string> GetForcedScenarioFiles() => new List<string>();
+
+        /// <summary>The collections of the logged-in user: none, as nobody is logged in.</summary>
+        public CollectionList GetCollections() => new CollectionList();
+
+        /// <summary>The downloaded scenario file of a cloud scenario, or null when it is not downloaded.</summary>
+        public string FindScenarioFile(ScenarioSimplified scenario)
+        {
+            string folder = _ContentManager.GetScenarioFolder(scenario);
+            if (!Directory.Exists(folder))
+                return null;
+            return Directory.GetFiles(folder, "*.scx").FirstOrDefault();
+        }
+
+        /// <summary>The patient case id a cloud scenario file starts: none here.</summary>
+        public string FindPatientByFile(string scenarioFile) => null;
+
+        public bool IsLicenseValidForScenario(ScenarioSimplified scenario) => scenario != null && licensed.Contains(scenario._id);
+
+        /// <summary>Licence checker for patient cases and scenario files: only what a test licensed.</summary>
+        public bool IsLicenseValid(string fileOrId) => fileOrId != null && licensed.Contains(fileOrId);
 
         /// <summary>The downloaded content on this computer.</summary>
         public ContentManager _ContentManager { get; } = new ContentManager();
@@ -44,12 +121,27 @@ namespace LLEAP.ScenarioCloud
         }
     }
 
+    public class LoginData
+    {
+        public string SignInName { get; set; }
+    }
+
+    public class SyncProgress
+    {
+        public int TotalProgressPercent { get; set; }
+    }
+
+    public class CollectionList
+    {
+        public List<CollectionSimplified> Collections { get; } = new List<CollectionSimplified>();
+    }
+
     /// <summary>Where downloaded scenarios and their support material lie.</summary>
     public class ContentManager
     {
         public string ContentFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ScenarioCloud", "Content");
 
-        public string GetScenarioFolder(ScenarioSimplified scenario) => Path.Combine(ContentFolder, scenario.id);
+        public string GetScenarioFolder(ScenarioSimplified scenario) => Path.Combine(ContentFolder, scenario._id);
 
         public string GetScenarioFile(ScenarioSimplified scenario, string fileName) => Path.Combine(GetScenarioFolder(scenario), fileName);
 
@@ -61,6 +153,11 @@ namespace LLEAP.ScenarioCloud
         public static void Error(string message, string details)
         {
             Trace.WriteLine("ERROR " + message + ": " + details);
+        }
+
+        public static void Info(string message)
+        {
+            Trace.WriteLine("INFO " + message);
         }
     }
 }
@@ -78,8 +175,14 @@ namespace LLEAP.ScenarioCloud.API_Dataformat
     /// <summary>A scenario of a cloud collection as the store lists it.</summary>
     public class ScenarioSimplified
     {
-        public string id { get; set; }
-        public string name { get; set; }
+        public string _id { get; set; }
+        public LocalString name { get; set; }
+        /// <summary>End of the subscription that gives the scenario; null when it does not end.</summary>
+        public string scenarioEndDate { get; set; }
+        /// <summary>Days left until scenarioEndDate (negative once it has passed).</summary>
+        public int noOfDays { get; set; }
+        /// <summary>Set when a newer version of the scenario replaces this one.</summary>
+        public string latestVersion { get; set; }
     }
 
     /// <summary>A text in several languages.</summary>

@@ -80,3 +80,17 @@ namespace NetClientLib
         }
     }
 }
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        /// <summary>The patient cases of the simulator's patient library, as a test puts them there.</summary>
+        public readonly List<NetRpcLib.PatientDescription> PatientLibrary = new List<NetRpcLib.PatientDescription>();
+
+        public NetRpcLib.PatientDescription[] getPatients()
+        {
+            return PatientLibrary.ToArray();
+        }
+    }
+}

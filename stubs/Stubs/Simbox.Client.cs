@@ -27,7 +27,7 @@ namespace Simbox.Client
         public string guid;
     }
 
-    public static class SimboxManager
+    public static partial class SimboxManager
     {
         /// <summary>Set up by a test: path of a SimStore scenario and its stored comment.</summary>
         public static readonly Dictionary<string, string> SimStoreScenarios = new Dictionary<string, string>();

@@ -39,3 +39,12 @@ namespace UnifiedTranslation
         public static string AGT_LabelUsed { get; set; }
     }
 }
+
+namespace UnifiedTranslation
+{
+    public static partial class Translator
+    {
+        /// <summary>The text of a key: here the key itself.</summary>
+        public static string Translate(string key) => key;
+    }
+}

@@ -19,7 +19,7 @@ namespace FensaRel.Tests
             content = Path.Combine(Path.GetTempPath(), "sm-" + Path.GetRandomFileName());
             ScenarioCloudManager.Get()._ContentManager.ContentFolder = content;
             string id = Path.GetRandomFileName();
-            ScenarioCloudManager.Get().AddLocalScenario(new ScenarioSimplified { id = id });
+            ScenarioCloudManager.Get().AddLocalScenario(new ScenarioSimplified { _id = id });
             Directory.CreateDirectory(Path.Combine(content, id));
             scenarioFile = Path.Combine(content, id, "scenario.scx");
         }

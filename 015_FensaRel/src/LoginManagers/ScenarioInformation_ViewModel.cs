@@ -17,6 +17,7 @@ using Zalrevel.ScenarioFileLib;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 using ElteNoPublic.Tools;
+using Log = ElteNoPublic.Tools.Log;
 using FensaRel.Framework;
 using FensaRel.ManikinUtils;
 
@@ -416,7 +417,7 @@ namespace FensaRel.LoginManagers {
           catch (Exception x)
           {
               Log.Error(x, "Error opening SimDesigner");
-              System.Windows.MessageBox.Show(Properties.Resources.Error_SimDesignerOpenFailed, Properties.Resources.Error_SimDesignerOpenFailedTitle, MessageBoxButton.OK);
+              System.Windows.MessageBox.Show(Properties.Resources.Error_SimDesignerOpenFailed, Properties.Resources.Error_SimDesignerOpenFailedTitle, System.Windows.MessageBoxButton.OK);
           }
         }
 

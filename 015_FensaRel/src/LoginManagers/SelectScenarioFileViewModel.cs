@@ -4,6 +4,8 @@ using LLEAP.ScenarioCloud;
 using Microsoft.Win32;
 using NetClientLib;
 using NetDataLib;
+using Log = ElteNoPublic.Tools.Log;
+using Translator = SapsCommonResources.Translator;
 using NetParamLibCS;
 using NetRpcLib;
 using SapsCommonResources;
