@@ -4,6 +4,15 @@
 using System;
 using System.Collections.Generic;
 
+namespace ElteNoPublic.Tools
+{
+    public static partial class Log
+    {
+        /// <summary>An exception logged as information (a failure the code carries on after).</summary>
+        public static void Info(Exception exception, string message, params object[] args) => Write("INFO", exception, message, args);
+    }
+}
+
 namespace ElteNoPublic.Resources
 {
     internal static class NamespaceMarker

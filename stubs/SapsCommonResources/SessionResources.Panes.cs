@@ -71,6 +71,12 @@ namespace SapsCommonResources
         }
 
         /// <summary>A response's text: its id.</summary>
+        public bool TranslateResponse(string responseId, ref string text)
+        {
+            return TranslateResponse(responseId, false, ref text);
+        }
+
+        /// <summary>A response's text: its id.</summary>
         public bool TranslateResponse(string responseId, bool showKeyOnMissing, ref string text)
         {
             text = responseId;

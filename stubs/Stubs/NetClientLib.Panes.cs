@@ -94,3 +94,91 @@ namespace NetClientLib
         }
     }
 }
+
+namespace NetClientLib
+{
+    /// <summary>
+    /// The patient states of the running theme, kept by the server stand-in in their order: a state is created
+    /// with a new id (from 1), updated, moved, deleted, made active, or set to wait for shocks.
+    /// </summary>
+    public partial class NetClientManager
+    {
+        private readonly List<NetRpcLib.ExtendedStateInfo> themeStates = new List<NetRpcLib.ExtendedStateInfo>();
+        private int lastStateId;
+
+        public NetRpcLib.StateInfo[] GetAvailableStates()
+        {
+            lock (themeStates)
+                return themeStates.ConvertAll(s => new NetRpcLib.StateInfo { id = s.id, displayName = s.displayName, description = s.description, isActive = s.isActive }).ToArray();
+        }
+
+        /// <summary>The state of this id with its values; null when there is none.</summary>
+        public NetRpcLib.ExtendedStateInfo GetResponsesInState(int id)
+        {
+            lock (themeStates)
+                return themeStates.Find(s => s.id == id);
+        }
+
+        /// <summary>Adds an empty state of this name; its id (0 when the server is not reached).</summary>
+        public int CreateState(string name, string language)
+        {
+            if (!ServerConnectionOk)
+                return 0;
+            lock (themeStates)
+            {
+                var state = new NetRpcLib.ExtendedStateInfo { id = ++lastStateId, displayName = name, description = "" };
+                themeStates.Add(state);
+                return state.id;
+            }
+        }
+
+        public void UpdateState(NetRpcLib.ExtendedStateInfo state, string language)
+        {
+            lock (themeStates)
+            {
+                int index = themeStates.FindIndex(s => s.id == state.id);
+                if (index >= 0)
+                    themeStates[index] = state;
+            }
+        }
+
+        public void DeleteState(int id)
+        {
+            lock (themeStates)
+                themeStates.RemoveAll(s => s.id == id);
+        }
+
+        /// <summary>Moves the state to this position of the list (0 is the initial state).</summary>
+        public void MoveState(int id, int index)
+        {
+            lock (themeStates)
+            {
+                var state = themeStates.Find(s => s.id == id);
+                if (state == null)
+                    return;
+                themeStates.Remove(state);
+                themeStates.Insert(Math.Max(0, Math.Min(index, themeStates.Count)), state);
+            }
+        }
+
+        /// <summary>Makes the state the active one, reached over the transition time with the given curve.</summary>
+        public void SetActiveState(int id, int transitionSeconds, string transitionType)
+        {
+            lock (themeStates)
+                foreach (var state in themeStates)
+                    state.isActive = state.id == id;
+        }
+
+        public void SetWaitingForShocksState(int id, int nrShocks, int shockThreshold)
+        {
+            lock (themeStates)
+            {
+                var state = themeStates.Find(s => s.id == id);
+                if (state == null)
+                    return;
+                state.defaultNrShocksToEnterState = nrShocks;
+                state.defaultShockThreshold = shockThreshold;
+            }
+        }
+    }
+}

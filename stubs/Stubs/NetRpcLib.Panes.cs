@@ -47,4 +47,13 @@ namespace NetRpcLib
         public string generalLearningObjectives;
         public string specificLearningObjectives;
     }
+
+    /// <summary>A patient state of the running theme, as the state list shows it.</summary>
+    public class StateInfo
+    {
+        public int id;
+        public string displayName;
+        public string description;
+        public bool isActive;
+    }
 }

@@ -75,10 +75,10 @@ namespace FensaRel.LoginManagers
             InitializeCommands(closeAction);
 
             this.updateScenariosTimer = new System.Timers.Timer();
-            // Cloud state is polled every 10 seconds (10000 ms); it must be started elsewhere, as
-            // this constructor never starts it.
+            // Cloud state is polled every 10 seconds (10000 ms), from the start.
             this.updateScenariosTimer.Interval = 10000;
             this.updateScenariosTimer.Elapsed += UpdateScenariosTimer_Elapsed;
+            this.updateScenariosTimer.Start();
 
             SelectScenarioPersistedData selectScenarioPersistedData = this.scenarioListView.InitializeList(isScenarioMode, isForcedScenarioMode);
             this.defaultBrowseFolder = selectScenarioPersistedData.DefaultBrowseFolder;

@@ -9,6 +9,7 @@ using NetDataLib;
 using Lleap.EventHub.Abstractions;
 using NetParamLibCS;
 using ElteNoPublic.Tools;
+using Log = ElteNoPublic.Tools.Log;
 using Zalrevel.ScenarioFileLib;
 using ObsaVex;
 using System.Linq.Expressions;
@@ -1018,16 +1019,16 @@ namespace FensaRel.ThemeView
                             }
                             ParameterSettingInfo setting = valueMap[response];
                             string rawValue = setting.value;
-                            string value = TranslateResponseValueWithProfiledUnits(response, manikin, rawValue);
+                            string valueText = TranslateResponseValueWithProfiledUnits(response, manikin, rawValue);
                             // The remainder uses "> 13" while combined rows use "< 13", so exactly
                             // 13 characters goes to the long list here and the short list there.
-                            if (translation.Length + value.Length > 13)
+                            if (translation.Length + valueText.Length > 13)
                             {
-                                longItems.Add(new FrameItemInfo_VM(translation, value, setting.setDelaySeconds > 0, setting.setTrendDurationSeconds > 0, originalName, true));
+                                longItems.Add(new FrameItemInfo_VM(translation, valueText, setting.setDelaySeconds > 0, setting.setTrendDurationSeconds > 0, originalName, true));
                             }
                             else
                             {
-                                shortItems.Add(new FrameItemInfo_VM(translation, value, setting.setDelaySeconds > 0, setting.setTrendDurationSeconds > 0, originalName, false));
+                                shortItems.Add(new FrameItemInfo_VM(translation, valueText, setting.setDelaySeconds > 0, setting.setTrendDurationSeconds > 0, originalName, false));
                             }
                         }
 
@@ -1436,7 +1437,7 @@ namespace FensaRel.ThemeView
         {
             try
             {
-                string savedFilePath = SessionManager.get().saveCurrentThemeAs();
+                string savedFilePath = SessionManager.get().saveCurrentThemeAs(null);
                 if(!string.IsNullOrEmpty(savedFilePath) && SessionManager.get().IsOnTheFly)
                 {
                     string Name = System.IO.Path.GetFileNameWithoutExtension(savedFilePath);
