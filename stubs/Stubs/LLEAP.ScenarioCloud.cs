@@ -13,11 +13,29 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Windows.Input;
 using LLEAP.ScenarioCloud.API_Dataformat;
 using Newtonsoft.Json;
 
 namespace LLEAP.ScenarioCloud
 {
+    /// <summary>The plain delegate command FensaRel's blood-tank window borrows from this library.</summary>
+    public class RelayCommand : ICommand
+    {
+        private readonly Action<object> execute;
+
+        public RelayCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged { add { } remove { } }
+
+        public bool CanExecute(object parameter) { return true; }
+
+        public void Execute(object parameter) { execute(parameter); }
+    }
+
     public class ScenarioCloudManager : Simbox.Client.ILicenseChecker
     {
         static readonly ScenarioCloudManager instance = new ScenarioCloudManager();
@@ -150,15 +168,16 @@ namespace LLEAP.ScenarioCloud
 
     public static class Log
     {
+        public static void Info(string message)
+        {
+            Trace.WriteLine("INFO " + message);
+        }
+
         public static void Error(string message, string details)
         {
             Trace.WriteLine("ERROR " + message + ": " + details);
         }
 
-        public static void Info(string message)
-        {
-            Trace.WriteLine("INFO " + message);
-        }
     }
 }
 
