@@ -666,7 +666,7 @@ namespace FensaRel.EventViews
                         XAttribute phaseSchemaAttribute = eventsViewElement.Attribute("ColorSchema");
                         if (phaseSchemaAttribute != null && !string.IsNullOrEmpty(phaseSchemaAttribute.Value))
                         {
-                            phaseSchema.Equals(phaseSchemaAttribute.Value, StringComparison.CurrentCultureIgnoreCase);
+                            phaseSchema = phaseSchemaAttribute.Value;
 
                         }
                         string phaseIndex = "0";
