@@ -1,0 +1,21 @@
+// Stand-in for SapsCommonResources.Translator (outside resources): the forms FensaRel's session and
+// scenario panes call (issue 10). Plain stand-in: a key is its own text.
+namespace SapsCommonResources
+{
+    public static partial class Translator
+    {
+        public static string patientNameTranslate(string name) => name;
+        public static string patientShortDescriptionTranslate(string description) => description;
+        public static string patientGroupTranslate(string group) => group;
+    }
+}
+
+namespace SapsCommonResources
+{
+    public static partial class Translator
+    {
+        public static string patientIntroductionTranslate(string text) => text;
+        public static string patientGeneralLearningObjectivesTranslate(string text) => text;
+        public static string patientSpecificLearningObjectivesTranslate(string text) => text;
+    }
+}
