@@ -11,7 +11,7 @@ namespace ElteNoPublic.Tools
     {
     }
 
-    public static class Log
+    public static partial class Log
     {
         public static void Info(string message, params object[] args) => Write("INFO", null, message, args);
 
