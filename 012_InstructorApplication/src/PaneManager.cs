@@ -460,7 +460,7 @@ namespace InstructorApplication
             }
             AddBaseControl(themeControlPane, SessionModeEnum.Scenario);
 
-            StatePane statePane = new StatePane();
+            StatePane statePane = new StatePane(themeControlPane);
             statePane.RestrictManikin(ManikinNameEnum.SimBaby, false);
             statePane.RestrictManikin(ManikinNameEnum.SimMan3G, false);
             AddBaseControl(statePane, SessionModeEnum.Scenario);

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using ObsaVex;
 using ElteNoPublic.Base.Forms;
 using Lleap.EventHub.Handler.Services;
+using LleapEventHubHandler = Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 
 namespace InstructorApplication.Dialogs
 {

@@ -5,6 +5,7 @@ using Zalrevel.Startup;
 using ElteNoPublic.Base.Windows;
 using ObsaVex;
 using Lleap.EventHub.Handler.Services;
+using LleapEventHubHandler = Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 using NetParamLibCS;
 using System.ComponentModel;
 using System.Diagnostics;
