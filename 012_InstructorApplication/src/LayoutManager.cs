@@ -1,5 +1,6 @@
 using ElteNoPublic.Tools;
 using NetDataLib;
+using Log = ElteNoPublic.Tools.Log;
 using NetRpcLib.Wcf;
 using System;
 using System.Collections.Generic;

@@ -796,7 +796,7 @@ namespace InstructorApplication
 
                 StartupLib.SetReconnectDelegates(ConnectionLost, ConnectionRestored);
                 
-                Tools.SetOnRestartDelegate(OnRestart);
+                ElteNoPublic.Tools.Tools.SetOnRestartDelegate(OnRestart);
 
                 StartupLib.StartParameterUpdate(10);
 
@@ -1218,7 +1218,7 @@ namespace InstructorApplication
                     var zipTarget = Path.Combine(autoSaveFolder, sessionTime + "_" + name + ".ssx");
                     if (File.Exists(zipTarget))
                         File.Delete(zipTarget);
-                    ObsaVex.zipManager.get().zipFolder(downloadFolder, zipTarget);
+                    SapsMonitorNS.zipManager.get().zipFolder(downloadFolder, zipTarget);
 
                     if (IsMaster)
                     {
@@ -1861,7 +1861,7 @@ namespace InstructorApplication
         {
             try
             {
-                int numClients = GetConnectedClientsCount(NetDataLib.ClientType.CLIENT_IA);
+                int numClients = GetConnectedClientsCount(NetDataLib.ClientType.ctInstructorApplication);
 
                 if (numClients > 1)
                 {
@@ -1884,7 +1884,7 @@ namespace InstructorApplication
         {
             try
             {
-                int numClients = GetConnectedClientsCount(NetDataLib.ClientType.CLIENT_IA);
+                int numClients = GetConnectedClientsCount(NetDataLib.ClientType.ctInstructorApplication);
 
                 if (numClients > 1)
                 {
@@ -2105,7 +2105,7 @@ namespace InstructorApplication
 
         void StopSimulation()
         {
-            if (Tools.IsAutoLocalConnect)
+            if (ElteNoPublic.Tools.Tools.IsAutoLocalConnect)
             {
                 return;
             }
@@ -2238,9 +2238,9 @@ namespace InstructorApplication
                             simEventsHandler
                                 .SendTrainingSessionStartEventAsync(
                                     IsPatientCaseMode
-                                        ? SimulationEventsHandler.TrainingSessionTypeEnum.PatientCase
+                                        ? SimulationEventsHandler.TrainingSessionTypeEnum.Model
                                         : (ObsaVex.SessionManager.get().IsOnTheFly
-                                            ? SimulationEventsHandler.TrainingSessionTypeEnum.Manual
+                                            ? SimulationEventsHandler.TrainingSessionTypeEnum.Theme
                                             : SimulationEventsHandler.TrainingSessionTypeEnum.Scenario),
                                     SAPS_ScenarioName?.paramValue, SimStore.SimStore2020.SimStore2020Manager.Get().FindScenarioByPath(ObsaVex.SessionManager.get().GetCurrentSessionFilePath())?._id, ObsaVex.MasterManager.get().GetDebriefSystem(),
                                     Zalrevel.Events.Models.Enums.CprProtocol.Other)
@@ -3357,7 +3357,7 @@ namespace InstructorApplication
         void HandleEvent(EventEnum ev)
         {
             Log.Info("Event triggered: {0}", ev);
-            if (ev == EventEnum.StartSession)
+            if (ev == EventEnum.StartNewSession)
             {
                 OnStartSession(ev);
             }

@@ -11,6 +11,7 @@ using InstructorApplication.Libs;
 using InstructorApplication.Properties;
 using ElteNoPublic;
 using NetDataLib;
+using Log = ElteNoPublic.Tools.Log;
 using UnifiedTools;
 
 namespace InstructorApplication

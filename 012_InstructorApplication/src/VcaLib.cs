@@ -9,6 +9,7 @@ using Zalrevel.Startup;
 using ElteNoPublic.Tools;
 using NetClientLib;
 using NetDataLib;
+using Log = ElteNoPublic.Tools.Log;
 using NetParamLibCS;
 using SapsCommonResources;
 using System.ComponentModel;

@@ -4,6 +4,7 @@ using NetDataLib;
 using NetParamLibCS;
 using Newtonsoft.Json.Linq;
 using SapsCommonResources;
+using Translator = SapsCommonResources.Translator;
 using System;
 using System.IO;
 using System.Collections.Generic;

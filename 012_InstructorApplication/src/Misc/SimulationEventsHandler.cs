@@ -492,7 +492,7 @@ namespace InstructorApplication.Misc
           Name = name,
           DurationMs = null,
           ExpectedDurationS = 0,
-          Debriefer = (debriefer == ObsaVex.MasterManager.DebriefSystemTypeEnum.NONE) ? null : debriefer.ToString(),
+          Debriefer = (debriefer == ObsaVex.MasterManager.DebriefSystemTypeEnum.None) ? null : debriefer.ToString(),
           NumberOfParticipants = null,
           CprProtocol = cprProtocol
         };
