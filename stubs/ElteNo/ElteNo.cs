@@ -66,6 +66,15 @@ namespace ElteNo
     public class CommonActionsList : GenericUserControl
     {
         public CommonActionsList(Form parent) : base(parent) { }
+
+        /// <summary>How the common actions are listed: "123" (numbered), "ABC" (alphabetical) or "Custom".</summary>
+        public string View { get; private set; } = "123";
+
+        public void activate123View() { View = "123"; }
+
+        public void activateABCView() { View = "ABC"; }
+
+        public void activateCustomView() { View = "Custom"; }
     }
 
     public class TrendsControl : GenericUserControl
@@ -637,6 +646,7 @@ namespace ElteNo
             string button3, string button3Tooltip, string button4, string button4Tooltip);
         bool? ShowDialog();
         void Show(Action<CustomDialogResult> onClosed);
+        void Close();
     }
 
     /// <summary>"Do not show again" choices of the disableable messages.</summary>

@@ -54,6 +54,19 @@ namespace ElteNoPublic.Tools
     }
 }
 
+namespace ElteNoPublic.Base
+{
+    public partial class LleapBaseResourceDictionary
+    {
+        /// <summary>XAML handler on Click events of the dictionary's templates: reports the click to the event hub.</summary>
+        public void LocalClickEventHandler(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (sender != null)
+                LleapEventHubHandlerService.Instance()?.SendClickUserInteractionEventAsync(sender, GetType());
+        }
+    }
+}
+
 namespace ElteNoPublic.Base.Windows
 {
     /// <summary>ElteNoPublic's name for Lleap.Ui.Base's window base.</summary>

@@ -37,7 +37,7 @@ namespace ElteNoPublic.Tools
 namespace ElteNoPublic.Base
 {
     /// <summary>ElteNoPublic's name for Lleap.Ui.Base's resource dictionary base.</summary>
-    public class LleapBaseResourceDictionary : Lleap.Ui.Base.Bases.LleapBaseResourceDictionary
+    public partial class LleapBaseResourceDictionary : Lleap.Ui.Base.Bases.LleapBaseResourceDictionary
     {
     }
 }

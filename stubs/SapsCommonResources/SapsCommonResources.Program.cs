@@ -50,6 +50,18 @@ namespace SapsCommonResources
 
     public static partial class Translator
     {
+        /// <summary>The name of a patient of a patient case, in the current language (the name itself without a translation).</summary>
+        public static string patientNameTranslate(string name)
+        {
+            return gettextTranslate(name, false);
+        }
+
+        /// <summary>The short description of a patient case, in the current language.</summary>
+        public static string patientShortDescriptionTranslate(string description)
+        {
+            return gettextTranslate(description, false);
+        }
+
         /// <summary>Whether the shared resources are bridged to the program's own texts.</summary>
         public static bool BridgeEnabled { get; private set; }
 

@@ -439,6 +439,10 @@ namespace Zalrevel.ScenarioFileLib
         public enum AllResponsesEnum
         {
             Unknown,
+            // Responses the instructor program's circulation and fluids panes ask the capabilities for (012).
+            Bleeding_Lower, Bleeding_Upper, Bloody_Froth, Ears, EarsFluid, Eyes, EyesFluid, FontanellesEnable, FrothPara,
+            Mouth, MouthFluid, Nose, NoseFluid, Pulse_Abdominal, Pulse_Brachial_Left, Pulse_Carotid_Left, Pulse_Dorsalis_Left,
+            Pulse_Femoral_Left, Pulse_Radial_Left, SecretionsFlowPara, SweatPara, Sweating,
             [XmlEnum("Zalrevel.Response.Ecg.Rhythm")] Zalrevel_Response_Ecg_Rhythm,
             [XmlEnum("Zalrevel.Response.Ecg.IsAgonal")] Zalrevel_Response_Ecg_IsAgonal,
             [XmlEnum("Zalrevel.Response.Pregnant.DeliverInXContractions")] ZalrevelResponsePregnantDeliverInXContractions,

@@ -9,6 +9,8 @@ using Zalrevel.Events.Models.Modules;
 using Zalrevel.UnifiedLogLib;
 using ElteNoPublic.SimulatorDiscovery;
 using ElteNoPublic.Tools;
+using Log = ElteNoPublic.Tools.Log;
+using Application = System.Windows.Application;
 using FensaRel.Manikin_PC_Status;
 using FensaRel.UsageStatistics.IoT;
 using ObsaVex;
