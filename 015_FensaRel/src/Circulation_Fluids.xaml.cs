@@ -7,6 +7,19 @@ namespace FensaRel
 {
     public partial class Circulation_Fluids : LleapBaseUserControl
     {
+        /// <summary>The forms of the pulse, bleeding and secretion change events the panes subscribe to.</summary>
+        public delegate void PulseChangeHandler(object sender, PulseEventArgs args);
+        public delegate void BleedingChangeHandler(object sender, BleedingEventArgs args);
+        public delegate void SecretionsChangeHandler(object sender, SecretionsEventArgs args);
+
+        /// <summary>
+        /// Subscribed to by the hosting pane; this control sends its changes through the simulator services of its
+        /// view model, so it raises none of them itself.
+        /// </summary>
+        public event PulseChangeHandler PulsesChanged;
+        public event BleedingChangeHandler BleedingChanged;
+        public event SecretionsChangeHandler SecretionsChanged;
+
         #region Fields
 
         private readonly Circulation_FluidsViewModel viewModel;
@@ -32,6 +45,46 @@ namespace FensaRel
         public void SetupParameters()
         {
             viewModel.SetupParameters();
+        }
+
+        /// <summary>The sections the hosting pane shows or collapses by the manikin's capabilities.</summary>
+        public ControlVisibleState BleedingControlsVisibleState
+        {
+            get { return viewModel.BleedingBorderVisibility ? ControlVisibleState.Visible : ControlVisibleState.Collapsed; }
+            set { viewModel.BleedingBorderVisibility = value != ControlVisibleState.Collapsed; }
+        }
+
+        public ControlVisibleState SecretionControlsVisibleState
+        {
+            get { return viewModel.SecretionsVisibility ? ControlVisibleState.Visible : ControlVisibleState.Collapsed; }
+            set { viewModel.SecretionsVisibility = value != ControlVisibleState.Collapsed; }
+        }
+
+        public ControlVisibleState FontanellesControlsVisibleState
+        {
+            get { return viewModel.FontanelleVisibility ? ControlVisibleState.Visible : ControlVisibleState.Collapsed; }
+            set { viewModel.FontanelleVisibility = value != ControlVisibleState.Collapsed; }
+        }
+
+        /// <summary>The hosting pane's replay of user choices: the choice at the index of each list, as if picked.</summary>
+        public void SimulateUserChangedConvulsions(int index)
+        {
+            viewModel.SelectedConvulsionType = viewModel.ConvulsionTypes[index].Type;
+        }
+
+        public void SimulateUserChangedTorsoMotion(int index)
+        {
+            viewModel.SelectedTorsoMotion = viewModel.TorsoMotionItems[index].Value;
+        }
+
+        public void SimulateUserChangedMuscleTone(int index)
+        {
+            viewModel.SelectedMuscleTone = viewModel.MuscleToneItems[index].Type;
+        }
+
+        public void SimulateUserChangedFontanelle(bool full)
+        {
+            viewModel.FontanelleBulge = full;
         }
 
         public void UpdateGUIFromCapabilities(ManikinNameEnum manikin)
