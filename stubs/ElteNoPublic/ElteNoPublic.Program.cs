@@ -17,7 +17,7 @@ namespace ElteNoPublic.Tools
     }
 
     /// <summary>Program-wide helpers of the instructor programs.</summary>
-    public static class Tools
+    public static partial class Tools
     {
         static Action onRestart;
 
@@ -69,8 +69,8 @@ namespace ElteNoPublic.Base
 
 namespace ElteNoPublic.Base.Windows
 {
-    /// <summary>ElteNoPublic's name for Lleap.Ui.Base's window base.</summary>
-    public class LleapBaseWindow : Lleap.Ui.Base.Bases.Windows.LleapBaseWindow
+    /// <summary>The constructors the program's windows call (with or without the event-hub service).</summary>
+    public partial class LleapBaseWindow
     {
         public LleapBaseWindow()
         {

@@ -2,7 +2,7 @@
 // FensaRel is hosted by the instructor application, never by the patient monitor.
 namespace ElteNoPublic.Tools
 {
-    public static class Tools
+    public static partial class Tools
     {
         public static bool IsInstructorApplication
         {

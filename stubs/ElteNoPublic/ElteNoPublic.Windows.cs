@@ -3,7 +3,7 @@
 namespace ElteNoPublic.Base.Windows
 {
     /// <summary>ElteNoPublic's name for Lleap.Ui.Base's window base.</summary>
-    public class LleapBaseWindow : Lleap.Ui.Base.Bases.Windows.LleapBaseWindow
+    public partial class LleapBaseWindow : Lleap.Ui.Base.Bases.Windows.LleapBaseWindow
     {
     }
 }
