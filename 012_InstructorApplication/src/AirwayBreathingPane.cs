@@ -1,6 +1,5 @@
 using System;
 using FensaRel;
-using FensaRel.UserControls.Wpf.Interfaces;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using UnifiedLogLib;
 using ObsaVex;

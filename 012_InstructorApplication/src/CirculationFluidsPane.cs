@@ -1,7 +1,6 @@
 using FensaRel;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using System.Windows;
-using FensaRel.UserControls.Wpf.Interfaces;
 using System.Windows.Controls;
 using Zalrevel.ManikinCapabilitiesHelper;
 using ObsaVex;

@@ -3,7 +3,6 @@ using FensaRel;
 using ObsaVex;
 using NetClientLib;
 using System.Windows;
-using FensaRel.UserControls.Wpf.Interfaces;
 using System.Windows.Forms;
 
 

@@ -12,7 +12,6 @@ using ElteNoPublic.Tools;
 using Log = ElteNoPublic.Tools.Log;
 using Application = System.Windows.Application;
 using FensaRel.Manikin_PC_Status;
-using FensaRel.UsageStatistics.IoT;
 using ObsaVex;
 using Lleap.Common.Configs;
 using Lleap.Common.Configs.SharedConfigurations;
