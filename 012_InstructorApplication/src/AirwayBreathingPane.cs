@@ -4,7 +4,9 @@ using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using UnifiedLogLib;
 using ObsaVex;
 using Zalrevel.ScenarioFile;
+using Zalrevel.ScenarioFileLib;
 using static Zalrevel.ScenarioFileLib.Enumerations;
+using SimulatorService;
 using Zalrevel.ManikinCapabilitiesHelper;
 using NetClientLib;
 
@@ -40,7 +42,7 @@ namespace InstructorApplication
 
 			// Manikin edits flow out to the manager through this handler, while the manager events
 			// below flow back into the view.
-			manikin.AirwayIssueChange += new AirwayManikin.AirwayIssueChangeHandler(manikin_AirwayIssueChange);
+			manikin.AirwayIssueChange += manikin_AirwayIssueChange;
 			AirwayStatusManager.Instance.AirwayIssueChange += new AirwayStatusManager.AirwayIssueChangeHandler(Instance_AirwayIssueChange);
 			AirwayStatusManager.Instance.BreathAnimationStepChange += new AirwayStatusManager.BreathAnimationStepChangeHandler(this.BreathAnimationStepChange);
 			AirwayStatusManager.Instance.ResistanceComplianceChange += new AirwayStatusManager.ResistanceComplianceChangeHandler(Instance_ResistanceComplianceChange);
@@ -128,13 +130,13 @@ namespace InstructorApplication
 
 		void Instance_AirwayIssueChange(object handler, AirwayIssueEventArgs args)
 		{	
-			// A pneumothorax shows as visible only when it is Tension, but any value other than
-			// None compresses the lung, so a non-tension pneumothorax compresses without showing.
-			manikin.PneumoLeftVisible = args.pneumoLeft == Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.Tension);
-			manikin.PneumoRightVisible = args.pneumoRight == Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.Tension);
+			// A pneumothorax shows as visible only when it is TensionPneumothorax (as AirwayManikin draws it), but any value other than
+			// Normal compresses the lung, so a non-tension pneumothorax compresses without showing.
+			manikin.PneumoLeftVisible = args.pneumoLeft == Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.TensionPneumothorax);
+			manikin.PneumoRightVisible = args.pneumoRight == Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.TensionPneumothorax);
 
-			manikin.LeftLungCompressed = (args.pneumoLeft != Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.None));
-			manikin.RightLungCompressed = (args.pneumoRight != Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.None));
+			manikin.LeftLungCompressed = (args.pneumoLeft != Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.Normal));
+			manikin.RightLungCompressed = (args.pneumoRight != Enumerations.PneumothoraxEnumToString(Enumerations.PneumothoraxEnum.Normal));
 
 			// Severity bands: above 75 shows full, above 25 up to 75 shows half, and 25 or below
 			// shows nothing. For example, 50 gives half and 80 gives full.
@@ -170,7 +172,7 @@ namespace InstructorApplication
 			manikin.StomaVisible = val <= 25;
 			manikin.StomaHalfVisible = val > 25 && val < 75;
 		}
-		public void SimulateUserChangeAirwayIssue(AirwayIssueEventArgs args)
+		public void SimulateUserChangeAirwayIssue(AirwayIssueArgs args)
 		{
 			manikin.SimulateUserChangeAirwayIssue(args);
 		}
@@ -189,7 +191,7 @@ namespace InstructorApplication
 			sliderControls.SimulateUserChangedBreathing(chestRiseIndex, breathingPatternIndex, enableStomach);
 		}
 
-		void manikin_AirwayIssueChange(object handler, AirwayIssueEventArgs args)
+		void manikin_AirwayIssueChange(AirwayIssueArgs args)
 		{
 			// This pushes every field of the manikin edit to the manager, not just the one that
 			// changed.

@@ -77,7 +77,7 @@ namespace InstructorApplication
 		void cfControl_SecretionsChanged(object sender, SecretionsEventArgs args)
 		{
 			Circulation_FluidsManager.Instance.SecretionEyes = args.SecretionEyesEnabled;
-			Circulation_FluidsManager.Instance.SecretionSweat = args.SecretionSweatEnabled;
+			Circulation_FluidsManager.Instance.SecretionSweatAmount = args.SweatAmount;
 			Circulation_FluidsManager.Instance.SecretionEars = args.SecretionEarsEnabled;
 			Circulation_FluidsManager.Instance.SecretionNose = args.SecretionNoseEnabled;
 			Circulation_FluidsManager.Instance.SecretionMouth = args.SecretionMouthEnabled;

@@ -37,13 +37,12 @@ namespace InstructorApplication.Panes
         private void cfControl_SecretionsChanged(object sender, SecretionsEventArgs args)
         {
             Circulation_FluidsManager.Instance.SecretionEyes = args.SecretionEyesEnabled;
-            Circulation_FluidsManager.Instance.SecretionSweat = args.SecretionSweatEnabled;
             Circulation_FluidsManager.Instance.SecretionEars = args.SecretionEarsEnabled;
             Circulation_FluidsManager.Instance.SecretionNose = args.SecretionNoseEnabled;
             Circulation_FluidsManager.Instance.SecretionMouth = args.SecretionMouthEnabled;
             Circulation_FluidsManager.Instance.SecretionFroth = args.SecretionFrothEnabled;
             Circulation_FluidsManager.Instance.UrineFlowType = args.UrineFlowType;
-            Circulation_FluidsManager.Instance.SweatAmount = args.SweatAmount;
+            Circulation_FluidsManager.Instance.SecretionSweatAmount = args.SweatAmount;
         }
 
         /// <summary>
