@@ -24,10 +24,7 @@ namespace InstructorApplication.Panes
         {
             content = new FluidsControl();
             ContentId = "Fluids";
-
-            // Without this subscription, edits in the control would stay local and never reach the
-            // manager.
-            content.SecretionsChanged += cfControl_SecretionsChanged;
+            // FluidsControl passes its edits to the manager itself (through the simulator's SecretionService).
         }
 
         /// <summary>
