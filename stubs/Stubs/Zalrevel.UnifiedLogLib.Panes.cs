@@ -10,11 +10,15 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Zalrevel.UnifiedLogLib.Enumerations;
+using static Zalrevel.UnifiedLogLib.Enumerations;
 
-namespace Zalrevel.UnifiedLogLib.Enumerations
+namespace Zalrevel.UnifiedLogLib
 {
-    public enum CorrectnessEnum { Unset, Correct, Incorrect }
+    // Enumerations is a class of the library (012 calls its TYPEEventParamToString), partial across the files.
+    public static partial class Enumerations
+    {
+        public enum CorrectnessEnum { Unset, Correct, Incorrect }
+    }
 }
 
 namespace Zalrevel.UnifiedLogLib

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace Zalrevel.UnifiedLogLib
 {
-    public static class Enumerations
+    public static partial class Enumerations
     {
         public enum TYPEEvent
         {

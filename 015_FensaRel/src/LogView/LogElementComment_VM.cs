@@ -2,7 +2,7 @@ namespace FensaRel.LogView
 {
 	using System;
 	using System.Collections.ObjectModel;
-	using Zalrevel.UnifiedLogLib.Enumerations;
+	using static Zalrevel.UnifiedLogLib.Enumerations;
 
 	[Serializable]
 	public class LogElementComment_VM : LogElementBase_VM

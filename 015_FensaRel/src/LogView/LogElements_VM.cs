@@ -11,7 +11,7 @@ using Zalrevel.ManikinCapabilitiesLib;
 using Zalrevel.ScenarioFileLib;
 using Zalrevel.ManikinCapabilitiesHelper;
 using System.Windows;
-using Zalrevel.UnifiedLogLib.Enumerations;
+using static Zalrevel.UnifiedLogLib.Enumerations;
 using EventType = Zalrevel.UnifiedLogLib.EventType;
 using DrugEventType = Zalrevel.UnifiedLogLib.DrugEventType;
 using System.Windows.Media;
