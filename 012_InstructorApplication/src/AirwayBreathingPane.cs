@@ -97,7 +97,8 @@ namespace InstructorApplication
 		private void PresetChanged(object sender, AirwayStatusManager.AirwayPresetEnum val)
 		{
 			lastAirwayPreset = val;
-			sliderControls.selectAirwayPreset(val);
+			// Both preset enumerations number the presets as the preset parameter does.
+			sliderControls.selectAirwayPreset((AirwayService.AirwayPresetEnum)val);
 		}
 
 		private void tongueFallbackChanged(object sender, bool val)
