@@ -1,6 +1,5 @@
-// Stand-in for NetClientLib (more of it: the trend call the CTG value editor makes and the events the obstetrics
-// screen reports; plain stand-in of the simulator link). The in-memory server runs no trends and no event
-// handlers: the requests are only traced.
+// Stand-in for NetClientLib (more of it: the trend call the CTG value editor makes; plain stand-in of the
+// simulator link). The in-memory server runs no trends: the request is only traced.
 using System.Diagnostics;
 
 namespace NetClientLib
@@ -11,12 +10,6 @@ namespace NetClientLib
         public void setNumericParameter(int parameterIndex, int delta, int arg3, int arg4, int seconds, int transition)
         {
             Trace.WriteLine(string.Format("setNumericParameter {0} {1} {2} {3} {4} {5}", parameterIndex, delta, arg3, arg4, seconds, transition));
-        }
-
-        /// <summary>Reports an event (e.g. a delivery step confirmed) to the simulator.</summary>
-        public void eventOccurred(NetRpcLib.EventValue value)
-        {
-            Trace.WriteLine("eventOccurred " + value.eventId);
         }
     }
 }
