@@ -15,12 +15,3 @@ namespace ElteNoPublic.Tools
         }
     }
 }
-
-namespace ElteNoPublic.Tools
-{
-    public static partial class Log
-    {
-        /// <summary>An information entry about an exception that was handled.</summary>
-        public static void Info(System.Exception exception, string message, params object[] args) => Write("INFO", exception, message, args);
-    }
-}
