@@ -13,7 +13,8 @@ namespace FensaRel.Manikin_PC_Status
         {
             Ethernet,
             Wlan_AP,
-            Wlan_Client
+            Wlan_Client,
+            Offline
         }
 
         private string nameComputer = "<PC name>";
