@@ -1,5 +1,5 @@
-// Stand-in for NetClientLib (more of it: the trend call the CTG value editor makes; plain stand-in of the
-// simulator link). The in-memory server runs no trends: the request is only recorded.
+// Stand-in for NetClientLib (more of it: the trend call the CTG value editor makes; plain stand-in of the simulator
+// link). The in-memory server runs no trends: the request is only traced.
 using System.Diagnostics;
 
 namespace NetClientLib
