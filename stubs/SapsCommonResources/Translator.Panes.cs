@@ -4,8 +4,6 @@ namespace SapsCommonResources
 {
     public static partial class Translator
     {
-        public static string patientNameTranslate(string name) => name;
-        public static string patientShortDescriptionTranslate(string description) => description;
         public static string patientGroupTranslate(string group) => group;
     }
 }

@@ -9,8 +9,9 @@ using Zalrevel.Events.Models.Modules;
 using Zalrevel.UnifiedLogLib;
 using ElteNoPublic.SimulatorDiscovery;
 using ElteNoPublic.Tools;
+using Log = ElteNoPublic.Tools.Log;
+using Application = System.Windows.Application;
 using FensaRel.Manikin_PC_Status;
-using FensaRel.UsageStatistics.IoT;
 using ObsaVex;
 using Lleap.Common.Configs;
 using Lleap.Common.Configs.SharedConfigurations;
@@ -492,7 +493,7 @@ namespace InstructorApplication.Misc
           Name = name,
           DurationMs = null,
           ExpectedDurationS = 0,
-          Debriefer = (debriefer == ObsaVex.MasterManager.DebriefSystemTypeEnum.NONE) ? null : debriefer.ToString(),
+          Debriefer = (debriefer == ObsaVex.MasterManager.DebriefSystemTypeEnum.None) ? null : debriefer.ToString(),
           NumberOfParticipants = null,
           CprProtocol = cprProtocol
         };
