@@ -14,14 +14,4 @@ namespace SapsCommonResources
             get { return nameof(DialogTitle_SetupADM); }
         }
     }
-
-    public partial class SessionResources
-    {
-        /// <summary>Looks a session text up by key; with no session texts, the key is the text.</summary>
-        public bool Translate(string key, string defaultText, out string text)
-        {
-            text = key;
-            return false;
-        }
-    }
 }

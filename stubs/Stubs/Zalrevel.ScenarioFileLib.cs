@@ -809,7 +809,7 @@ namespace Zalrevel.ScenarioFileLib
 
 namespace Zalrevel.ScenarioFileLib
 {
-    public class SingleValueResponseType
+    public partial class SingleValueResponseType
     {
         [XmlAttribute] public string Id { get; set; }
         [XmlAttribute] public string Value { get; set; }
@@ -836,7 +836,7 @@ namespace Zalrevel.ScenarioFileLib
         public ResponsesType Responses { get; set; }
     }
 
-    public class ExecutionElementType
+    public partial class ExecutionElementType
     {
         [XmlAttribute] public int StorageId { get; set; }
         public EntryResponseType EntryResponse { get; set; }
@@ -848,7 +848,7 @@ namespace Zalrevel.ScenarioFileLib
         public List<ExecutionElementType> ExecutionElementCol { get; set; } = new List<ExecutionElementType>();
     }
 
-    public class EventViewType
+    public partial class EventViewType
     {
         public FramesType Frames { get; set; }
     }
@@ -874,7 +874,7 @@ namespace Zalrevel.ScenarioFileLib
     }
 
     [XmlRoot("ScenarioInfo")]
-    public class ScenarioInfo
+    public partial class ScenarioInfo
     {
         public SingleValueResponsesType VitalSigns { get; set; }
         [XmlAnyElement] public XmlElement[] Other { get; set; }
