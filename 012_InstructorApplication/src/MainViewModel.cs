@@ -741,7 +741,7 @@ namespace InstructorApplication
                 {
                     Global.MainWindowLib.IsUnlockingGUIAllowed = false;
                     // Should only be somewhat unlocked if not in scenario mode. Allow to change settings if in manual/patientcase mode
-                    Global.MainWindowLib.IsGUILocked = (SAPS_ManualParameterSettingAllowed != null && SAPS_ManualParameterSettingAllowed.paramValue.Equals("NO")) || SAPS_ManualParameterSettingAllowed.paramValue.Equals("MAYBE");
+                    Global.MainWindowLib.IsGUILocked = SAPS_ManualParameterSettingAllowed != null && (SAPS_ManualParameterSettingAllowed.paramValue.Equals("NO") || SAPS_ManualParameterSettingAllowed.paramValue.Equals("MAYBE"));
                     // Allow unlocking always, in case of rights from reporter roles for example
                     Global.MainWindowLib.IsUnlockingGUIAllowed = SAPS_ManualParameterSettingAllowed == null || !SAPS_ManualParameterSettingAllowed.paramValue.Equals("NO");
                 }
@@ -1175,7 +1175,7 @@ namespace InstructorApplication
                                 {
                                     string tmpFile = Path.GetTempFileName();
                                     NetClientLib.NetClientManager.sGet().downloadFileAndWait(Path.Combine(ObsaVex.FolderManager.Get().SessionFolder, Path.GetFileName(file)), tmpFile);
-                                    if (file.Equals("EventLog.xml"))
+                                    if (file.Contains("EventLog.xml"))
                                     {
                                         sessionTime = ReadSessionDateTimeFromLog(tmpFile);
                                     }

@@ -111,6 +111,10 @@ namespace InstructorApplication
                     if (IsPluginFilename(pluginFileName)) {
                         Log.Info("Loading plugin from " + file);
                         pluginFileName = pluginFileName.Substring(PLUGIN_PREFIX.Length);
+                        if (PluginConfiguration.Get().DisabledPlugins.Contains(pluginFileName)) {
+                            Log.Info("Plugin is disabled: " + pluginFileName);
+                            continue;
+                        }
                         LoadPlugin(file, pluginFileName, false, true);
                     }
                 } catch (Exception ex) {
@@ -283,7 +287,7 @@ namespace InstructorApplication
                 } else if (paths.Length > 1) {
                     if (assemblyName != null) {
                         string assemblyKey = assemblyName.Split(',')[3].Split('=')[1];
-                        string assemblyVersion = assemblyName.Split(',')[2].Split('=')[1];
+                        string assemblyVersion = assemblyName.Split(',')[1].Split('=')[1];
                         foreach (var path in paths.OrderBy(o => o.Length)) {
                             if (BitConverter.ToString(AssemblyName.GetAssemblyName(path).GetPublicKeyToken()).Replace("-", string.Empty).ToLower() == assemblyKey) {
                                 // If the path contains the specific version in its path, return that.

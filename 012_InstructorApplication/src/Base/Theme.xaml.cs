@@ -6,5 +6,6 @@ public partial class Theme : LleapBaseResourceDictionary {
     /// The theme XAML wires LocalClickEventHandler, which must be found on this class or its base.
     /// </summary>
     public Theme() {
+        InitializeComponent();
     }
 }

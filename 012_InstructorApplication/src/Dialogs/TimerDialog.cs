@@ -14,6 +14,8 @@ public partial class TimerDialog : LleapBaseWindow {
     public bool IsClosed { get; private set; }
     public TimerDialog(Lleap.EventHub.Handler.Services.LleapEventHubHandler.LleapEventHubHandlerService lleapEventHubHandlerService) : base(lleapEventHubHandlerService) {
         InitializeComponent();
+        // The buttons run the stopwatch commands of the session's clock.
+        DataContext = Global.SessionLib;
     }
 
     /// <summary>
