@@ -62,6 +62,19 @@ namespace InstructorApplication
         }
 
         /// <summary>
+        /// A disabled plugin is loaded again (and taken off the disabled list); its pane is then shown.
+        /// </summary>
+        void DisabledPluginMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            MenuItem item = (MenuItem)sender;
+            MainViewModel model = DataContext as MainViewModel;
+            string file = ((string)item.DataContext).TrimStart('_');
+            LocalClickEventHandler(sender, e);
+            if (model != null && Global.PluginManager.ReloadPlugin(file))
+                model.ReloadPaneManagerAfterPluginReload(file);
+        }
+
+        /// <summary>
         /// Puts the WinForms control of the pane into the host of its template.
         /// </summary>
         void WinFormsPaneHost_Loaded(object sender, RoutedEventArgs e)
