@@ -11,11 +11,6 @@ using Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 
 namespace ElteNoPublic.Tools
 {
-    public static partial class Log
-    {
-        public static void Info(Exception exception, string message, params object[] args) => Write("INFO", exception, message, args);
-    }
-
     /// <summary>Program-wide helpers of the instructor programs.</summary>
     public static partial class Tools
     {
