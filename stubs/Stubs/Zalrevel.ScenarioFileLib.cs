@@ -358,14 +358,14 @@ namespace Zalrevel.ScenarioFileLib
     }
 
     /// <summary>An event item of an events view: its id and key.</summary>
-    public interface IViewItemType
+    public partial interface IViewItemType
     {
         string Id { get; set; }
         uint Key { get; set; }
     }
 
     /// <summary>The event raised when a value event is unset.</summary>
-    public class UnsetEventType : IViewItemType
+    public partial class UnsetEventType : IViewItemType
     {
         public string Id { get; set; }
         public uint Key { get; set; }
@@ -378,10 +378,10 @@ namespace Zalrevel.ScenarioFileLib
         UnsetEventType UnsetEvent { get; set; }
     }
 
-    public class ViewItemType : IViewItemType
+    public partial class ViewItemType : IViewItemType
     {
-        public string Id { get; set; }
-        public uint Key { get; set; }
+        [XmlAttribute] public string Id { get; set; }
+        [XmlAttribute] public uint Key { get; set; }
     }
 
     public class ValueEventType : ViewItemType, IValueEventType
@@ -389,17 +389,17 @@ namespace Zalrevel.ScenarioFileLib
         public UnsetEventType UnsetEvent { get; set; }
     }
 
-    public class BoolEventType : ValueEventType { }
-    public class IntEventType : ValueEventType { }
-    public class DoubleEventType : ValueEventType { }
-    public class EnumEventType : ValueEventType { }
-    public class StringEventType : ValueEventType { }
-    public class EventType : ViewItemType { }
-    public class DrugEventType : ViewItemType { }
-    public class CompositeViewItemType : ViewItemType { }
+    public partial class BoolEventType : ValueEventType { }
+    public partial class IntEventType : ValueEventType { }
+    public partial class DoubleEventType : ValueEventType { }
+    public partial class EnumEventType : ValueEventType { }
+    public partial class StringEventType : ValueEventType { }
+    public partial class EventType : ViewItemType { }
+    public partial class DrugEventType : ViewItemType { }
+    public partial class CompositeViewItemType : ViewItemType { }
 
     /// <summary>One item of an events view: exactly one of its choices is set.</summary>
-    public class AnyViewItemType
+    public partial class AnyViewItemType
     {
         public BoolEventType BoolEvent { get; set; }
         public IntEventType IntEvent { get; set; }
@@ -407,7 +407,7 @@ namespace Zalrevel.ScenarioFileLib
         public EnumEventType EnumEvent { get; set; }
         public StringEventType StringEvent { get; set; }
         public CompositeViewItemType CompositeViewItem { get; set; }
-        public EventType event_ { get; set; }
+        [XmlElement("Event")] public EventType event_ { get; set; }
         public DrugEventType DrugEvent { get; set; }
 
         /// <summary>The name of the choice that is set.</summary>
@@ -421,7 +421,7 @@ namespace Zalrevel.ScenarioFileLib
                 if (EnumEvent != null) return "EnumEvent";
                 if (StringEvent != null) return "StringEvent";
                 if (CompositeViewItem != null) return "CompositeViewItem";
-                if (event_ != null) return "Event";
+                if (event_ != null) return "event_";
                 if (DrugEvent != null) return "DrugEvent";
                 return "";
             }
