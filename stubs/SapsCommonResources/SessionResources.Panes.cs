@@ -126,7 +126,7 @@ namespace SapsCommonResources
         }
     }
 
-    public class ScenarioTextResources
+    public partial class ScenarioTextResources
     {
         /// <summary>A session text with its "{name}" place holders filled from args; the key is its own text.</summary>
         public bool TranslateSessionWithArgs(string key, System.Collections.Generic.Dictionary<string, string> args, out string text)
