@@ -156,7 +156,7 @@ namespace ElteNoPublic.Startup
 namespace ElteNoPublic.SimulatorDiscovery
 {
     /// <summary>The simulator the start-up flow connected to (none before a connection).</summary>
-    public class Simulator
+    public partial class Simulator
     {
         public static SimulatorConnection ConnectionResult { get; set; }
 

@@ -6,7 +6,7 @@ namespace NetClientLib
 {
     public partial class NetClientManager
     {
-        public void compositeEventsChecked(int eventKey, string eventId, EventKeyAndValues[] subEvents)
+        public void compositeEventsChecked(uint eventKey, string eventId, EventKeyAndValues[] subEvents)
         {
             lock (SessionLog)
             {

@@ -335,7 +335,7 @@ namespace NetClientLib
 
         public void eventOccurred(NetRpcLib.EventValue eventValue)
         {
-            SessionLog.Add(eventValue.eventId);
+            SessionLog.Add(eventValue.values == null || eventValue.values.Length == 0 ? eventValue.eventId : eventValue.eventId + "=" + string.Join(",", eventValue.values));
         }
 
         /// <summary>User-defined variables of the scenario, kept in the server store under their names.</summary>

@@ -52,7 +52,7 @@ namespace NetDataLib
         }
     }
 
-    public static class NetworkTools
+    public static partial class NetworkTools
     {
         /// <summary>The first address that answers a ping within the timeout (ms); null when none answers.</summary>
         public static IPAddress PingToFindBestIP(int timeoutMs, List<IPAddress> addresses)

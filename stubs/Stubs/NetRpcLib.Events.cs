@@ -4,7 +4,7 @@ namespace NetRpcLib
     /// <summary>A sub-event sent with a composite event: its key, id and values.</summary>
     public class EventKeyAndValues
     {
-        public int eventKey;
+        public uint eventKey;
         public string eventId;
         public string[] values;
     }

@@ -8,7 +8,7 @@ namespace NetRpcLib
     }
 
     /// <summary>An event sent to the simulation.</summary>
-    public class EventValue
+    public partial class EventValue
     {
         public string eventId;
     }

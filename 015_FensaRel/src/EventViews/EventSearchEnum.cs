@@ -3,7 +3,7 @@ using System.Windows;
 namespace FensaRel.EventViews
 {
 	/// <summary>
-	/// Search commands for the event views; SearchFocus is the only member.
+	/// Search commands for the event views.
 	/// </summary>
 	public enum EventSearchEnum
 	{
@@ -11,5 +11,9 @@ namespace FensaRel.EventViews
 		/// Returns the focus to search when you press Ctrl+F. This should be used when you search the whole window, not only one editor.
 		/// </summary>
 		SearchFocus,
+		/// <summary>
+		/// Clears the search box.
+		/// </summary>
+		CLEAR,
 	}
 }

@@ -206,7 +206,7 @@ namespace FensaRel.EventViews
                         // An infusion shows only the translated route name. Other routes show the
                         // dose and unit as registered, with no unit suffix added.
                         if (valDrug.SelectedRoute.Route == "MEDICINE_INFUSION")
-                            sessionResources.TranslateDrugRoute(valDrug.SelectedRoute.Route, out res);
+                            sessionResources.TranslateDrugRoute(valDrug.SelectedRoute.Route, ref res);
                         else
                             res = valDrug.SelectedRoute.DoseAndUnitAsRegistered;
                         return res;

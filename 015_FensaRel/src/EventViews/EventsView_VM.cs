@@ -23,6 +23,8 @@ using SapsCommonResources;
 using ObsaVex;
 using System.Windows.Controls;
 using NetCommonLib;
+using EventType = Zalrevel.ScenarioFileLib.EventType;
+using Log = ElteNoPublic.Tools.Log;
 
 namespace FensaRel.EventViews
 {

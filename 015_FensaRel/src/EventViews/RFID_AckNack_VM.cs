@@ -5,6 +5,7 @@ using Lleap.Ui.Base.Tools;
 using NetClientLib;
 using NetParamLibCS;
 using SapsCommonResources;
+using Translator = SapsCommonResources.Translator;
 using System;
 using System.ComponentModel;
 using System.Windows;

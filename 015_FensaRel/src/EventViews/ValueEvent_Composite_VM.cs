@@ -2,6 +2,7 @@ using LiquidTechnologies.Runtime;
 using NetClientLib;
 using NetParamLibCS;
 using SapsCommonResources;
+using Translator = SapsCommonResources.Translator;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -198,7 +198,7 @@ namespace FensaRel.EventViews
             // buttons before the button for the event is looked up.
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                Button button = FensaRel.EventViews.Tools.FindChildWithDataContext<Button>(this, evnt.Event);
+                Button button = FensaRel.Tools.FindChildWithDataContext<Button>(this, evnt.Event);
                 // If no button is found, the previous highlight is kept as it is.
                 if (button != null)
                 {

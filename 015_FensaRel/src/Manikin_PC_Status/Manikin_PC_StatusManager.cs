@@ -9,6 +9,8 @@ using NetClientLib;
 using NetDataLib;
 using NetParamLibCS;
 using SapsCommonResources;
+using Translator = SapsCommonResources.Translator;
+using OtherDevice = Zalrevel.Events.Models.OtherDevice;
 using System;
 using System.Collections.Generic;
 using System.Linq;
