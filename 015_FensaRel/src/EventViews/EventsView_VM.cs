@@ -140,6 +140,24 @@ namespace FensaRel.EventViews
 
         public EventsView_VM()
         {
+            EventOccurred += ReportEvent;
+        }
+
+        /// <summary>
+        /// Reports a raised event to the simulator; a value event first asks for its value in its dialog
+        /// and is reported only when that dialog is applied.
+        /// </summary>
+        private static void ReportEvent(Event_VM evnt)
+        {
+            ValueEvent_VM valueEvent = evnt as ValueEvent_VM;
+            if (valueEvent != null && valueEvent.Type != EventTypes.Event && !valueEvent.AutoSet)
+            {
+                valueEvent.Result = null;
+                valueEvent.EditValueCommand.Execute(null);
+                if (valueEvent.Result != true)
+                    return;
+            }
+            evnt.RegisterEvent();
         }
 
         private SearchEvent _selectedStandardLibraryEvent;
@@ -1282,8 +1300,7 @@ namespace FensaRel.EventViews
         }
 
         /// <summary>
-        /// Only events in the current scenario categories are found; EventOccurred must have a
-        /// subscriber, or the call throws.
+        /// Only events in the current scenario categories are found.
         /// </summary>
         public bool TriggerEvent(string eventId)
         {
