@@ -187,7 +187,7 @@ namespace InstructorApplication
                 // The WarningManager is created once and kept across Setup calls.
                 // InitializeWarningManager and GetWarningManager depend on this field, which stays
                 // null until Setup has run.
-                warning = new WarningManager(parent, _lleapEventHubHandlerService);
+                warning = new WarningManager(_lleapEventHubHandlerService, showOverlay => System.Windows.Application.Current?.MainWindow);
             }
 
             // Created new on every Setup call, unlike the panes below. The previous instance is

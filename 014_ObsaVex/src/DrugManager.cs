@@ -117,5 +117,14 @@ namespace ObsaVex
         public static DrugManager get() { return instance; }
 
         public DrugLibrary AllDrugs { get; } = new DrugLibrary();
+
+        /// <summary>
+        /// Parameter initialiser the program registers at start-up. No server parameter of the drug
+        /// library is named anywhere in the code, so a new session starts from an empty library.
+        /// </summary>
+        public void SetupParameters()
+        {
+            AllDrugs.drugs.Clear();
+        }
     }
 }

@@ -12,6 +12,18 @@ namespace ObsaVex
 
     public class VentilationAndOxygenTherapyManager
     {
+        private static readonly VentilationAndOxygenTherapyManager instance = new VentilationAndOxygenTherapyManager();
+
+        public static VentilationAndOxygenTherapyManager get() { return instance; }
+
+        /// <summary>
+        /// Parameter initialiser the program registers at start-up. No server parameter of the
+        /// ventilation and oxygen devices is named anywhere in the code, so there is none to mirror.
+        /// </summary>
+        public void SetupParameters()
+        {
+        }
+
         /// <summary>
         /// The text of an oxygen device, under the translation key "OxygenTherapy_&lt;id&gt;" as for
         /// the airway devices.

@@ -15,5 +15,9 @@ namespace FensaRel.EventViews
 		/// Clears the search box.
 		/// </summary>
 		CLEAR,
+		/// <summary>
+		/// The name the instructor program publishes after a preset comment: the same clearing of the search box.
+		/// </summary>
+		Refresh = CLEAR,
 	}
 }
