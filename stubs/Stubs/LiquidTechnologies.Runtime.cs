@@ -1,6 +1,9 @@
 // Stand-in for LiquidTechnologies.Runtime, the runtime of the Liquid XML data binder (not served on NuGet).
 // Working replacement (logic): the settings object and the exception that the capabilities XML classes
 // (Zalrevel.ManikinCapabilitiesLib.cs) read and throw. Members called by 004 and 016 only.
+// Stand-in for LiquidTechnologies.Runtime, the runtime of the Liquid XML data binder: the exception FensaRel's
+// ManikinManager catches (issue 10). Working replacement (logic): thrown when a text is not a value of an
+// enumeration; it is an ArgumentException, as Enum.Parse throws.
 using System;
 
 namespace LiquidTechnologies.Runtime
@@ -28,5 +31,13 @@ namespace LiquidTechnologies.Runtime
     public enum EOLType
     {
         Windows,
+    }
+}
+
+namespace LiquidTechnologies.Runtime
+{
+    public class LtInvalidValueException : ArgumentException
+    {
+        public LtInvalidValueException(string message, Exception inner = null) : base(message, inner) { }
     }
 }

@@ -3,6 +3,9 @@
 // Build<T>() gives an object for a settings interface whose properties read "<Interface>.<Property>"
 // from the file and otherwise fall back to the defaults below or to the property's [Option] DefaultValue
 // (the Option attribute of Lleap.Common.ConfigsStore.Core).
+// Stand-in for Lleap.Common.Configs (the program's settings store): the settings interface only the instructor
+// program (012) builds, beside Lleap.Common.Configs.cs. Working replacement: ConfigStore.Build<ITimeouts>() gives
+// the timeouts section; 012 reads none of its values yet, so it declares none.
 using System;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
@@ -111,5 +114,12 @@ namespace Lleap.Common.Configs
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
+    }
+}
+
+namespace Lleap.Common.Configs.SharedConfigurations
+{
+    public interface ITimeouts
+    {
     }
 }

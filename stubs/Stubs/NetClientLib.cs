@@ -3,12 +3,35 @@
 // every mirror of that name (so one client's write reaches the listeners every other client added),
 // and a file area for uploads and downloads. Starting a scenario, theme or patient succeeds when its
 // file (or patient) is known to the server and makes the caller master with a new simulation id.
+// Stand-in for NetClientLib (more of it: the trend call the CTG value editor makes; plain stand-in of the simulator
+// link). The in-memory server runs no trends: the request is only traced.
+// Stand-in for NetClientLib (more of the simulator link): the value names of the server's enum parameters
+// (e.g. "breathingDirection": none, inhaling, exhaling). Plain stand-in (server): the server declares the
+// names, so the stand-in knows those a caller declares; any other value reads as its number.
+// Stand-in for NetClientLib (more of the simulator link): the events view the server holds, and the events
+// and drugs the events panel reports. Plain stand-in (server): the view is the text the server was given
+// (none until then), reports go to the same SessionLog as eventOccurred's, and no RFID tag is read.
+// Stand-in for NetClientLib (more of the simulator link): composite events sent to the session log. Plain
+// stand-in (server): the entries go to the same SessionLog as eventOccurred's.
+// Stand-in for NetClientLib (the simulator link): members FensaRel's session and scenario panes call
+// (issue 10). Plain stand-in (server): the choices of a user-defined variable are kept in memory by name; a
+// test sets a variable and its choices with SetUserDefinedVariable as the running scenario would.
+// Stand-in for NetClientLib (more of the simulator link): the parameter kinds of the events view's server
+// parameters. Plain stand-in (server): the in-memory store keys a parameter by name only, so each is a DOC.
+// Stand-in for NetClientLib (client side of the simulator link, a device/server link): the members only the
+// instructor program (012) calls, beside NetClientLib.cs. Plain stand-in over the same in-memory server. The
+// partial class extends NetClientManager in NetClientLib.cs (declared partial when the two files are combined).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using NetParamLibCS;
+using System.Diagnostics;
+using NetRpcLib;
+using NetDataLib;
+using NetFileLib.Wcf.Client;
+using NetRpcLib.Wcf;
 
 namespace NetClientLib
 {
@@ -362,6 +385,403 @@ namespace NetClientLib
         public void terminateClient()
         {
             ServerConnectionOk = false;
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        /// <summary>Asks the simulator to move a numeric response by delta over seconds, with a transition kind.</summary>
+        public void setNumericParameter(int parameterIndex, int delta, int arg3, int arg4, int seconds, int transition)
+        {
+            Trace.WriteLine(string.Format("setNumericParameter {0} {1} {2} {3} {4} {5}", parameterIndex, delta, arg3, arg4, seconds, transition));
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        internal static readonly Dictionary<string, string[]> EnumNames = new Dictionary<string, string[]>();
+
+        /// <summary>Declares the value names of a server enum parameter, as the server's parameter list does.</summary>
+        public static void DeclareEnumParameter(string name, params string[] valueNames)
+        {
+            lock (EnumNames) { EnumNames[name] = valueNames; }
+        }
+    }
+
+    internal partial class ServerMirrorParameter
+    {
+        private static string EnumValueName(string name, int value)
+        {
+            string[] names;
+            lock (NetClientManager.EnumNames)
+            {
+                if (NetClientManager.EnumNames.TryGetValue(name, out names) && value >= 0 && value < names.Length)
+                    return names[value];
+            }
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        /// <summary>The events view of the running scenario, as the server would send it.</summary>
+        public string EventsViewXml;
+
+        public string getEventsViewAsXML()
+        {
+            return EventsViewXml;
+        }
+
+        public void eventChecked(uint eventKey, EventValue eventValue)
+        {
+            eventOccurred(eventValue);
+        }
+
+        public void drugEventOccurred(UnifiedDrugAdministration drug)
+        {
+            SessionLog.Add(drug.drugEvent + "=" + drug.route + "," + drug.isoDose.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        public void drugEventChecked(uint eventKey, UnifiedDrugAdministration drug)
+        {
+            drugEventOccurred(drug);
+        }
+
+        public PendingRFID getCurrentRFIDTag()
+        {
+            return new PendingRFID();
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        public void compositeEventsChecked(uint eventKey, string eventId, EventKeyAndValues[] subEvents)
+        {
+            lock (SessionLog)
+            {
+                SessionLog.Add(eventId);
+                foreach (EventKeyAndValues subEvent in subEvents)
+                    SessionLog.Add(subEvent.eventId + "=" + string.Join(",", subEvent.values));
+            }
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        private readonly Dictionary<string, string[]> userDefinedVariableChoices = new Dictionary<string, string[]>(StringComparer.Ordinal);
+
+        /// <summary>Sets a user-defined variable of the running scenario, with its choices.</summary>
+        public void SetUserDefinedVariable(string name, string value, params string[] choices)
+        {
+            SetUserDefinedVariableValue(name, value);
+            userDefinedVariableChoices[name] = choices;
+        }
+
+        public string[] GetUserDefinedVariableChoices(string name)
+        {
+            string[] choices;
+            return userDefinedVariableChoices.TryGetValue(name, out choices) ? choices : new string[0];
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        /// <summary>Log elements changed by the instructor (graded), by id: the XML last sent.</summary>
+        public readonly Dictionary<int, string> ChangedLogElements = new Dictionary<int, string>();
+
+        public void changeLogElement(int id, string logElementXml)
+        {
+            ChangedLogElements[id] = logElementXml;
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    /// <summary>Reports the end of a file transfer: the file, the caller's data and whether it succeeded.</summary>
+    public delegate void FileTransferCompleted(string file, object data, bool success);
+
+    public partial class NetClientManager
+    {
+        /// <summary>Uploads a file to the session folder of the server and reports the outcome.</summary>
+        public void uploadFile(string localPath, string remotePath, FileTransferCompleted completed, object data)
+        {
+            completed?.Invoke(localPath, data, uploadFileAndWait(localPath, remotePath));
+        }
+
+        /// <summary>Downloads a file of the session folder and reports the outcome.</summary>
+        public void downloadFile(string remotePath, string localPath, FileTransferCompleted completed, object data)
+        {
+            completed?.Invoke(localPath, data, downloadFileAndWait(remotePath, localPath));
+        }
+
+        /// <summary>
+        /// The files of the server under a folder ("{Session}" is the session folder, so "{Session}..\X" is the
+        /// server's X) whose names match the pattern, by path relative to the server root.
+        /// </summary>
+        public string[] getFilesInDirectory(string folder, bool recursive, string pattern)
+        {
+            string root = folder.Replace("{Session}..\\", "").Replace("{Session}", "CurrentSession").TrimEnd('\\') + "\\";
+            var regex = new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var found = new List<string>();
+            foreach (string file in serverFiles.Keys)
+            {
+                string f = file.Replace('/', '\\');
+                if (!f.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                string rest = f.Substring(root.Length);
+                if ((recursive || !rest.Contains("\\")) && regex.IsMatch(System.IO.Path.GetFileName(rest)))
+                    found.Add(file);
+            }
+            return found.ToArray();
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public partial class NetClientManager
+    {
+        /// <summary>The patient cases of the simulator's patient library, as a test puts them there.</summary>
+        public readonly List<NetRpcLib.PatientDescription> PatientLibrary = new List<NetRpcLib.PatientDescription>();
+
+        public NetRpcLib.PatientDescription[] getPatients()
+        {
+            return PatientLibrary.ToArray();
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    /// <summary>
+    /// The patient states of the running theme, kept by the server stand-in in their order: a state is created
+    /// with a new id (from 1), updated, moved, deleted, made active, or set to wait for shocks.
+    /// </summary>
+    public partial class NetClientManager
+    {
+        private readonly List<NetRpcLib.ExtendedStateInfo> themeStates = new List<NetRpcLib.ExtendedStateInfo>();
+        private int lastStateId;
+
+        public NetRpcLib.StateInfo[] GetAvailableStates()
+        {
+            lock (themeStates)
+                return themeStates.ConvertAll(s => new NetRpcLib.StateInfo { id = s.id, displayName = s.displayName, description = s.description, isActive = s.isActive }).ToArray();
+        }
+
+        /// <summary>The state of this id with its values; null when there is none.</summary>
+        public NetRpcLib.ExtendedStateInfo GetResponsesInState(int id)
+        {
+            lock (themeStates)
+                return themeStates.Find(s => s.id == id);
+        }
+
+        /// <summary>Adds an empty state of this name; its id (0 when the server is not reached).</summary>
+        public int CreateState(string name, string language)
+        {
+            if (!ServerConnectionOk)
+                return 0;
+            lock (themeStates)
+            {
+                var state = new NetRpcLib.ExtendedStateInfo { id = ++lastStateId, displayName = name, description = "" };
+                themeStates.Add(state);
+                return state.id;
+            }
+        }
+
+        public void UpdateState(NetRpcLib.ExtendedStateInfo state, string language)
+        {
+            lock (themeStates)
+            {
+                int index = themeStates.FindIndex(s => s.id == state.id);
+                if (index >= 0)
+                    themeStates[index] = state;
+            }
+        }
+
+        public void DeleteState(int id)
+        {
+            lock (themeStates)
+                themeStates.RemoveAll(s => s.id == id);
+        }
+
+        /// <summary>Moves the state to this position of the list (0 is the initial state).</summary>
+        public void MoveState(int id, int index)
+        {
+            lock (themeStates)
+            {
+                var state = themeStates.Find(s => s.id == id);
+                if (state == null)
+                    return;
+                themeStates.Remove(state);
+                themeStates.Insert(Math.Max(0, Math.Min(index, themeStates.Count)), state);
+            }
+        }
+
+        /// <summary>Makes the state the active one, reached over the transition time with the given curve.</summary>
+        public void SetActiveState(int id, int transitionSeconds, string transitionType)
+        {
+            lock (themeStates)
+                foreach (var state in themeStates)
+                    state.isActive = state.id == id;
+        }
+
+        public void SetWaitingForShocksState(int id, int nrShocks, int shockThreshold)
+        {
+            lock (themeStates)
+            {
+                var state = themeStates.Find(s => s.id == id);
+                if (state == null)
+                    return;
+                state.defaultNrShocksToEnterState = nrShocks;
+                state.defaultShockThreshold = shockThreshold;
+            }
+        }
+    }
+}
+
+namespace NetClientLib
+{
+    public static class NetClientLibSapsParameterKeys
+    {
+        public const ParameterType EVENT_VIEW_UPDATED_PARAMETER_SCOPE = ParameterType.DOC;
+        public const ParameterType FRAME_NAME_PARAMETER_SCOPE = ParameterType.DOC;
+        public const ParameterType FRAME_TIME_PARAMETER_SCOPE = ParameterType.DOC;
+        public const ParameterType FRAME_DESCRIPTION_PARAMETER_SCOPE = ParameterType.DOC;
+        public const ParameterType SCENARIO_PHASES_COUNT_PARAMETER_SCOPE = ParameterType.DOC;
+        public const ParameterType EVENTS_VIEW_TIME_PARAMETER_SCOPE = ParameterType.DOC;
+        public const ParameterType DRUG_EVENT_OVERRIDES_PARAMETER_SCOPE = ParameterType.DOC;
+    }
+}
+
+namespace NetClientLib
+{
+    public delegate void ModifyWindowPropertiesCallback(string windowId, SetWindowPropertyEnum visible, SetWindowPropertyEnum floating,
+        SetWindowPropertyEnum active, SetWindowPropertyEnum enabled, SetWindowPropertyEnum selected);
+
+    public partial class NetClientManager
+    {
+        ModifyWindowPropertiesCallback modifyWindowProperties;
+        Action<string> modifyWindowLayout;
+        Action<FileTransferClient.TransferDirection, string, long, long> transferProgress;
+        string debriefingSystemHost;
+        readonly Dictionary<string, object> components = new Dictionary<string, object>();
+
+        /// <summary>The mode the in-memory server runs the session in (set by a test to run a patient case).</summary>
+        public ExecutionMode ExecutionMode = ExecutionMode.Scenario;
+
+        /// <summary>Whether the running session is a bleeding session (set by a test).</summary>
+        public bool BleedingSession;
+
+        public ExecutionMode getExecutionMode()
+        {
+            return ExecutionMode;
+        }
+
+        public bool isBleedingSession()
+        {
+            return BleedingSession;
+        }
+
+        public void logInstructorFeedback(string messageKey, LogArgument[] arguments)
+        {
+            lock (SessionLog) SessionLog.Add(messageKey);
+        }
+
+        public void registerSessionBookmark()
+        {
+            lock (SessionLog) SessionLog.Add("Bookmark");
+        }
+
+        /// <summary>Takes this client (instructor station) as the session's debrief system; false without a server.</summary>
+        public bool SetDebriefingSystem(string hostName, bool remote)
+        {
+            if (!ServerConnectionOk)
+                return false;
+            debriefingSystemHost = hostName;
+            return true;
+        }
+
+        public void ReleaseDebriefingSystem(string sessionId)
+        {
+            debriefingSystemHost = null;
+        }
+
+        /// <summary>Jobs queued while the link was down are sent again; the in-memory server loses none.</summary>
+        public void addOldJobs()
+        {
+        }
+
+
+        /// <summary>Registers a network component (a pane control) under its name; a later one of the same name replaces it.</summary>
+        public void AddComponent(string name, object component)
+        {
+            components[name ?? ""] = component;
+        }
+
+        public void SetModifyWindowPropertiesCallback(ModifyWindowPropertiesCallback callback)
+        {
+            modifyWindowProperties = callback;
+        }
+
+        public void SetModifyWindowLayoutCallback(Action<string> callback)
+        {
+            modifyWindowLayout = callback;
+        }
+
+        public void SetTransferProgressCallback(Action<FileTransferClient.TransferDirection, string, long, long> callback)
+        {
+            transferProgress = callback;
+        }
+
+        /// <summary>The server (a scenario) asks the program to show, hide, float, activate or select a pane.</summary>
+        public void ServerModifiesWindowProperties(string windowId, SetWindowPropertyEnum visible, SetWindowPropertyEnum floating,
+            SetWindowPropertyEnum active, SetWindowPropertyEnum enabled, SetWindowPropertyEnum selected)
+        {
+            modifyWindowProperties?.Invoke(windowId, visible, floating, active, enabled, selected);
+        }
+
+        /// <summary>The server (a scenario) asks the program to load a window layout file.</summary>
+        public void ServerModifiesWindowLayout(string layoutFile)
+        {
+            modifyWindowLayout?.Invoke(layoutFile);
+        }
+    }
+
+    /// <summary>Keeps the parameter lists the clients created; SaveParameterLists stores their current values.</summary>
+    public class ParameterManager
+    {
+        static readonly ParameterManager instance = new ParameterManager();
+
+        public static ParameterManager sGet()
+        {
+            return instance;
+        }
+
+        /// <summary>How often the lists were saved (the in-memory server keeps every value already).</summary>
+        public int SaveCount { get; private set; }
+
+        public void SaveParameterLists()
+        {
+            SaveCount++;
         }
     }
 }

@@ -4,6 +4,11 @@
 // of createServerMirrorParameter to ParameterDocValue<bool|int|string|double>, ParameterDocEvent(Bool)
 // and ParameterVariable* whatever ParameterType they pass. Value and event listeners of a mirror are
 // raised on a change of the shared value and on TriggerEvent alike.
+// Stand-in for NetParamLibCS (more of it: the trend enumerations the CTG value editor sends; plain stand-in
+// of the simulator link's parameter library).
+// Stand-in for NetParamLibCS (the parameter side of the simulator link): the members only the instructor
+// program (012) calls, beside NetParamLibCS.cs. Working replacement (logic): CultureConverter translates a key
+// through the translator the program sets (its ZalrevelTranslator); without one a key is its own text.
 using System;
 using System.ComponentModel;
 
@@ -90,5 +95,35 @@ namespace NetParamLibCS
     {
         string translate(string key);
         string translate(string key, string defaultValue);
+    }
+}
+
+namespace NetParamLibCS
+{
+    public enum TransitionKind
+    {
+        TC_IMMEDIATE,
+        TC_LINEAR,
+        TC_EXPONENTIAL,
+        TC_INVERSE_EXPONENTIAL,
+        TC_SINUS,
+    }
+
+    public enum ColumnDataFromScenario
+    {
+        COLDATA_CURR_RESPONSE_MAX = 1,
+    }
+}
+
+namespace NetParamLibCS
+{
+    public static class CultureConverter
+    {
+        public static Translator ActiveTranslator { get; set; }
+
+        public static string translate(string key)
+        {
+            return ActiveTranslator != null ? ActiveTranslator.translate(key) : key;
+        }
     }
 }

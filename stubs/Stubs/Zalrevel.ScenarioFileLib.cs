@@ -13,6 +13,17 @@
 // For 014: the XML binding (with XmlSerializer) of the scenario's event views down to their single-value
 // responses, and ScenarioInfo with its vital signs; elements the binding does not know are kept when a
 // file is read and written again.
+// Stand-in for Zalrevel.ScenarioFileLib (more of its Enumerations): the string forms of the convulsion and muscle
+// tone enums. Working replacement (logic): as for the other enums, the string form is the value's name.
+// Stand-in for Zalrevel.ScenarioFileLib (the maker's scenario-file data binding): the events-view types that
+// FensaRel's events panel (EventViews/) reads. Working replacement (logic): XML data classes bound with
+// XmlSerializer; an optional attribute is IsValidX when it was read or set. Layout:
+//   <EventView><Categories><Category Key="0" ColorIndex=".." IconId=".."><DisplayName>..</DisplayName>
+//     <ViewItems><DisplayName>..</DisplayName><ViewItem><BoolEvent Id=".." Key="1" Alias=".."/></ViewItem>
+//     </ViewItems></Category></Categories></EventView>
+// Stand-in for Zalrevel.ScenarioFileLib (the maker's scenario-file data binding): the types FensaRel's
+// session and scenario panes read (issue 10). Working replacement (logic): XML data classes bound with
+// XmlSerializer; Zalrevel.ScenarioFile.ClassFactory creates them from a package's XML text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -900,5 +911,539 @@ namespace Zalrevel.ScenarioFileLib
             using (var reader = File.OpenRead(path))
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
         }
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public static partial class Enumerations
+    {
+        public static string ConvulsionTypeEnumToString(ConvulsionTypeEnum value) => value.ToString();
+
+        public static string MuscleToneTypeEnumToString(MuscleToneTypeEnum value) => value.ToString();
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    internal static class EventsXml
+    {
+        internal static T Read<T>(string xml, string root)
+        {
+            using (var reader = new StringReader(xml))
+                return (T)new XmlSerializer(typeof(T), new XmlRootAttribute(root)).Deserialize(reader);
+        }
+
+        internal static string Write(object value, string root)
+        {
+            var ns = new XmlSerializerNamespaces();
+            ns.Add("", "");
+            using (var writer = new StringWriter())
+            {
+                using (var xw = XmlWriter.Create(writer, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                    new XmlSerializer(value.GetType(), new XmlRootAttribute(root)).Serialize(xw, value, ns);
+                return writer.ToString();
+            }
+        }
+    }
+
+    public class InstructorPropertiesType
+    {
+        [XmlAttribute] public string EventInfo { get; set; }
+        public bool IsValidEventInfo => EventInfo != null;
+        [XmlAttribute] public uint Count { get; set; }
+        [XmlIgnore] public bool CountSpecified { get; set; }
+        public bool IsValidCount => CountSpecified;
+        [XmlAttribute] public uint HideWhenTimeInView_Seconds { get; set; }
+        [XmlIgnore] public bool HideWhenTimeInView_SecondsSpecified { get; set; }
+        public bool IsValidHideWhenTimeInView_Seconds => HideWhenTimeInView_SecondsSpecified;
+        [XmlAttribute] public bool Critical { get; set; }
+        [XmlIgnore] public bool CriticalSpecified { get; set; }
+        public bool IsValidCritical => CriticalSpecified;
+        [XmlAttribute] public bool Trigger { get; set; }
+        [XmlIgnore] public bool TriggerSpecified { get; set; }
+        public bool IsValidTrigger => TriggerSpecified;
+        [XmlAttribute] public bool Highlight { get; set; }
+        [XmlIgnore] public bool HighlightSpecified { get; set; }
+        public bool IsValidHighlight => HighlightSpecified;
+        [XmlAttribute] public bool CanAutoTrigger { get; set; }
+        [XmlIgnore] public bool CanAutoTriggerSpecified { get; set; }
+        public bool IsValidCanAutoTrigger => CanAutoTriggerSpecified;
+        [XmlAttribute] public bool Checkable { get; set; }
+        [XmlIgnore] public bool CheckableSpecified { get; set; }
+        public bool IsValidCheckable => CheckableSpecified;
+        [XmlAttribute("Checked")] public bool checked_ { get; set; }
+        [XmlIgnore] public bool checked_Specified { get; set; }
+        public bool IsValidChecked => checked_Specified;
+        [XmlAttribute] public uint ColorIndex { get; set; }
+        [XmlIgnore] public bool ColorIndexSpecified { get; set; }
+        public bool IsValidColorIndex => ColorIndexSpecified;
+    }
+
+    public partial interface IViewItemType
+    {
+        bool IsValidKey { get; }
+        string Alias { get; set; }
+        bool IsValidAlias { get; }
+        string MediaFileName { get; set; }
+        bool IsValidMediaFileName { get; }
+        int MediaHeight { get; set; }
+        bool IsValidMediaHeight { get; }
+        int MediaWidth { get; set; }
+        bool IsValidMediaWidth { get; }
+        InstructorPropertiesType InstructorProperties { get; set; }
+    }
+
+    public partial class UnsetEventType
+    {
+        public bool IsValidKey => true;
+        public string Alias { get; set; }
+        public bool IsValidAlias => Alias != null;
+        public string MediaFileName { get; set; }
+        public bool IsValidMediaFileName => MediaFileName != null;
+        public int MediaHeight { get; set; }
+        public bool IsValidMediaHeight => MediaHeight != 0;
+        public int MediaWidth { get; set; }
+        public bool IsValidMediaWidth => MediaWidth != 0;
+        public InstructorPropertiesType InstructorProperties { get; set; }
+    }
+
+    public partial class ViewItemType
+    {
+        public bool IsValidKey => true;
+        [XmlAttribute] public string Alias { get; set; }
+        public bool IsValidAlias => Alias != null;
+        [XmlAttribute] public string MediaFileName { get; set; }
+        public bool IsValidMediaFileName => MediaFileName != null;
+        [XmlAttribute] public int MediaHeight { get; set; }
+        [XmlIgnore] public bool MediaHeightSpecified { get; set; }
+        public bool IsValidMediaHeight => MediaHeightSpecified;
+        [XmlAttribute] public int MediaWidth { get; set; }
+        [XmlIgnore] public bool MediaWidthSpecified { get; set; }
+        public bool IsValidMediaWidth => MediaWidthSpecified;
+        [XmlAttribute] public bool AllowReportWithoutValue { get; set; }
+        [XmlIgnore] public bool AllowReportWithoutValueSpecified { get; set; }
+        public bool IsValidAllowReportWithoutValue => AllowReportWithoutValueSpecified;
+        [XmlAttribute] public bool ShowAsSimple { get; set; }
+        [XmlIgnore] public bool ShowAsSimpleSpecified { get; set; }
+        public bool IsValidShowAsSimple => ShowAsSimpleSpecified;
+        public TranslatableStringType Explanation { get; set; }
+        public InstructorPropertiesType InstructorProperties { get; set; }
+    }
+
+    public partial class BoolEventType
+    {
+        [XmlAttribute] public bool PreselectedValue { get; set; }
+        [XmlIgnore] public bool PreselectedValueSpecified { get; set; }
+        public bool IsValidPreselectedValue => PreselectedValueSpecified;
+        [XmlAttribute] public bool AutoSetTo { get; set; }
+        [XmlIgnore] public bool AutoSetToSpecified { get; set; }
+        public bool IsValidAutoSetTo => AutoSetToSpecified;
+    }
+
+    public partial class IntEventType
+    {
+        [XmlAttribute] public string Unit { get; set; }
+        public bool IsValidUnit => Unit != null;
+        [XmlAttribute] public int MinValue { get; set; }
+        [XmlAttribute] public int MaxValue { get; set; }
+        [XmlAttribute] public int PreselectedValue { get; set; }
+        [XmlIgnore] public bool PreselectedValueSpecified { get; set; }
+        public bool IsValidPreselectedValue => PreselectedValueSpecified;
+    }
+
+    public partial class DoubleEventType
+    {
+        [XmlAttribute] public string Unit { get; set; }
+        public bool IsValidUnit => Unit != null;
+        [XmlAttribute] public double MinValue { get; set; }
+        [XmlAttribute] public double MaxValue { get; set; }
+        [XmlAttribute] public double PreselectedValue { get; set; }
+        [XmlIgnore] public bool PreselectedValueSpecified { get; set; }
+        public bool IsValidPreselectedValue => PreselectedValueSpecified;
+    }
+
+    public partial class StringEventType
+    {
+        [XmlAttribute] public string PreselectedValue { get; set; }
+        public bool IsValidPreselectedValue => PreselectedValue != null;
+    }
+
+    public class EnumValueType
+    {
+        [XmlText] public string PrimitiveValue { get; set; }
+        [XmlAttribute] public bool PreselectInView { get; set; }
+        [XmlIgnore] public bool PreselectInViewSpecified { get; set; }
+        public bool IsValidPreselectInView => PreselectInViewSpecified;
+    }
+
+    public partial class EnumEventType
+    {
+        [XmlAttribute] public bool AllowMultiple { get; set; }
+        [XmlIgnore] public bool AllowMultipleSpecified { get; set; }
+        public bool IsValidAllowMultiple => AllowMultipleSpecified;
+        [XmlElement("EnumValue")] public List<EnumValueType> EnumValueCol { get; set; } = new List<EnumValueType>();
+    }
+
+    public partial class CompositeViewItemType
+    {
+        [XmlAttribute] public Enumerations.CompositeTypeEnum CompositeType { get; set; }
+        public ViewItemsType ViewItems { get; set; }
+    }
+
+    public class DrugConcentrationType
+    {
+        [XmlAttribute] public double ConcentrationValue { get; set; }
+        [XmlAttribute] public string DividendUnit { get; set; }
+        [XmlAttribute] public string DivisorUnit { get; set; }
+    }
+
+    public class DrugDoseOrRateType
+    {
+        [XmlAttribute] public double DefaultValue { get; set; }
+        [XmlAttribute] public double MinValue { get; set; }
+        [XmlAttribute] public double MaxValue { get; set; }
+        [XmlAttribute] public double DisplayDecimals { get; set; }
+        [XmlAttribute] public double ConversionFactorToISO { get; set; }
+        [XmlAttribute] public bool IsRelativePatientWeight { get; set; }
+        [XmlIgnore] public bool IsRelativePatientWeightSpecified { get; set; }
+        public bool IsValidIsRelativePatientWeight => IsRelativePatientWeightSpecified;
+        [XmlAttribute] public string InfusionRateUnit { get; set; }
+        public bool IsValidInfusionRateUnit => InfusionRateUnit != null;
+    }
+
+    public class DrugAdminType
+    {
+        [XmlAttribute] public string RouteEnumId { get; set; }
+        [XmlAttribute] public string VSIITmpDisplayName { get; set; }
+        [XmlAttribute] public bool PreselectInView { get; set; }
+        [XmlIgnore] public bool PreselectInViewSpecified { get; set; }
+        [XmlIgnore] public bool IsValidPreselectInView { get => PreselectInViewSpecified; set => PreselectInViewSpecified = value; }
+        [XmlAttribute] public bool StopAdmin { get; set; }
+        [XmlIgnore] public bool StopAdminSpecified { get; set; }
+        public bool IsValidStopAdmin => StopAdminSpecified;
+        [XmlAttribute] public bool ShowPatientWeight { get; set; }
+        [XmlIgnore] public bool ShowPatientWeightSpecified { get; set; }
+        public bool IsValidShowPatientWeight => ShowPatientWeightSpecified;
+        public DrugConcentrationType Concentration { get; set; }
+        public DrugDoseOrRateType DoseOrRate { get; set; }
+        [XmlElement("AllowAdjusting")] public List<Enumerations.DoseAdjustEnum> AllowAdjustingCol { get; set; } = new List<Enumerations.DoseAdjustEnum>();
+    }
+
+    public partial class DrugEventType
+    {
+        [XmlElement("DrugAdmin")] public List<DrugAdminType> DrugAdminCol { get; set; } = new List<DrugAdminType>();
+    }
+
+    public partial class AnyViewItemType
+    {
+        [XmlAttribute] public bool PreselectInView { get; set; }
+        [XmlIgnore] public bool PreselectInViewSpecified { get; set; }
+        public bool IsValidPreselectInView => PreselectInViewSpecified;
+
+        public string ToXml() { return EventsXml.Write(this, "ViewItem"); }
+
+        public void FromXml(string xml)
+        {
+            AnyViewItemType read = EventsXml.Read<AnyViewItemType>(xml, "ViewItem");
+            foreach (var p in typeof(AnyViewItemType).GetProperties())
+                if (p.CanWrite) p.SetValue(this, p.GetValue(read));
+        }
+    }
+
+    public class ViewItemsType
+    {
+        public TranslatableStringType DisplayName { get; set; }
+        [XmlAttribute] public uint ColorIndex { get; set; }
+        [XmlIgnore] public bool ColorIndexSpecified { get; set; }
+        public bool IsValidColorIndex => ColorIndexSpecified;
+        [XmlElement("ViewItem")] public List<AnyViewItemType> ViewItemCol { get; set; } = new List<AnyViewItemType>();
+
+        public void FromXml(string xml)
+        {
+            ViewItemsType read = EventsXml.Read<ViewItemsType>(xml, "ViewItems");
+            DisplayName = read.DisplayName;
+            ColorIndex = read.ColorIndex;
+            ColorIndexSpecified = read.ColorIndexSpecified;
+            ViewItemCol = read.ViewItemCol;
+        }
+    }
+
+    public class CategoryType
+    {
+        public TranslatableStringType DisplayName { get; set; }
+        public ReporterRoleIdsType ReporterRoleIds { get; set; }
+        [XmlAttribute] public string IconId { get; set; }
+        public bool IsValidIconId => IconId != null;
+        [XmlAttribute] public uint Key { get; set; }
+        [XmlIgnore] public bool KeySpecified { get; set; }
+        public bool IsValidKey => KeySpecified;
+        [XmlAttribute] public uint ColorIndex { get; set; }
+        [XmlIgnore] public bool ColorIndexSpecified { get; set; }
+        public bool IsValidColorIndex => ColorIndexSpecified;
+        [XmlElement("ViewItems")] public List<ViewItemsType> ViewItemsCol { get; set; } = new List<ViewItemsType>();
+    }
+
+    public class CategoriesType
+    {
+        [XmlElement("Category")] public List<CategoryType> CategoryCol { get; set; } = new List<CategoryType>();
+    }
+
+    public partial class EventViewType
+    {
+        public CategoriesType Categories { get; set; }
+
+        public void FromXml(string xml)
+        {
+            EventViewType read = EventsXml.Read<EventViewType>(xml, "EventView");
+            foreach (var p in typeof(EventViewType).GetProperties())
+                if (p.CanWrite) p.SetValue(this, p.GetValue(read));
+        }
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    /// <summary>A text that the session language translates; its text is the element's content.</summary>
+    public class TranslatableStringType
+    {
+        [XmlText] public string PrimitiveValue { get; set; }
+    }
+
+    /// <summary>The patient of a scenario package (the patient file).</summary>
+    public partial class ScenarioPatient
+    {
+        public string Name { get; set; }
+        public double Age { get; set; }
+        public string AgeUnit { get; set; }
+        public double Weight { get; set; }
+        public string WeightUnit { get; set; }
+        public double Height { get; set; }
+        public string HeightUnit { get; set; }
+        public string Sex { get; set; }
+        public TranslatableStringType LearnerBrief { get; set; }
+
+        public bool ShowAgeInLearnerBrief { get; set; }
+        public bool ShowWeightInLearnerBrief { get; set; }
+        public bool ShowHeightInLearnerBrief { get; set; }
+        public bool ShowSexInLearnerBrief { get; set; }
+        public bool ShowNameInLearnerBrief { get; set; }
+        public bool ShowPictureInLearnerBrief { get; set; }
+        [XmlIgnore] public bool ShowAgeInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowWeightInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowHeightInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowSexInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowNameInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool ShowPictureInLearnerBriefSpecified { get; set; }
+        [XmlIgnore] public bool IsValidShowAgeInLearnerBrief => ShowAgeInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowWeightInLearnerBrief => ShowWeightInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowHeightInLearnerBrief => ShowHeightInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowSexInLearnerBrief => ShowSexInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowNameInLearnerBrief => ShowNameInLearnerBriefSpecified;
+        [XmlIgnore] public bool IsValidShowPictureInLearnerBrief => ShowPictureInLearnerBriefSpecified;
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public partial class SingleValueResponseType
+    {
+        /// <summary>The value the response sets (the Value attribute).</summary>
+        [XmlIgnore] public string NewValue { get => Value; set => Value = value; }
+        [XmlAttribute] public Enumerations.SetTypeEnum SetType { get; set; }
+    }
+
+    public class ExitResponseType
+    {
+        public ResponsesType Responses { get; set; }
+    }
+
+    public partial class ExecutionElementType
+    {
+        public TranslatableStringType DisplayName { get; set; }
+        public ExitResponseType ExitResponse { get; set; }
+    }
+
+    /// <summary>The execution elements of one handler of an events view.</summary>
+    public class HandlerExecutionElementsType
+    {
+        [XmlElement("ExecutionElement")]
+        public System.Collections.Generic.List<ExecutionElementType> ExecutionElementCol { get; set; } = new System.Collections.Generic.List<ExecutionElementType>();
+    }
+
+    public class HandlersType
+    {
+        [XmlElement("Handler")]
+        public System.Collections.Generic.List<HandlerExecutionElementsType> HandlerCol { get; set; } = new System.Collections.Generic.List<HandlerExecutionElementsType>();
+    }
+
+    public partial class EventViewType
+    {
+        public TranslatableStringType DisplayName { get; set; }
+        public HandlersType Handlers { get; set; }
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public class InputDialogButtonsType
+    {
+        [XmlElement("Text")] public System.Collections.Generic.List<string> TextCol { get; set; } = new System.Collections.Generic.List<string>();
+    }
+
+    public class ReporterRoleIdsType
+    {
+        [XmlElement("ReporterRoleId")] public System.Collections.Generic.List<uint> ReporterRoleIdCol { get; set; } = new System.Collections.Generic.List<uint>();
+    }
+
+    /// <summary>
+    /// A dialog the running scenario shows to the instructor (and/or the patient monitor):
+    /// <c>&lt;InputDialog DialogName=".." ShowOnInstructorClient="true"&gt;&lt;Title&gt;..&lt;/Title&gt;&lt;Content&gt;..&lt;/Content&gt;
+    /// &lt;Buttons&gt;&lt;Text&gt;OK&lt;/Text&gt;&lt;/Buttons&gt;&lt;/InputDialog&gt;</c>.
+    /// </summary>
+    [XmlRoot("InputDialog")]
+    public class InputDialogType
+    {
+        [XmlAttribute] public string DialogName { get; set; }
+        [XmlAttribute] public bool AllowMultipleRegistrators { get; set; }
+        [XmlAttribute] public bool ContentIsHtml { get; set; }
+        [XmlAttribute] public bool ShowOnPM { get; set; }
+        [XmlAttribute] public bool ShowOnInstructorClient { get; set; }
+        [XmlAttribute] public bool UseTextInput { get; set; }
+        [XmlAttribute] public uint ColorIndex { get; set; }
+        [XmlIgnore] public bool ColorIndexSpecified { get; set; }
+        [XmlIgnore] public bool IsValidColorIndex => ColorIndexSpecified;
+        [XmlAttribute] public string MediaFileName { get; set; }
+        [XmlIgnore] public bool IsValidMediaFileName => MediaFileName != null;
+        [XmlAttribute] public uint MediaHeight { get; set; }
+        [XmlIgnore] public bool MediaHeightSpecified { get; set; }
+        [XmlIgnore] public bool IsValidMediaHeight => MediaHeightSpecified;
+        [XmlAttribute] public uint MediaWidth { get; set; }
+        [XmlIgnore] public bool MediaWidthSpecified { get; set; }
+        [XmlIgnore] public bool IsValidMediaWidth => MediaWidthSpecified;
+        [XmlAttribute] public bool PauseWhileShown { get; set; }
+        [XmlIgnore] public bool PauseWhileShownSpecified { get; set; }
+        [XmlIgnore] public bool IsValidPauseWhileShown => PauseWhileShownSpecified;
+        public TranslatableStringType Title { get; set; }
+        public TranslatableStringType Content { get; set; }
+        public InputDialogButtonsType Buttons { get; set; }
+        public ReporterRoleIdsType ReporterRoleIds { get; set; }
+
+        public void FromXml(string xml)
+        {
+            InputDialogType read;
+            using (var reader = new System.IO.StringReader(xml))
+                read = (InputDialogType)new XmlSerializer(typeof(InputDialogType)).Deserialize(reader);
+            foreach (var p in typeof(InputDialogType).GetProperties())
+                if (p.CanWrite)
+                    p.SetValue(this, p.GetValue(read));
+        }
+    }
+}
+
+namespace Zalrevel.ScenarioFileLib
+{
+    public class NamesType
+    {
+        [XmlElement("Name")] public System.Collections.Generic.List<string> NameCol { get; set; } = new System.Collections.Generic.List<string>();
+    }
+
+    public class LearningObjectivesType
+    {
+        [XmlElement("LearningObjective")] public System.Collections.Generic.List<TranslatableStringType> LearningObjectiveCol { get; set; } = new System.Collections.Generic.List<TranslatableStringType>();
+    }
+
+    public class ZalrevelEquipmentType
+    {
+        [XmlElement("ZalrevelEquipmentNeeded")] public System.Collections.Generic.List<string> ZalrevelEquipmentNeededCol { get; set; } = new System.Collections.Generic.List<string>();
+    }
+
+    public class EquipmentCheckListType
+    {
+        [XmlElement("EquipmentNeeded")] public System.Collections.Generic.List<TranslatableStringType> EquipmentNeededCol { get; set; } = new System.Collections.Generic.List<TranslatableStringType>();
+    }
+
+    public class UsedRolesType
+    {
+        [XmlElement("Role")] public System.Collections.Generic.List<TranslatableStringType> RoleCol { get; set; } = new System.Collections.Generic.List<TranslatableStringType>();
+    }
+
+    public class ReporterRoleType
+    {
+        public TranslatableStringType Name { get; set; }
+    }
+
+    public class ReporterRolesType
+    {
+        [XmlElement("ReporterRole")] public System.Collections.Generic.List<ReporterRoleType> ReporterRoleCol { get; set; } = new System.Collections.Generic.List<ReporterRoleType>();
+    }
+
+    /// <summary>
+    /// The scenario information the scenario panes read. These elements are read from the document's other
+    /// elements (Other), so that reading and writing the document (ToXmlFile) keeps them as they were.
+    /// </summary>
+    public partial class ScenarioInfo
+    {
+        static readonly System.Collections.Generic.Dictionary<string, XmlSerializer> serializers = new System.Collections.Generic.Dictionary<string, XmlSerializer>();
+
+        System.Xml.XmlElement Element(string name)
+        {
+            if (Other != null)
+                foreach (System.Xml.XmlElement e in Other)
+                    if (e.LocalName == name)
+                        return e;
+            return null;
+        }
+
+        string Text(string name) => Element(name)?.InnerText;
+
+        T Read<T>(string name) where T : class
+        {
+            System.Xml.XmlElement e = Element(name);
+            if (e == null)
+                return null;
+            XmlSerializer s;
+            lock (serializers)
+                if (!serializers.TryGetValue(typeof(T).FullName + "/" + name, out s))
+                    serializers[typeof(T).FullName + "/" + name] = s = new XmlSerializer(typeof(T), new XmlRootAttribute(name));
+            return (T)s.Deserialize(new System.Xml.XmlNodeReader(e));
+        }
+
+        [XmlIgnore] public string TargetedManikin => Text("TargetedManikin") ?? "";
+        [XmlIgnore] public NamesType AllowedManikins => Read<NamesType>("AllowedManikins");
+        [XmlIgnore] public string ScenarioType => Text("ScenarioType") ?? "";
+        [XmlIgnore] public TranslatableStringType ShortDescription => Read<TranslatableStringType>("ShortDescription");
+        [XmlIgnore] public LearningObjectivesType LearningObjectives => Read<LearningObjectivesType>("LearningObjectives");
+        [XmlIgnore] public SingleValueResponsesType Configurations => Read<SingleValueResponsesType>("Configurations");
+        [XmlIgnore] public ZalrevelEquipmentType ZalrevelEquipment => Read<ZalrevelEquipmentType>("ZalrevelEquipment");
+        [XmlIgnore] public EquipmentCheckListType EquipmentCheckList => Read<EquipmentCheckListType>("EquipmentCheckList");
+        [XmlIgnore] public UsedRolesType UsedRoles => Read<UsedRolesType>("UsedRoles");
+        [XmlIgnore] public ReporterRolesType ReporterRoles => Read<ReporterRolesType>("ReporterRoles");
+        [XmlIgnore] public int MinimumExecuterVersion => int.TryParse(Text("MinimumExecuterVersion"), out int v) ? v : 0;
+        [XmlIgnore] public bool IsValidEstimatedMinutesToRun => Element("EstimatedMinutesToRun") != null;
+        [XmlIgnore] public string EstimatedMinutesToRun => Text("EstimatedMinutesToRun");
+        [XmlIgnore] public string EditorVersion => Text("EditorVersion");
+        [XmlIgnore] public bool IsValidAuthor => Element("Author") != null;
+        [XmlIgnore] public string Author => Text("Author");
+        [XmlIgnore] public bool IsValidVersion => Element("Version") != null;
+        [XmlIgnore] public string Version => Text("Version");
+        [XmlIgnore] public string DefaultLanguage => Text("DefaultLanguage");
+        [XmlIgnore] public System.Collections.Generic.List<string> AlternativeLanguageCol
+        {
+            get
+            {
+                var languages = new System.Collections.Generic.List<string>();
+                if (Other != null)
+                    foreach (System.Xml.XmlElement e in Other)
+                        if (e.LocalName == "AlternativeLanguage")
+                            languages.Add(e.InnerText);
+                return languages;
+            }
+        }
+    }
+
+    public partial class ScenarioPatient
+    {
+        public string PictureFile { get; set; }
     }
 }

@@ -1,10 +1,29 @@
+// Stand-in for SimStore (the scenario store, a cloud store): the members FensaRel's support-documents panel
+// calls (issue 10). Plain stand-in: the store knows no scenario, so its content folder is never asked for one.
 // Stand-in for SimStore (the scenario store and its ScenarioCloud client, a cloud store): the members the
 // instructor program (012) calls. Plain stand-in: no one is logged in, this computer is not registered (no device
 // id), the store holds no scenario and no support material, and a sync has nothing to fetch. Classes are partial so
 // that other parts' members of the same library can be combined with them.
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+
+namespace SimStore.SimStore2020
+{
+    public partial class SimStore2020Manager
+    {
+        public ContentManager _ContentManager { get; } = new ContentManager();
+    }
+
+    /// <summary>Where the store keeps downloaded scenarios.</summary>
+    public class ContentManager
+    {
+        public string ContentFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SimStore", "Content");
+
+        public string GetSupportMaterialFilename(CloudScenario scenario) => Path.Combine(ContentFolder, scenario._id, "SupportMaterial.json");
+    }
+}
 
 namespace SimStore
 {
