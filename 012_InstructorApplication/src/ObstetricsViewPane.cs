@@ -10,9 +10,9 @@ namespace InstructorApplication
 
         public object Content { get { return content; } }
 
-        public ObstetricsViewPane()
+        public ObstetricsViewPane(ElteNo.ISoundControl soundControl)
         {
-            content = new Obstetrics_VM();
+            content = new Obstetrics_VM(new CtgLibraryViewModel(), soundControl, null);
             ContentId = "ObstetricsView";
         }
 

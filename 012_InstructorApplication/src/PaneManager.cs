@@ -467,7 +467,7 @@ namespace InstructorApplication
 
             if (obstetricsViewPane == null)
             {
-                obstetricsViewPane = new ObstetricsViewPane();
+                obstetricsViewPane = new ObstetricsViewPane(soundControl);
                 obstetricsViewPane.PropertyChanged += obstetricsViewPane_PropertyChanged;
                 obstetricsViewPane.AllowNotRestrictedManikins(false);
                 obstetricsViewPane.RestrictManikin(ManikinNameEnum.Victoria, true);

@@ -109,9 +109,36 @@ namespace ElteNo
         public CirculationAndFluidsStatus(Form parent) : base(parent) { }
     }
 
-    public class SoundControl : GenericUserControl
+    /// <summary>The sound pane; it also hands the obstetrics screens the synchronized-sound choice (FensaRel's ISoundControl).</summary>
+    public class SoundControl : GenericUserControl, ISoundControl
     {
         public SoundControl(Form parent) : base(parent) { }
+
+        public event Action SynchSoundListChangedEvent;
+        public event Action SynchSoundChangedEvent;
+
+        /// <summary>The synchronized sounds; the stand-in lists none. The index and the use flag are kept as set.</summary>
+        public List<string> GetSynchSounds() => new List<string>();
+        public int SynchedSoundIndex { get; private set; }
+        public int DefaultSyncIndexForDeliverySetup => 0;
+        public bool IsSynchSoundSelected { get; private set; }
+
+        public void ApplySynchSoundIndex(int soundIndex)
+        {
+            SynchedSoundIndex = soundIndex;
+            SynchSoundChangedEvent?.Invoke();
+        }
+
+        public void EnableSynchSound(bool enable)
+        {
+            IsSynchSoundSelected = enable;
+            SynchSoundChangedEvent?.Invoke();
+        }
+
+        public void ToggleSynchSoundUsage()
+        {
+            EnableSynchSound(!IsSynchSoundSelected);
+        }
 
         /// <summary>The sound last played (or paused) and whether it plays.</summary>
         public string CurrentSound { get; private set; }
