@@ -2,6 +2,7 @@ using static Zalrevel.ScenarioFileLib.Enumerations;
 using FensaRel;
 using ObsaVex;
 using NetClientLib;
+using FensaRel.Obstetrics;
 namespace InstructorApplication
 {
     class ObstetricsViewPane : PaneBase, IParameterContainer, IPaneContent
@@ -12,8 +13,20 @@ namespace InstructorApplication
 
         public ObstetricsViewPane(ElteNo.ISoundControl soundControl)
         {
-            content = new Obstetrics_VM(new CtgLibraryViewModel(), soundControl, null);
+            // The confirm-installation button opens the delivery-module setup window, whose commands are
+            // the program's session events of the same names.
+            var configStartOrEdit = new ConfigStartOrEditViewModel(OnConfigCommand, soundControl);
+            content = new Obstetrics_VM(new CtgLibraryViewModel(), soundControl, () => configStartOrEdit.ShowWindow());
             ContentId = "ObstetricsView";
+        }
+
+        static void OnConfigCommand(ConfigStartOrEditViewModel.CommandEnum command)
+        {
+            EventEnum ev;
+            if (command == ConfigStartOrEditViewModel.CommandEnum.EditBeforeStart)
+                Messenger.Publish(EventEnum.EditingBeforeStarting);
+            else if (System.Enum.TryParse(command.ToString(), out ev))
+                Messenger.Publish(ev);
         }
 
         public void ReloadEvents()
