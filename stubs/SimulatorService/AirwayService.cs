@@ -14,32 +14,13 @@ using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 
 namespace SimulatorService
 {
-    /// <summary>The airway problems of the simulator, as one snapshot.</summary>
-    public class AirwayIssueArgs : EventArgs
+    /// <summary>The airway problems of the simulator, as one snapshot: FensaRel's AirwayIssueEventArgs under the
+    /// name the airway views use.</summary>
+    public class AirwayIssueArgs : AirwayIssueEventArgs
     {
-        public readonly string pneumoLeft;
-        public readonly string pneumoRight;
-        public readonly int laryngospasm;
-        public readonly bool pharyngeal;
-        public readonly int tongueEdema;
-        public readonly bool cervical;
-        public readonly bool trismus;
-        public readonly bool fbao;
-        public readonly bool airflowBlocked;
-        public readonly int stoma;
-
         public AirwayIssueArgs(string pneumoLeft, string pneumoRight, int laryngospasm, bool pharyngeal, int tongueEdema, bool cervical, bool trismus, bool fbao, bool airflowBlocked, int stoma)
+            : base(pneumoLeft, pneumoRight, laryngospasm, pharyngeal, tongueEdema, cervical, trismus, fbao, airflowBlocked, stoma)
         {
-            this.pneumoLeft = pneumoLeft;
-            this.pneumoRight = pneumoRight;
-            this.laryngospasm = laryngospasm;
-            this.pharyngeal = pharyngeal;
-            this.tongueEdema = tongueEdema;
-            this.cervical = cervical;
-            this.trismus = trismus;
-            this.fbao = fbao;
-            this.airflowBlocked = airflowBlocked;
-            this.stoma = stoma;
         }
     }
 
