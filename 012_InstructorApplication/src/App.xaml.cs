@@ -278,8 +278,8 @@ namespace InstructorApplication
                 };
 
                 window0.Closed += (s, a) => {
-                    // After the main window closes, every process named InstructorApplication is
-                    // killed, this one included.
+                    // After the main window closes, every other process named InstructorApplication
+                    // is killed; this one goes on to OnExit.
                     this.KillInstructorApplication();
                 };
 
@@ -312,7 +312,7 @@ namespace InstructorApplication
         
         void KillInstructorApplication() {
             // support crashed InstructorApplications that are waiting for input - WaitHandle/Event
-            foreach (var process in Process.GetProcessesByName("InstructorApplication")) {
+            foreach (var process in Process.GetProcessesByName("InstructorApplication").Where(p => p.Id != Process.GetCurrentProcess().Id)) {
                 try {
                     process.Kill();
                 }

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
+using System.Windows.Input;
 using Lleap.EventHub.Handler.Services.LleapSimulationEventHubHandler;
 using ObsaVex;
 using Xceed.Wpf.AvalonDock;
@@ -59,6 +60,22 @@ namespace InstructorApplication
                 return;
             LocalClickEventHandler(sender, e);
             Messenger.Publish((EventEnum)item.Tag);
+        }
+
+        /// <summary>
+        /// The session-control start/stop button starts a session not started yet and ends a started one.
+        /// </summary>
+        void SessionStartStop_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Messenger.Publish(Global.SessionLib.IsStarted ? EventEnum.EndSession : EventEnum.StartOrResume);
+        }
+
+        /// <summary>
+        /// The session-control pause/resume button pauses a running session and resumes a paused one.
+        /// </summary>
+        void SessionPauseResume_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Messenger.Publish(EventEnum.TogglePaused);
         }
 
         /// <summary>

@@ -9,9 +9,13 @@ namespace InstructorApplication
 {
     /// <summary>
     /// Session pane; its only state is the pause flag that drives the pause label's visibility.
+    /// It shows SessionControl, whose data context it is.
     /// </summary>
-    class SessionControlPane : PaneBase, IParameterContainer
+    class SessionControlPane : PaneBase, IParameterContainer, IPaneContent
     {
+        readonly SessionControl content;
+        public object Content { get { return content; } }
+
         bool _isPaused       = false;
         /// <summary>
         /// The setter raises change notification on every assignment, even when the value is the
@@ -30,6 +34,7 @@ namespace InstructorApplication
         public SessionControlPane() : base()
         {
             ContentId = "SessionControl";
+            content = new SessionControl { DataContext = this };
         } // ..ctor
 
         public void ConnectionObtained(NetClientLib.INetClient con)
