@@ -61,6 +61,7 @@ namespace FensaRel.ConfigWizard
         {
             Title = Properties.Resources.ResetServo_Title;
             NumPages = 3;
+            OnNewPage();
 
             ParameterMaker pm = ParameterMaker.sGet();
 
