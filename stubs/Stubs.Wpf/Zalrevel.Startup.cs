@@ -1,10 +1,12 @@
 // Stand-in for Zalrevel.Startup, the start-up and connect flow of the instructor program (simulator discovery,
 // connection wizards, debrief-system selection): plain stand-in over the in-memory simulator link (NetClientLib).
 // It owns the connect flow: Startup connects to the in-memory server, hands the connection to every callback the
-// program registered (AddConnectionEstablished), then calls the program's AfterStartup delegate; the parameter
+// program registered (AddConnectionEstablished), then calls the program's AfterStartup delegate and, when that
+// succeeds, clears "Go to Debriefing" and raises "Session Ready For Start" as the server does; the parameter
 // initialisers run when the program asks (ParameterInitialiseInvoke). The connection check reports a lost and a
 // restored link to the reconnect delegates. No discovery or wizard is shown: the local server is the one found,
-// and the debrief system is the one the program selects.
+// and the debrief system is the one the program selects. The configuration wizard has nothing to configure on the
+// in-memory simulator, so SelectConfiguration sets "ClientConfigReady".
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -126,7 +128,8 @@ namespace Zalrevel.Startup
 
         /// <summary>
         /// Connects to the (in-memory) simulator, gives the connection to every registered callback, reads the
-        /// execution mode and calls AfterStartup. False when there is no server or AfterStartup fails.
+        /// execution mode and calls AfterStartup, then has the session ready for start. False when there is no server
+        /// or AfterStartup fails.
         /// </summary>
         public static bool Startup(SelectReporterRolesViewModel reporterRoles, bool isAfterDebriefing, bool ignoredDebrief)
         {
@@ -138,7 +141,11 @@ namespace Zalrevel.Startup
             foreach (Action<INetClient> callback in connectionEstablished.ToArray())
                 callback(client);
             UpdateExecutionMode();
-            return afterStartup == null || afterStartup();
+            if (afterStartup != null && !afterStartup())
+                return false;
+            ((NetParamLibCS.ParameterDocValue<bool>)ParameterMaker.sGet().createServerMirrorParameter("StartupLib", "Go to Debriefing", NetParamLibCS.ParameterType.DOC)).paramValue = false;
+            ((NetParamLibCS.ParameterDocEvent)ParameterMaker.sGet().createServerMirrorParameter("StartupLib", "Session Ready For Start", NetParamLibCS.ParameterType.DOC)).TriggerEvent(null, null);
+            return true;
         }
 
         public static void ClearOngoing()
@@ -209,9 +216,10 @@ namespace Zalrevel.Startup
             return false;
         }
 
-        /// <summary>The configuration wizard has nothing to configure on the in-memory simulator.</summary>
+        /// <summary>The configuration wizard has nothing to configure on the in-memory simulator: the client's configuration is ready.</summary>
         public static void SelectConfiguration()
         {
+            ((NetParamLibCS.ParameterDocValue<bool>)ParameterMaker.sGet().createServerMirrorParameter("StartupLib", "ClientConfigReady", NetParamLibCS.ParameterType.DOC)).paramValue = true;
         }
 
         /// <summary>Arguments that connect a started helper program (e.g. the patient monitor) to the same server.</summary>

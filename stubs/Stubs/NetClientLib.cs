@@ -2,7 +2,14 @@
 // stand-in. It keeps an in-memory server: one parameter store keyed by parameter name, shared by
 // every mirror of that name (so one client's write reaches the listeners every other client added),
 // and a file area for uploads and downloads. Starting a scenario, theme or patient succeeds when its
-// file (or patient) is known to the server and makes the caller master with a new simulation id.
+// file (or patient) is known to the server and makes the caller master with a new simulation id, a clock
+// ("seconds") from 0 and the session log emptied, leaves debriefing and raises "Session Ready For Start".
+// The server answers what a client writes or triggers: "Start Simulation" clears the pause flag ("Pause
+// Simulation") and a triggered pause sets it; "seconds" counts up once a second while a begun session is
+// neither paused nor in debriefing; "Go to Debriefing" set true writes the session log as EventLog.xml
+// (<Log SessionDateTime_UTC=".."><Entry>..</Entry></Log>) in the session folder of the file area, names it
+// in "SAPS_CollectedDebriefFiles" and raises "SAPS_debriefFilesReady"; a reset-servo request
+// ("ResetSimulatorServo" 1) is reported done (2). "SAPS preset selection" starts at 0 (no airway preset).
 // Stand-in for NetClientLib (more of it: the trend call the CTG value editor makes; plain stand-in of the simulator
 // link). The in-memory server runs no trends: the request is only traced.
 // Stand-in for NetClientLib (more of the simulator link): the value names of the server's enum parameters
@@ -26,12 +33,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using NetParamLibCS;
 using System.Diagnostics;
 using NetRpcLib;
 using NetDataLib;
 using NetFileLib.Wcf.Client;
 using NetRpcLib.Wcf;
+using Scenario = Zalrevel.ScenarioFileLib;
 
 namespace NetClientLib
 {
@@ -76,7 +85,10 @@ namespace NetClientLib
             public readonly List<PropertyChangedEventHandler> Listeners = new List<PropertyChangedEventHandler>();
         }
 
-        private static readonly Dictionary<string, ParameterEntry> entries = new Dictionary<string, ParameterEntry>();
+        private static readonly Dictionary<string, ParameterEntry> entries = new Dictionary<string, ParameterEntry>
+        {
+            { "SAPS preset selection", new ParameterEntry { Name = "SAPS preset selection", Value = 0 } }
+        };
 
         internal static ParameterEntry Entry(string name)
         {
@@ -147,7 +159,7 @@ namespace NetClientLib
         public string Name { get { return entry.Name; } }
 
         private T Get<T>() { return ServerParameterStore.Convert<T>(entry.Value); }
-        private void Set(object value) { ServerParameterStore.Set(entry, value, this); }
+        private void Set(object value) { ServerParameterStore.Set(entry, value, this); NetClientManager.sGet().Answer(entry.Name, false); }
 
         private void AddListener(PropertyChangedEventHandler listener)
         {
@@ -182,6 +194,7 @@ namespace NetClientLib
             PropertyChangedEventHandler[] listeners;
             lock (entry) { listeners = entry.Listeners.ToArray(); }
             ServerParameterStore.Raise(listeners, this, entry.Name);
+            NetClientManager.sGet().Answer(entry.Name, true);
         }
 
         public string GetNameByIntValue(int value)
@@ -293,9 +306,42 @@ namespace NetClientLib
 
         private void BeginSimulation(string masterId)
         {
-            ServerParameterStore.Set(ServerParameterStore.Entry("simulationID"), getSimulationID() + 1, this);
-            ServerParameterStore.Set(ServerParameterStore.Entry("Go to Debriefing"), false, this);
-            ServerParameterStore.Set(ServerParameterStore.Entry("SAPS_masterId"), masterId, this);
+            Set("simulationID", getSimulationID() + 1);
+            Set("seconds", 0);
+            lock (SessionLog) SessionLog.Clear();
+            sessionBegun = DateTime.UtcNow;
+            clock = clock ?? new System.Threading.Timer(o => {
+                if (!ServerParameterStore.Get<bool>("Pause Simulation") && !ServerParameterStore.Get<bool>("Go to Debriefing"))
+                    Set("seconds", ServerParameterStore.Get<int>("seconds") + 1); }, null, 1000, 1000);
+            Set("Go to Debriefing", false);
+            Set("SAPS_masterId", masterId);
+            new ServerMirrorParameter(ServerParameterStore.Entry("Session Ready For Start")).TriggerEvent(this, null);
+        }
+
+        private System.Threading.Timer clock;
+        private DateTime sessionBegun;
+
+        private void Set(string name, object value)
+        {
+            ServerParameterStore.Set(ServerParameterStore.Entry(name), value, this);
+        }
+
+        /// <summary>The server's answer to a value a client wrote (triggered false) or an event it triggered.</summary>
+        internal void Answer(string name, bool triggered)
+        {
+            if (triggered && (name == "Start Simulation" || name == "Pause Simulation"))
+                Set("Pause Simulation", name == "Pause Simulation");
+            else if (!triggered && name == "ResetSimulatorServo" && ServerParameterStore.Get<int>(name) == 1)
+                Set(name, 2);
+            else if (!triggered && name == "Go to Debriefing" && ServerParameterStore.Get<bool>(name))
+            {
+                lock (SessionLog)
+                    serverFiles[Path.Combine("CurrentSession", "EventLog.xml")] = System.Text.Encoding.UTF8.GetBytes(new System.Xml.Linq.XElement("Log",
+                        new System.Xml.Linq.XAttribute("SessionDateTime_UTC", sessionBegun.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)),
+                        SessionLog.ConvertAll(e => new System.Xml.Linq.XElement("Entry", e))).ToString());
+                Set("SAPS_CollectedDebriefFiles", "EventLog.xml");
+                new ServerMirrorParameter(ServerParameterStore.Entry("SAPS_debriefFilesReady")).TriggerEvent(this, null);
+            }
         }
 
         public int getSimulationID()
@@ -319,10 +365,24 @@ namespace NetClientLib
             return new NetDataLib.ClientInfo[0];
         }
 
-        /// <summary>The stand-in server keeps no simulation states, so no scenario file is made.</summary>
+        /// <summary>
+        /// Writes the theme's states as the session's Scenario.xml in the file area: one events view whose
+        /// execution elements are the states in their order (StorageId the state's id), each setting its values.
+        /// Returns its path there.
+        /// </summary>
         public string CreateScenarioFileFromCurrentStates()
         {
-            return "";
+            var frames = new Scenario.FramesType();
+            lock (themeStates)
+                foreach (NetRpcLib.ExtendedStateInfo state in themeStates)
+                    frames.ExecutionElementCol.Add(new Scenario.ExecutionElementType { StorageId = state.id, DisplayName = new Scenario.TranslatableStringType { PrimitiveValue = state.displayName },
+                        EntryResponse = new Scenario.EntryResponseType { Responses = new Scenario.ResponsesType { SingleValueResponses = new Scenario.SingleValueResponsesType {
+                            SingleValueResponseCol = Array.ConvertAll(state.paramsWithValues, p => new Scenario.SingleValueResponseType { Id = p.parameterEnumName, Value = p.value }).ToList() } } } });
+            var file = new Scenario.ScenarioFile { EventViews = new Scenario.EventViewsType { EventViewCol = { new Scenario.EventViewType { Frames = frames } } } };
+            var xml = new MemoryStream();
+            new System.Xml.Serialization.XmlSerializer(typeof(Scenario.ScenarioFile)).Serialize(xml, file);
+            serverFiles[Path.Combine("CurrentSession", "Scenario.xml")] = xml.ToArray();
+            return Path.Combine("CurrentSession", "Scenario.xml");
         }
 
         /// <summary>Reads a profile or parameter value by name from the server store.</summary>
