@@ -4,9 +4,10 @@
 // and a file area for uploads and downloads. Starting a scenario, theme or patient succeeds when its
 // file (or patient) is known to the server and makes the caller master with a new simulation id, a clock
 // ("seconds") from 0 and the session log emptied, leaves debriefing and raises "Session Ready For Start".
-// The server answers what a client writes or triggers: "Start Simulation" clears the pause flag ("Pause
-// Simulation") and a triggered pause sets it; "seconds" counts up once a second while a begun session is
-// neither paused nor in debriefing; "Go to Debriefing" set true writes the session log as EventLog.xml
+// The server answers what a client writes or triggers: "Start Simulation" sets "Started Simulation" (a new
+// session clears it) and clears the pause flag ("Pause Simulation"), a triggered pause sets it; "seconds" (and
+// "centiSeconds") count up once a second while a started session is neither paused nor in debriefing;
+// "Go to Debriefing" triggered while true writes the session log as EventLog.xml
 // (<Log SessionDateTime_UTC=".."><Entry>..</Entry></Log>) in the session folder of the file area, names it
 // in "SAPS_CollectedDebriefFiles" and raises "SAPS_debriefFilesReady"; a reset-servo request
 // ("ResetSimulatorServo" 1) is reported done (2). "SAPS preset selection" starts at 0 (no airway preset).
@@ -308,11 +309,13 @@ namespace NetClientLib
         {
             Set("simulationID", getSimulationID() + 1);
             Set("seconds", 0);
+            Set("centiSeconds", 0);
+            Set("Started Simulation", false);
             lock (SessionLog) SessionLog.Clear();
             sessionBegun = DateTime.UtcNow;
             clock = clock ?? new System.Threading.Timer(o => {
-                if (!ServerParameterStore.Get<bool>("Pause Simulation") && !ServerParameterStore.Get<bool>("Go to Debriefing"))
-                    Set("seconds", ServerParameterStore.Get<int>("seconds") + 1); }, null, 1000, 1000);
+                if (ServerParameterStore.Get<bool>("Started Simulation") && !ServerParameterStore.Get<bool>("Pause Simulation") && !ServerParameterStore.Get<bool>("Go to Debriefing"))
+                { Set("centiSeconds", ServerParameterStore.Get<int>("centiSeconds") + 100); Set("seconds", ServerParameterStore.Get<int>("seconds") + 1); } }, null, 1000, 1000);
             Set("Go to Debriefing", false);
             Set("SAPS_masterId", masterId);
             new ServerMirrorParameter(ServerParameterStore.Entry("Session Ready For Start")).TriggerEvent(this, null);
@@ -330,10 +333,13 @@ namespace NetClientLib
         internal void Answer(string name, bool triggered)
         {
             if (triggered && (name == "Start Simulation" || name == "Pause Simulation"))
+            {
+                if (name == "Start Simulation") Set("Started Simulation", true);
                 Set("Pause Simulation", name == "Pause Simulation");
+            }
             else if (!triggered && name == "ResetSimulatorServo" && ServerParameterStore.Get<int>(name) == 1)
                 Set(name, 2);
-            else if (!triggered && name == "Go to Debriefing" && ServerParameterStore.Get<bool>(name))
+            else if (triggered && name == "Go to Debriefing" && ServerParameterStore.Get<bool>(name))
             {
                 lock (SessionLog)
                     serverFiles[Path.Combine("CurrentSession", "EventLog.xml")] = System.Text.Encoding.UTF8.GetBytes(new System.Xml.Linq.XElement("Log",
