@@ -4,6 +4,8 @@
 // mirrors, so each service reads, writes and listens through that manager (set up once, on the first
 // Initialize) and hands out FensaRel's own event-argument classes. The model-mode bleeding locations, which the
 // manager does not hold, are parameters of the shared in-memory store ("ModelModeBleeding.<Location>.Rate/.Type").
+// What a manikin supports (convulsion types, torso motions, muscle tones, seizure options) is 016's
+// ManikinCapabilitiesModel's answer.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,6 +14,7 @@ using FensaRel;
 using NetParamLibCS;
 using SimulatorApi;
 using SimulatorService.Events;
+using Zalrevel.ManikinCapabilitiesHelper;
 using static Zalrevel.ManikinCapabilitiesLib.Enumerations;
 using static Zalrevel.ScenarioFileLib.Enumerations;
 
@@ -444,26 +447,30 @@ namespace SimulatorService
         public void SetIsHeadSeizureActive(bool value) { CirculationModel.Get().CurrentHeadSeizuresValue = value; }
         public void SetIsEyeSeizureActive(bool value) { CirculationModel.Get().CurrentEyeSeizuresValue = value; }
 
-        /// <summary>The simulator offers every convulsion type, torso motion and muscle tone to every manikin.</summary>
+        /// <summary>What the manikin supports, as 016's capabilities model answers it for the convulsion responses.</summary>
         public static IEnumerable<KeyValuePair<string, ConvulsionTypeEnum>> GetSupportedConvulsionTypes(ManikinNameEnum manikin)
         {
-            return Enum.GetValues(typeof(ConvulsionTypeEnum)).Cast<ConvulsionTypeEnum>().Select(v => new KeyValuePair<string, ConvulsionTypeEnum>(ConvulsionTypeEnumToString(v), v)).ToList();
+            return ManikinCapabilitiesModel.get().GetChoices(AllResponsesEnum.ConvulsionType, manikin).Select(c => new KeyValuePair<string, ConvulsionTypeEnum>(c, ConvulsionTypeEnumFromString(c))).ToList();
         }
 
         public static IEnumerable<KeyValuePair<string, int>> GetSupportedTorsoMotionValues(ManikinNameEnum manikin)
         {
-            return new[] { 0, 50, 100 }.Select(v => new KeyValuePair<string, int>(v.ToString(), v)).ToList();
+            return ManikinCapabilitiesModel.get().GetEnumMap(AllResponsesEnum.SeizureTorsoMotion, out _, manikin).GetChoices().Select(c => new KeyValuePair<string, int>(c.Name, int.Parse(c.Value))).ToList();
         }
 
         public static IEnumerable<KeyValuePair<string, MuscleToneTypeEnum>> GetSupportedMuscleToneTypes(ManikinNameEnum manikin)
         {
-            return Enum.GetValues(typeof(MuscleToneTypeEnum)).Cast<MuscleToneTypeEnum>().Select(v => new KeyValuePair<string, MuscleToneTypeEnum>(MuscleToneTypeEnumToString(v), v)).ToList();
+            return ManikinCapabilitiesModel.get().GetEnumMap(AllResponsesEnum.MuscleToneType, out _, manikin).GetChoices().Select(c => new KeyValuePair<string, MuscleToneTypeEnum>(c.Name, MuscleToneTypeEnumFromString(c.Value))).ToList();
         }
 
-        public static bool GetIsLimpHeadAvailable(ManikinNameEnum manikin) { return true; }
-        public static bool GetIsHeadSeizureAvailable(ManikinNameEnum manikin) { return true; }
-        public static bool GetIsEyeSeizureAvailable(ManikinNameEnum manikin) { return true; }
-        public static bool GetIsSeizureIntensityAvailable(ManikinNameEnum manikin) { return true; }
-        public static Tuple<int, int> GetSeizureIntensityRange(ManikinNameEnum manikin) { return Tuple.Create(0, 100); }
+        public static bool GetIsLimpHeadAvailable(ManikinNameEnum manikin) { return ManikinCapabilitiesModel.get().HasFeature(AllResponsesEnum.SeizureLimpHead, manikin); }
+        public static bool GetIsHeadSeizureAvailable(ManikinNameEnum manikin) { return ManikinCapabilitiesModel.get().HasFeature(AllResponsesEnum.SeizureHeadSeizure, manikin); }
+        public static bool GetIsEyeSeizureAvailable(ManikinNameEnum manikin) { return ManikinCapabilitiesModel.get().GetEnumChoices(typeof(EyeBlinkRateEnum), AllResponsesEnum.EyeBlinkRate, manikin).Contains(EyeBlinkRateEnum.Seizure); }
+        public static bool GetIsSeizureIntensityAvailable(ManikinNameEnum manikin) { return ManikinCapabilitiesModel.get().HasFeature(AllResponsesEnum.SeizureIntensity_Percent, manikin); }
+        public static Tuple<int, int> GetSeizureIntensityRange(ManikinNameEnum manikin)
+        {
+            var range = ManikinCapabilitiesModel.get().GetRange(AllResponsesEnum.SeizureIntensity_Percent, PlatformNameEnum.Unknown, manikin);
+            return Tuple.Create((int)range.Min, (int)range.Max);
+        }
     }
 }
