@@ -1,12 +1,10 @@
-// Stand-in for Lleap.Common.Configs, the program's settings store: working replacement (logic). A
-// store reads a JSON file (default: Lleap\config.json under the local application data folder);
-// Build<T>() gives an object for a settings interface whose properties read "<Interface>.<Property>"
-// from the file and otherwise fall back to the defaults below or to the property's [Option] DefaultValue
-// (the Option attribute of Lleap.Common.ConfigsStore.Core).
-// Stand-in for Lleap.Common.Configs (the program's settings store): the settings interface only the instructor
-// program (012) builds, beside Lleap.Common.Configs.cs. Working replacement: ConfigStore.Build<ITimeouts>() gives
-// the timeouts section; 012 reads none of its values yet, so it declares none.
+// Stand-in for Lleap.Common.Configs, the program's settings store: working replacement (logic). Build<T>() gives an
+// object for a settings interface (IBaseFolders, ITimeouts, the callers' own ones) whose properties read the
+// appSetting their [Option(Alias)] names (the Option attribute of Lleap.Common.ConfigsStore.Core), else their
+// [Option] DefaultValue or the defaults below; GetValue reads a dotted key from the store's JSON file (default:
+// Lleap\config.json under the local application data folder). 012 reads no ITimeouts value yet, so it declares none.
 using System;
+using System.Configuration;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -72,27 +70,29 @@ namespace Lleap.Common.Configs
 
         public T Build<T>() where T : class
         {
-            return (T)new SettingsProxy(typeof(T), this).GetTransparentProxy();
+            return (T)new SettingsProxy(typeof(T)).GetTransparentProxy();
+        }
+
+        private static Lleap.Common.ConfigsStore.Core.OptionAttribute Option(Type settings, string property)
+        {
+            return (Lleap.Common.ConfigsStore.Core.OptionAttribute)Attribute.GetCustomAttribute(
+                settings.GetProperty(property), typeof(Lleap.Common.ConfigsStore.Core.OptionAttribute));
         }
 
         private static object Default(Type settings, string property)
         {
             if (settings == typeof(IBaseFolders) && property == "DataFolder")
                 return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Zalrevel Medical", "LLEAP");
-            var option = (Lleap.Common.ConfigsStore.Core.OptionAttribute)Attribute.GetCustomAttribute(
-                settings.GetProperty(property), typeof(Lleap.Common.ConfigsStore.Core.OptionAttribute));
-            return option?.DefaultValue;
+            return Option(settings, property)?.DefaultValue;
         }
 
         private class SettingsProxy : RealProxy
         {
             private readonly Type settings;
-            private readonly ConfigStore store;
 
-            public SettingsProxy(Type settings, ConfigStore store) : base(settings)
+            public SettingsProxy(Type settings) : base(settings)
             {
                 this.settings = settings;
-                this.store = store;
             }
 
             public override IMessage Invoke(IMessage msg)
@@ -103,7 +103,8 @@ namespace Lleap.Common.Configs
                 if (call.MethodName.StartsWith("get_"))
                 {
                     string property = call.MethodName.Substring(4);
-                    string text = store.GetValue(settings.Name + "." + property);
+                    string alias = Option(settings, property)?.Alias;
+                    string text = alias == null ? null : ConfigurationManager.AppSettings[alias];
                     if (text != null)
                         result = returnType == typeof(string) ? text : Convert.ChangeType(text, returnType, System.Globalization.CultureInfo.InvariantCulture);
                     else
