@@ -117,8 +117,8 @@ namespace ElteNo
         public event Action SynchSoundListChangedEvent;
         public event Action SynchSoundChangedEvent;
 
-        /// <summary>The synchronized sounds; the stand-in lists none. The index and the use flag are kept as set.</summary>
-        public List<string> GetSynchSounds() => new List<string>();
+        /// <summary>The synchronized sounds: the CTG ultrasound sounds (FensaRel's CtgUltraSound1 to 9). The index and the use flag are kept as set.</summary>
+        public List<string> GetSynchSounds() => new List<string> { "CtgUltraSound1", "CtgUltraSound2", "CtgUltraSound3", "CtgUltraSound4", "CtgUltraSound5", "CtgUltraSound6", "CtgUltraSound7", "CtgUltraSound8", "CtgUltraSound9" };
         public int SynchedSoundIndex { get; private set; }
         public int DefaultSyncIndexForDeliverySetup => 0;
         public bool IsSynchSoundSelected { get; private set; }

@@ -1,10 +1,13 @@
 // Stand-in for the outside library WPF Toolkit (System.Windows.Controls.Input.Toolkit): AutoCompleteBox.
-// Working replacement (logic): a text box whose text filters ItemsSource; Populated reports the matches.
+// Working replacement (logic): a text box whose text filters ItemsSource; Populated reports the matches and the item
+// whose text equals the typed text becomes SelectedItem. Its template holds the text box "Text" and a "searchorspeak"
+// button, the parts the event search box looks up by name.
 using System;
 using System.Collections;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace System.Windows.Controls
 {
@@ -22,6 +25,18 @@ namespace System.Windows.Controls
 
     public class AutoCompleteBox : Control
     {
+        public AutoCompleteBox()
+        {
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            var button = new FrameworkElementFactory(typeof(Button), "searchorspeak");
+            button.SetValue(DockPanel.DockProperty, Dock.Right);
+            var text = new FrameworkElementFactory(typeof(TextBox), "Text");
+            text.SetBinding(TextBox.TextProperty, new Binding(nameof(Text)) { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+            panel.AppendChild(button);
+            panel.AppendChild(text);
+            Template = new ControlTemplate(typeof(AutoCompleteBox)) { VisualTree = panel };
+        }
+
         public static readonly DependencyProperty SelectedItemProperty =
             DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(AutoCompleteBox),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
@@ -62,6 +77,7 @@ namespace System.Windows.Controls
             var matches = box.ItemsSource.Cast<object>()
                 .Where(item => item != null && item.ToString().IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0)
                 .ToList();
+            box.SelectedItem = matches.FirstOrDefault(item => item.ToString() == text);
             box.Populated?.Invoke(box, new PopulatedEventArgs(matches));
         }
     }
