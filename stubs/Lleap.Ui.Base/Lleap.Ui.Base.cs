@@ -128,9 +128,25 @@ namespace Lleap.Ui.Base.Tools
 
 namespace Lleap.Ui.Base.Resources.Life.WPFComponents
 {
-    /// <summary>Numeric up/down field used in XAML.</summary>
+    /// <summary>Numeric up/down field used in XAML: its Value (bound two-way) is edited in a text box.</summary>
     public class LifeNumericUpDown : Control
     {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register(nameof(Value), typeof(int), typeof(LifeNumericUpDown),
+                new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public int Value
+        {
+            get { return (int)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        public LifeNumericUpDown()
+        {
+            var text = new FrameworkElementFactory(typeof(TextBox));
+            text.SetBinding(TextBox.TextProperty, new System.Windows.Data.Binding(nameof(Value)) { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent, Mode = System.Windows.Data.BindingMode.TwoWay });
+            Template = new ControlTemplate(typeof(LifeNumericUpDown)) { VisualTree = text };
+        }
     }
 
     /// <summary>Icon button used in XAML.</summary>
