@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls;
+using NUnit.Framework;
+
+namespace FensaRel.Tests
+{
+    /// <summary>Panes joined to their view models (issue 20): what a pane's field or button sets reaches the simulator link.</summary>
+    public class PaneViewModelTests
+    {
+        [Test]
+        public void MonitorButtons_AlarmVolumeSetInTheField_GoesToTheMonitorAndComesBack()
+        {
+            var vm = new MonitorButtonsViewModel();
+            vm.SetupParameters();
+            var changed = new List<string>();
+            vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            // What the alarm volume field's Value binding writes.
+            vm.AlarmVolume = 7;
+
+            Assert.That(new MonitorButtonsViewModel().AlarmVolume, Is.EqualTo(7));
+            Assert.That(changed, Does.Contain(nameof(MonitorButtonsViewModel.AlarmVolume)));
+        }
+
+        [Test]
+        public void BloodTankWindow_5000Pressed_FillsTheTank()
+        {
+            // The view the blood tank window (WarningManager's "Update volume") holds.
+            var vm = new BloodTankConfigurationViewModel();
+
+            vm.Add5000ButtonCommand.Execute(null);
+
+            Assert.That(Circulation_FluidsManager.Instance.BloodTankStartVolumeMl, Is.EqualTo(5000));
+            Assert.That(vm.EditState, Is.EqualTo(BloodTankConfigurationViewModel.BloodTankConfigStateEnum.CONFIRM_VOLUME.ToString()));
+        }
+    }
+}
