@@ -43,6 +43,7 @@ namespace InstructorApplication
 		public void SetupParameters()
 		{
 			Circulation_FluidsManager.Instance.SetupParameters();
+			content.SetupParameters();
 		}
 
 		void cfControl_PulsesChanged(object sender, PulseEventArgs args)

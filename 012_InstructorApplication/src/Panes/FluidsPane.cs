@@ -83,6 +83,7 @@ namespace InstructorApplication.Panes
 
         public void SetupParameters()
         {
+            content.SetupParameters();
         }
 
         public void SetPaused(bool paused)
