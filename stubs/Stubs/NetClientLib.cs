@@ -574,7 +574,8 @@ namespace NetClientLib
 {
     /// <summary>
     /// The patient states of the running theme, kept by the server stand-in in their order: a state is created
-    /// with a new id (from 1), updated, moved, deleted, made active, or set to wait for shocks.
+    /// with a new id (from 1), updated, moved, deleted, made active, or set to wait for shocks. Each of the first
+    /// five changes is announced as the "Scenario States Changed" event, as the server does.
     /// </summary>
     public partial class NetClientManager
     {
@@ -599,12 +600,20 @@ namespace NetClientLib
         {
             if (!ServerConnectionOk)
                 return 0;
+            int id;
             lock (themeStates)
             {
                 var state = new NetRpcLib.ExtendedStateInfo { id = ++lastStateId, displayName = name, description = "" };
                 themeStates.Add(state);
-                return state.id;
+                id = state.id;
             }
+            StatesChanged();
+            return id;
+        }
+
+        private void StatesChanged()
+        {
+            new ServerMirrorParameter(ServerParameterStore.Entry("Scenario States Changed")).TriggerEvent(this, null);
         }
 
         public void UpdateState(NetRpcLib.ExtendedStateInfo state, string language)
@@ -615,12 +624,14 @@ namespace NetClientLib
                 if (index >= 0)
                     themeStates[index] = state;
             }
+            StatesChanged();
         }
 
         public void DeleteState(int id)
         {
             lock (themeStates)
                 themeStates.RemoveAll(s => s.id == id);
+            StatesChanged();
         }
 
         /// <summary>Moves the state to this position of the list (0 is the initial state).</summary>
@@ -634,6 +645,7 @@ namespace NetClientLib
                 themeStates.Remove(state);
                 themeStates.Insert(Math.Max(0, Math.Min(index, themeStates.Count)), state);
             }
+            StatesChanged();
         }
 
         /// <summary>Makes the state the active one, reached over the transition time with the given curve.</summary>
@@ -642,6 +654,7 @@ namespace NetClientLib
             lock (themeStates)
                 foreach (var state in themeStates)
                     state.isActive = state.id == id;
+            StatesChanged();
         }
 
         public void SetWaitingForShocksState(int id, int nrShocks, int shockThreshold)
