@@ -43,7 +43,7 @@ namespace InstructorApplication
         SoundControl soundControl;
 	    QCPRHistoryPane qcprHistoryPane;
 		QCPRLivePane qcprLivePane;
-        CtgMonitorControl ctgMonitorControl;
+        CtgMonitorPane ctgMonitorControl;
         EventsViewPane eventsViewPane;
         ObstetricsViewPane obstetricsViewPane;
         CtgOptionsPane ctgOptionsPane;
@@ -410,10 +410,9 @@ namespace InstructorApplication
             // only for maternal monitor...
             if (ctgMonitorControl == null)
             {
-                ctgMonitorControl = new CtgMonitorControl(parent);
-                ctgMonitorControl.Name = "CtgMonitor";
+                ctgMonitorControl = new CtgMonitorPane();
             }
-            PaneBase ctgMonitorControlPane = Wrap(ctgMonitorControl);
+            PaneBase ctgMonitorControlPane = ctgMonitorControl;
             // Shown only for the two manikins listed, and only with the MaternalMonitor feature.
             // The same rules are repeated on ctgOptionsPane so the two CTG panes appear together.
             ctgMonitorControlPane.AllowNotRestrictedManikins(false);

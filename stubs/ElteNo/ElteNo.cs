@@ -87,11 +87,6 @@ namespace ElteNo
         public ModelControlContainer(Form parent) : base(parent) { }
     }
 
-    public class CtgMonitorControl : GenericUserControl
-    {
-        public CtgMonitorControl(Form parent) : base(parent) { }
-    }
-
     public class AutoModeEyeControl : GenericUserControl
     {
         public AutoModeEyeControl(Form parent) : base(parent) { }
