@@ -3,8 +3,8 @@ using System.Windows.Input;
 namespace InstructorApplication
 {
     /// <summary>
-    /// The commands of the session-control buttons (SessionControl.xaml); the main window binds them to their
-    /// handlers.
+    /// The commands of the session-control buttons (SessionControl.xaml); the main window binds those that have a
+    /// handler (start/stop, pause/resume); the others stay unbound, so their buttons are disabled.
     /// </summary>
     static class Commands
     {
