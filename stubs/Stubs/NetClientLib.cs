@@ -5,7 +5,7 @@
 // file (or patient) is known to the server and makes the caller master with a new simulation id, a clock
 // ("seconds") from 0 and the session log emptied, leaves debriefing and raises "Session Ready For Start".
 // The server answers what a client writes or triggers: "Start Simulation" sets "Started Simulation" (a new
-// session clears it) and clears the pause flag ("Pause Simulation"), a triggered pause sets it; "seconds" (and
+// session clears it and waits paused) and clears the pause flag ("Pause Simulation"), a triggered pause sets it; "seconds" (and
 // "centiSeconds") count up once a second while a started session is neither paused nor in debriefing;
 // "Go to Debriefing" triggered while true writes the session log as EventLog.xml
 // (<Log SessionDateTime_UTC=".."><Entry>..</Entry></Log>) in the session folder of the file area, names it
@@ -311,6 +311,7 @@ namespace NetClientLib
             Set("seconds", 0);
             Set("centiSeconds", 0);
             Set("Started Simulation", false);
+            Set("Pause Simulation", true);
             lock (SessionLog) SessionLog.Clear();
             sessionBegun = DateTime.UtcNow;
             clock = clock ?? new System.Threading.Timer(o => {
