@@ -319,7 +319,7 @@ namespace NetClientLib
                 { Set("centiSeconds", ServerParameterStore.Get<int>("centiSeconds") + 100); Set("seconds", ServerParameterStore.Get<int>("seconds") + 1); } }, null, 1000, 1000);
             Set("Go to Debriefing", false);
             Set("SAPS_masterId", masterId);
-            new ServerMirrorParameter(ServerParameterStore.Entry("Session Ready For Start")).TriggerEvent(this, null);
+            Trigger("Session Ready For Start");
         }
 
         private System.Threading.Timer clock;
@@ -328,6 +328,11 @@ namespace NetClientLib
         private void Set(string name, object value)
         {
             ServerParameterStore.Set(ServerParameterStore.Entry(name), value, this);
+        }
+
+        private void Trigger(string name)
+        {
+            new ServerMirrorParameter(ServerParameterStore.Entry(name)).TriggerEvent(this, null);
         }
 
         /// <summary>The server's answer to a value a client wrote (triggered false) or an event it triggered.</summary>
@@ -347,7 +352,7 @@ namespace NetClientLib
                         new System.Xml.Linq.XAttribute("SessionDateTime_UTC", sessionBegun.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture)),
                         SessionLog.ConvertAll(e => new System.Xml.Linq.XElement("Entry", e))).ToString());
                 Set("SAPS_CollectedDebriefFiles", "EventLog.xml");
-                new ServerMirrorParameter(ServerParameterStore.Entry("SAPS_debriefFilesReady")).TriggerEvent(this, null);
+                Trigger("SAPS_debriefFilesReady");
             }
         }
 
@@ -436,7 +441,7 @@ namespace NetClientLib
 
         public void SetUserDefinedVariableValue(string name, string value)
         {
-            ServerParameterStore.Set(ServerParameterStore.Entry(name), value, this);
+            Set(name, value);
         }
 
         /// <summary>The stand-in store always mirrors every variable, so subscribing changes nothing.</summary>
@@ -674,13 +679,8 @@ namespace NetClientLib
                 themeStates.Add(state);
                 id = state.id;
             }
-            StatesChanged();
+            Trigger("Scenario States Changed");
             return id;
-        }
-
-        private void StatesChanged()
-        {
-            new ServerMirrorParameter(ServerParameterStore.Entry("Scenario States Changed")).TriggerEvent(this, null);
         }
 
         public void UpdateState(NetRpcLib.ExtendedStateInfo state, string language)
@@ -691,14 +691,14 @@ namespace NetClientLib
                 if (index >= 0)
                     themeStates[index] = state;
             }
-            StatesChanged();
+            Trigger("Scenario States Changed");
         }
 
         public void DeleteState(int id)
         {
             lock (themeStates)
                 themeStates.RemoveAll(s => s.id == id);
-            StatesChanged();
+            Trigger("Scenario States Changed");
         }
 
         /// <summary>Moves the state to this position of the list (0 is the initial state).</summary>
@@ -712,7 +712,7 @@ namespace NetClientLib
                 themeStates.Remove(state);
                 themeStates.Insert(Math.Max(0, Math.Min(index, themeStates.Count)), state);
             }
-            StatesChanged();
+            Trigger("Scenario States Changed");
         }
 
         /// <summary>Makes the state the active one, reached over the transition time with the given curve.</summary>
@@ -721,7 +721,7 @@ namespace NetClientLib
             lock (themeStates)
                 foreach (var state in themeStates)
                     state.isActive = state.id == id;
-            StatesChanged();
+            Trigger("Scenario States Changed");
         }
 
         public void SetWaitingForShocksState(int id, int nrShocks, int shockThreshold)
