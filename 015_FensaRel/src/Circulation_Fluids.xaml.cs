@@ -109,6 +109,8 @@ namespace FensaRel
 
         private void upperPort_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            // The binding writes UpperPortValue after this event, so the new value is taken first.
+            viewModel.UpperPortValue = System.Convert.ToInt32(e.NewValue);
             // Values pushed from the server and intermediate drag steps are not sent back; clicks
             // and keyboard changes send at once.
             if (!viewModel.settingFromServer && !viewModel.UpperPortDragging)
@@ -127,6 +129,7 @@ namespace FensaRel
         }
         private void LowerPort_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            viewModel.LowerPortValue = System.Convert.ToInt32(e.NewValue);
             if (!viewModel.settingFromServer && !viewModel.LowerPortDragging)
                 viewModel.SendLowerPortValue();
         }
