@@ -412,24 +412,36 @@ namespace FensaRel
         }
 
         /// <summary>
-        /// Looks up the stored pulse for a site id. Any response id that is not one of the twelve
-        /// pulse sites throws NotSupportedException.
+        /// Looks up the stored pulse for a site id (its ecg_Pulses or PulseValue response, in the
+        /// slots SetPulseValues fills). Any other response id throws NotSupportedException.
         /// </summary>
         public PulseEnum getPulse(AllResponsesEnum pulseId)
         {
             switch (pulseId)
             {
+                case AllResponsesEnum.PulseValueCentralCarotid:
                 case AllResponsesEnum.ecg_Pulses_Central: { return PulseCentral; }
+                case AllResponsesEnum.PulseValueRightLegAnkle:
                 case AllResponsesEnum.ecg_Pulses_RightLeg: { return PulseRightLeg; }
+                case AllResponsesEnum.PulseValueRightLegRightFoot:
                 case AllResponsesEnum.ecg_Pulses_RightFoot: { return PulseRightFoot; }
+                case AllResponsesEnum.PulseValueLeftLegAnkle:
                 case AllResponsesEnum.ecg_Pulses_LeftLeg: { return PulseLeftLeg; }
+                case AllResponsesEnum.PulseValueLeftLegLeftFoot:
                 case AllResponsesEnum.ecg_Pulses_LeftFoot: { return PulseLeftFoot; }
+                case AllResponsesEnum.PulseValueRightArmWrist:
                 case AllResponsesEnum.ecg_Pulses_RightArm: { return PulseRightArm; }
+                case AllResponsesEnum.PulseValueRightArmRightHand:
                 case AllResponsesEnum.ecg_Pulses_RightHand: { return PulseRightHand; }
+                case AllResponsesEnum.PulseValueLeftArmWrist:
                 case AllResponsesEnum.ecg_Pulses_LeftArm: { return PulseLeftArm; }
+                case AllResponsesEnum.PulseValueLeftArmLeftHand:
                 case AllResponsesEnum.ecg_Pulses_LeftHand: { return PulseLeftHand; }
+                case AllResponsesEnum.PulseValueCentralHeart:
                 case AllResponsesEnum.ecg_Pulses_Neck: { return PulseNeck; }
+                case AllResponsesEnum.PulseValueCentralRadial:
                 case AllResponsesEnum.ecg_Pulses_Femoral: { return PulseFemoral; }
+                case AllResponsesEnum.PulseValueUmbilical:
                 case AllResponsesEnum.ecg_Pulses_Umbilical: { return PulseUmbilical; }
                 default:
                     {
