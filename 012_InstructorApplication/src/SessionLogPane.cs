@@ -20,6 +20,7 @@ namespace InstructorApplication
             ContentId = "SessionLog";
             viewModel = new LogElements_VM();
             viewModel.TriggerNeedAttention = () => NeedAttentionEventHandler(this, null);
+            viewModel.AddCommentEvent += () => Messenger.Publish(EventEnum.AddComment);
             content = new LogView(viewModel) { DataContext = viewModel };
         }
 

@@ -380,6 +380,8 @@ namespace FensaRel.SimStore2020SupportMaterial
                         LoadDataForPrepareTab();
                         LoadDataForSimulateTab();
                         LoadDataForDebriefTab(_scenarioSimplified);
+                        // Announces every property, the item lists filled through their fields among them.
+                        NotifyPropertyChanged(string.Empty);
                 }
             }
             catch (Exception exc)
@@ -591,9 +593,8 @@ namespace FensaRel.SimStore2020SupportMaterial
                                 {
                                     simLink = eq.link;
                                 }
-                                // These lists are filled through the backing fields, so no
-                                // PropertyChanged is raised for them. Bindings only see them if
-                                // they are read after the load.
+                                // These lists are filled through the backing fields; the load
+                                // announces them once all tabs are filled.
                                 _additionalSimEq.Add(new AdditionalSimulationEquipment()
                                 {
                                     Name = addEqName,
