@@ -1,6 +1,8 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using FensaRel.CirculationAndFluidsStandardMode.Bleeding;
+using Lleap.EventHub.Handler.Services.LleapEventHubHandler;
 
 namespace FensaRel.Manikin_PC_Status
 {
@@ -31,6 +33,16 @@ namespace FensaRel.Manikin_PC_Status
         protected void needAttention(object sender, NeedAttentionArgs e)
         {
             NeedAttention?.Invoke(this, e);
+        }
+
+        /// <summary>
+        /// Opens the blood-tank window as the low-blood warning's "Update volume" does, then shows the tank's new level.
+        /// </summary>
+        private void BloodTankCommandButton_Click(object sender, RoutedEventArgs e)
+        {
+            LocalClickEventHandler(sender, e);
+            new BloodTankConfigurationWindow(LleapEventHubHandlerService.Instance()).ShowDialog();
+            Manikin_PC_StatusManager.Instance.BloodTankUpdated();
         }
     }
 }

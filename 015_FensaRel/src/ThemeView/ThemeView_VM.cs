@@ -191,6 +191,7 @@ namespace FensaRel.ThemeView
 
             }
             hasEnergyThreshold = ManikinCapabilitiesModel.get().HasFeature(AllResponsesEnum.Response_Defibrillation_EnergyThreshold, manikinType);
+            NotifyPropertyChanged(() => ShowEnergyThreshold);
             if (hasEnergyThreshold)
             {
                 try
