@@ -1,7 +1,7 @@
 // Stand-in for the outside library WPF Toolkit (System.Windows.Controls.Input.Toolkit): AutoCompleteBox.
 // Working replacement (logic): a text box whose text filters ItemsSource; Populated reports the matches and the item
 // whose text equals the typed text becomes SelectedItem. Its template holds the text box "Text" and a "searchorspeak"
-// button, the parts the event search box looks up by name.
+// button, the parts the event search box looks up by name: each part's Name is set when the template is applied.
 using System;
 using System.Collections;
 using System.Linq;
@@ -35,6 +35,14 @@ namespace System.Windows.Controls
             panel.AppendChild(button);
             panel.AppendChild(text);
             Template = new ControlTemplate(typeof(AutoCompleteBox)) { VisualTree = panel };
+        }
+
+        /// <summary>The template's factory names find its parts (GetTemplateChild); the parts carry them as their Name.</summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            ((FrameworkElement)GetTemplateChild("searchorspeak")).Name = "searchorspeak";
+            ((FrameworkElement)GetTemplateChild("Text")).Name = "Text";
         }
 
         public static readonly DependencyProperty SelectedItemProperty =

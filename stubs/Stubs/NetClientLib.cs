@@ -4,6 +4,8 @@
 // and a file area for uploads and downloads. Starting a scenario, theme or patient succeeds when its
 // file (or patient) is known to the server and makes the caller master with a new simulation id, a clock
 // ("seconds") from 0 and the session log emptied, leaves debriefing and raises "Session Ready For Start".
+// A started scenario or a theme switched to sets "SAPS_ScenarioName" to its file name (a restart to the
+// started scenario's), a started patient clears it; a new session's name is set before it is announced.
 // The server answers what a client writes or triggers: "Start Simulation" sets "Started Simulation" (a new
 // session clears it and waits paused) and clears the pause flag ("Pause Simulation"), a triggered pause sets it; "seconds" (and
 // "centiSeconds") count up once a second while a started session is neither paused nor in debriefing;
@@ -280,24 +282,35 @@ namespace NetClientLib
         {
             if (!ServerConnectionOk || !serverFiles.ContainsKey(Path.Combine("CurrentSession", scenarioFileName)))
                 return 1;
+            Set("SAPS_ScenarioName", startedScenario = scenarioFileName);
             BeginSimulation(masterId);
             return 0;
         }
 
+        /// <summary>The file name of the started scenario, which a restart runs again.</summary>
+        private string startedScenario = "";
+
         public int switchTheme(string themeFileName)
         {
-            return ServerConnectionOk && serverFiles.ContainsKey(Path.Combine("CurrentSession", themeFileName)) ? 0 : 1;
+            if (!ServerConnectionOk || !serverFiles.ContainsKey(Path.Combine("CurrentSession", themeFileName)))
+                return 1;
+            Set("SAPS_ScenarioName", themeFileName);
+            return 0;
         }
 
         public void restartScenario(string userId, string masterId)
         {
+            Set("SAPS_ScenarioName", startedScenario);
             BeginSimulation(masterId);
         }
 
         public void startPatient(string patientId, string profile, string masterId)
         {
             if (patients.Contains(patientId))
+            {
+                Set("SAPS_ScenarioName", "");
                 BeginSimulation(masterId);
+            }
         }
 
         public void restartPatient(string masterId)

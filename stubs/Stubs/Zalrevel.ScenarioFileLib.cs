@@ -178,14 +178,16 @@ namespace Zalrevel.ScenarioFileLib
 
 
 
+        // The callers read the number as strength (slider position 4 - value, the stronger pulse the higher
+        // number): None the default, then Absent to Pounding; ABSENT, the weakest, below None.
         public enum PulseEnum
         {
+            ABSENT = -1,
             None,
-            ABSENT,
             Absent,
+            Weak,
             Normal,
             Pounding,
-            Weak,
         }
 
         public static string PulseEnumToString(PulseEnum value) => value.ToString();
