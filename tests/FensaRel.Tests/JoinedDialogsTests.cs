@@ -1,11 +1,7 @@
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using FensaRel.Ctg;
 using FensaRel.Obstetrics;
-using FensaRel.SimStore2020SupportMaterial;
-using LLEAP.ScenarioCloud;
-using LLEAP.ScenarioCloud.API_Dataformat;
 using NetParamLibCS;
 using NUnit.Framework;
 using static Zalrevel.ScenarioFileLib.Enumerations;
@@ -40,32 +36,6 @@ namespace FensaRel.Tests
             vm.CloseEvent += () => closed = true;
             vm.BackCommand.Execute(null);
             Assert.IsTrue(closed);
-        }
-
-        [Test]
-        public void SupportMaterialLoad_AnnouncesTheItemListsWithTheLinksTheirButtonsOpen()
-        {
-            string content = Path.Combine(Path.GetTempPath(), "sm-" + Path.GetRandomFileName());
-            ScenarioCloudManager.Get()._ContentManager.ContentFolder = content;
-            string id = Path.GetRandomFileName();
-            ScenarioCloudManager.Get().AddLocalScenario(new ScenarioSimplified { _id = id });
-            Directory.CreateDirectory(Path.Combine(content, id));
-            File.WriteAllText(Path.Combine(content, id, "SupportMaterial.json"),
-                "{scenario:{additionalSimulationEquipment:[{name:{en:'Defibrillator'}, link:'https://example.org/defib'}]}}");
-            try
-            {
-                var vm = new SimStore2020SupportMaterial_ViewModel(Path.Combine(content, id, "scenario.scx"));
-                var changed = new List<string>();
-                vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-                vm.LoadSimStoreSupportMaterial();
-
-                CollectionAssert.Contains(changed, "");
-                Assert.AreEqual("https://example.org/defib", vm.AdditionalSimEq[0].AddSimLink);
-            }
-            finally
-            {
-                Directory.Delete(content, true);
-            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using NetClientLib;
 using NetParamLibCS;
@@ -16,9 +15,7 @@ namespace FensaRel.Tests
             Circulation_FluidsManager.Instance.SetupParameters();
             var panel = new Circulation_FluidsViewModel();
             panel.SetupParameters();
-            // The manikin and its capabilities are taken first; the pulse menu built last refuses the
-            // PulseValue ids (PulseEventArgs.getPulse knows the ecg_Pulses ones only), a fault of its own.
-            try { panel.UpdateGUIFromCapabilities(ManikinNameEnum.SimMan3G); } catch (NotSupportedException) { }
+            panel.UpdateGUIFromCapabilities(ManikinNameEnum.SimMan3G);
             var central = (ParameterDocValue<string>)ParameterMaker.sGet().createServerMirrorParameter("CL", "Zalrevel.Response.Pulses.Central", ParameterType.CLIENT_HELPER);
 
             var sent = new[] { 0, 1, 2, 3, 4 }.Select(position => { panel.TorsoSliderValue = position; return central.paramValue; });

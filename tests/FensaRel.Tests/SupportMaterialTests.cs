@@ -51,6 +51,20 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void LoadAnnouncesTheItemListsWithTheLinksTheirButtonsOpen()
+        {
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(scenarioFile), "SupportMaterial.json"),
+                "{scenario:{additionalSimulationEquipment:[{name:{en:'Defibrillator'}, link:'https://example.org/defib'}]}}");
+            var vm = new SimStore2020SupportMaterial_ViewModel(scenarioFile);
+            var changed = new List<string>();
+            vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            vm.LoadSimStoreSupportMaterial();
+
+            CollectionAssert.Contains(changed, "");
+            Assert.AreEqual("https://example.org/defib", vm.AdditionalSimEq[0].AddSimLink);
+        }
+
+        [Test]
         public void TemperatureChangeIsRaisedUnderItsName()
         {
             var changed = new List<string>();
