@@ -38,7 +38,13 @@ namespace ObsaVex.Tests
                 link.UpdateState(state, "en");
             }
             var timer = new Timer { Interval = 500, Enabled = true };
-            timer.Tick += (s, e) => { timer.Dispose(); Application.OpenForms.Cast<Form>().Last().Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick(); };
+            timer.Tick += (s, e) =>
+            {
+                Button save = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<Button>()).FirstOrDefault(b => b.Text == "Save");
+                if (save == null) return; // the dialog is not shown yet
+                timer.Dispose();
+                save.PerformClick();
+            };
 
             string saved = session.saveCurrentThemeAs(null);
 
