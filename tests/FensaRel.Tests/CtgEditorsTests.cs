@@ -1,7 +1,5 @@
 using System.Linq;
 using FensaRel.Ctg;
-using NetClientLib;
-using NetParamLibCS;
 using NUnit.Framework;
 using Zalrevel.ScenarioFileLib;
 
@@ -10,11 +8,6 @@ namespace FensaRel.Tests
     /// <summary>The jobs of the CTG options pane and the EFM preset editor.</summary>
     public class CtgEditorsTests
     {
-        static ParameterDocValue<T> Parameter<T>(string name)
-        {
-            return (ParameterDocValue<T>)ParameterMaker.sGet().createServerMirrorParameter("CtgEditorsTests", name, ParameterType.PT_ReadOnly);
-        }
-
         [Test]
         public void CtgOptions_AnEditedValueAndAPickedStepReachTheSimulator()
         {
@@ -24,8 +17,8 @@ namespace FensaRel.Tests
             library.BvParams.OfType<CtgDouble_VM>().Single(p => p.Id == "Zalrevel.Response.CTG.BV.STVGain").Value = 7;
             library.BvCurrentStep = 1;
 
-            Assert.That(() => Parameter<double>("Zalrevel.Response.CTG.BV.STVGain").paramValue, Is.EqualTo(7).After(3000, 50));
-            Assert.That(Parameter<int>("Zalrevel.Control.CTG.BV.Step").paramValue, Is.EqualTo(1));
+            Assert.That(() => CtgTests.Parameter<double>("Zalrevel.Response.CTG.BV.STVGain").paramValue, Is.EqualTo(7).After(3000, 50));
+            Assert.That(CtgTests.Parameter<int>("Zalrevel.Control.CTG.BV.Step").paramValue, Is.EqualTo(1));
         }
 
         [Test]

@@ -49,7 +49,7 @@ namespace FensaRel.Tests
             return all.ToXml();
         }
 
-        static ParameterDocValue<T> Parameter<T>(string name)
+        internal static ParameterDocValue<T> Parameter<T>(string name)
         {
             return (ParameterDocValue<T>)ParameterMaker.sGet().createServerMirrorParameter(List, name, ParameterType.PT_ReadOnly);
         }
