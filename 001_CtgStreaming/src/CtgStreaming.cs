@@ -417,10 +417,11 @@ namespace CtgStreaming
         {
             try
             {
-                if (_receiver && _udp != null)
+                var udp = _udp;
+                if (_receiver && udp != null)
                 {
                     // UdpClient.Receive writes the sender's endpoint into _multicast.
-                    byte[] receiveBytes = _udp.Receive(ref _multicast);
+                    byte[] receiveBytes = udp.Receive(ref _multicast);
                     return receiveBytes;
                 }
                 else if(_receiver && _tcpReceiver != null && _tcpReceiver.Client != null && _tcpReceiver.Client.Connected)
@@ -431,8 +432,8 @@ namespace CtgStreaming
                         // arrived, up to 65535, which may be part of a message or several
                         // messages.
                         int len = _tcpReceiver.Client.Receive(_tcpReveiveBuf, 0, _tcpReveiveBuf.Length, SocketFlags.None);
-                        // A length of 0 means the peer closed the connection, so null is returned
-                        // and the connection is left as it is.
+                        // A length of 0 means the peer closed the connection, so the connection
+                        // is reopened and null is returned.
                         if(len > 0 && len <= _tcpReveiveBuf.Length)
                         {
                             byte[] buf = new byte[len];
@@ -441,6 +442,7 @@ namespace CtgStreaming
                         }
                         else
                         {
+                            InitTCPClient();
                             return null;
                         }
                     }
@@ -453,6 +455,11 @@ namespace CtgStreaming
                     }
                    
                 }
+                else if (_receiver && ConfigurationManager.AppSettings["useTcpForEFM"] == "true" && !string.IsNullOrEmpty(_tcpIP))
+                {
+                    InitTCPClient();
+                    return null;
+                }
                 else
                 {
                     return null;
@@ -460,6 +467,11 @@ namespace CtgStreaming
             }
             catch (SocketException ex)
             {                
+                Log.Error(ex, "Error receiving");
+                return null;
+            }
+            catch (ObjectDisposedException ex)
+            {
                 Log.Error(ex, "Error receiving");
                 return null;
             }
@@ -500,9 +512,16 @@ namespace CtgStreaming
                 {
                     foreach (var s in _udpSenders)
                     {
-                        // Sends to every interface socket. A socket error here is not caught
-                        // inside the loop.
-                        s.Send(msg, msg.Length, _multicast);
+                        // Sends to every interface socket. A socket that fails is logged and
+                        // the rest still send.
+                        try
+                        {
+                            s.Send(msg, msg.Length, _multicast);
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error(ex, "Error sending");
+                        }
                     }
                 }
 
@@ -609,20 +628,20 @@ namespace CtgStreaming
             // 4. Integer division rounds a time between samples down to the earlier slot.
             int inputIndex = (firstSampleTime - this.bufferStartTime) / this.samplePeriod;
 
-            // A gap of more than 50 slots is filled in whole blocks of 2 * squareHalfPeriod (200)
-            // samples, so the fill can go past inputIndex. For example, with Count 10 and
-            // inputIndex 100, the buffer grows to 210. AddNewData then skips the first 110 input
+            // A gap of more than 50 slots is filled in blocks of 2 * squareHalfPeriod (200)
+            // samples, and the fill stops at inputIndex. For example, with Count 10 and
+            // inputIndex 100, the buffer grows to 100. AddNewData then skips no input
             // samples.
             if(inputIndex > nextIndex + 50)
             {
                 Console.WriteLine("Dropped data");
                 while (this.sampleData.Count < inputIndex)
                 {
-                    for (int i = 0; i < squareHalfPeriod; i++)
+                    for (int i = 0; i < squareHalfPeriod && this.sampleData.Count < inputIndex; i++)
                     {
                         this.sampleData.Add(squareLow);
                     }
-                    for (int i = 0; i < squareHalfPeriod; i++)
+                    for (int i = 0; i < squareHalfPeriod && this.sampleData.Count < inputIndex; i++)
                     {
                         this.sampleData.Add(squareHigh);
                     }
