@@ -594,12 +594,12 @@ namespace OpenSaveLibrary
         }
 
         /// <summary>
-        /// Wraps to 0 after the last state. With NumStates of 0, the state goes to 1.
+        /// Wraps to 0 after the last state. With NumStates of 0, the state stays at 0.
         /// </summary>
         void toggleState()
         {
             int newState = state+1;
-            if(newState == numStates)
+            if(newState >= numStates)
                 newState = 0;
             setState(newState);
 
