@@ -875,6 +875,7 @@ namespace IxroRo
                     break;
                 case (14):
                 case (15):
+                case (16): case (17): case (18): case (19): case (20): case (21): case (22): case (23): case (24): case (25): case (26): case (27): case (28): case (29): case (30): case (31): case (32): case (33): case (34):
                     this.OutlineStomach5.Visibility = Visibility.Visible;
                     this.Stomach7.Visibility = Visibility.Visible;
                     BreathStomach10.Visibility = Visibility.Visible;
@@ -1719,6 +1720,7 @@ namespace IxroRo
                     break;
                 case (14):
                 case (15):
+                case (16): case (17): case (18): case (19): case (20): case (21): case (22): case (23): case (24): case (25): case (26): case (27): case (28): case (29): case (30): case (31): case (32): case (33): case (34):
                 case (35):
                     this.OutlineStomach2.Visibility = Visibility.Visible;
                     this.Stomach4.Visibility = Visibility.Visible;
