@@ -179,8 +179,8 @@ namespace ElteNo
 		}
 		
 		/// <summary>
-		/// DocComponentName is applied before DocConnectionType, so with the item still Internal
-		/// the saved name is replaced by "Server".
+		/// DocConnectionType is applied before DocComponentName, so the saved name is kept unless
+		/// the saved connection type is Internal.
 		/// </summary>
 		public void SetMemento(MenuItemMemento memento)
 		{
@@ -188,9 +188,9 @@ namespace ElteNo
 			this.CustomActivateString = memento.CustomActivateString;
 			this.CustomDeactivateString = memento.CustomDeactivateString;
 			this.Category = memento.Category;
+			this.DocConnectionType = memento.DocConnectionType;
 			this.DocComponentName = memento.DocComponentName;
 			this.DocComponentType = memento.DocComponentType;
-			this.DocConnectionType = memento.DocConnectionType;
 			this.ParameterName = memento.ParameterName;
 			this.Text = memento.Text;
 			this.Visible = memento.Visible;
@@ -464,6 +464,7 @@ namespace ElteNo
 						if (!noAutos || memento.Category != ItemCategory.Automatic)
 						{
 							ContextMenuStrip autoMenu = new ContextMenuStrip();
+							autoMenu.Name = memento.AutoMenuName;
 							deserializeMenu(ref autoMenu, memento.AutoMenuName, noAutos);
 
 							(menuItem as SAPSToolStripMenuItemBase).DropDown = autoMenu;
