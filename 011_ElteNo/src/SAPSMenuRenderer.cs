@@ -69,6 +69,7 @@ namespace ElteNo
         private Size lastSize;
         private System.Drawing.Drawing2D.GraphicsPath boundsPath;
         private System.Drawing.Drawing2D.GraphicsPath itemPath;
+        private Dictionary<string, Image> imageCache = new Dictionary<string, Image>();
 
         public SAPSMenuRenderer()
         {
@@ -586,6 +587,9 @@ namespace ElteNo
             // The resource must be embedded under this exact name; a missing resource returns null
             // and no picture is drawn.
             imageName = "SAPSMenuItemsLib.Resources." + imageName + "_" + itemsInCategory + ".png";
+            Image cached;
+            if (imageCache.TryGetValue(imageName, out cached))
+                return cached;
             Stream stream = GetType().Module.Assembly.GetManifestResourceStream(imageName);
             Image result = null;
             if (stream != null)
@@ -594,6 +598,7 @@ namespace ElteNo
             {
                 return null;
             }
+            imageCache[imageName] = result;
             return result;
         }
 
