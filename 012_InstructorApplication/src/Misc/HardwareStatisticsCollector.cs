@@ -8,6 +8,7 @@ using Translator = SapsCommonResources.Translator;
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -148,9 +149,8 @@ namespace InstructorApplication.Misc
 
         {
             double doubleValue = -1D;
-            // Parses with the current culture, so on a comma-decimal system "1.5" can end up in
-            // Texts.
-            if (Double.TryParse(value, out doubleValue))
+            // Parses with the invariant culture, so a dot is always the decimal separator.
+            if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleValue))
             {
                 Values[key] = doubleValue;
             }

@@ -24,6 +24,7 @@ using Newtonsoft.Json.Serialization;
 using SimStore.SimStore2020;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
@@ -701,9 +702,8 @@ namespace InstructorApplication.Misc
         if (param.Type == strType)
         {
           double retVal = 0.0;
-          // double.TryParse uses the current culture, so a decimal separator that does not match
-          // the culture fails or changes the value.
-          if (double.TryParse(param.Value, out retVal))
+          // The value is parsed with the invariant culture, so a dot is always the decimal separator.
+          if (double.TryParse(param.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out retVal))
           {
             return retVal;
           }
