@@ -110,10 +110,12 @@ namespace InstructorApplication
 		} ); } }
         public ICommand TimerLapCommand { get { return new RelayCommand( o =>
         {
+            if( !_timerLapTime.HasValue )
+                return;
             var data = new SecondsConverter().Convert( _timerLapTime, typeof( string ), "doubleMinute", CultureInfo.InvariantCulture ) as string;
             NetClientManager.sGet().logComment( String.Format( Properties.Resources.Timer_Lap, data ) ); // Log message
-            // Newest lap goes first; throws if the timer has never been started, since the lap
-            // time is null.
+            // Newest lap goes first; nothing is recorded if the timer has never been started, since
+            // the lap time is null.
             _timerLaps.Insert( 0, _timerLapTime.Value );
             _timerLapTime = 0;
             NotifyPropertyChanged( () => TimerIsRunning );
