@@ -71,9 +71,9 @@ namespace InstructorApplication
             string result = "<Msg Id=\"" + _id + "\" Rev=\"" + _rev + "\">";
             foreach (var kv in parameters)
             {
-                // Keys and values are inserted unescaped, so they must already be valid XML names
-                // and text.
-                result += String.Format("<{0}>{1}</{0}>", kv.Key, kv.Value);
+                // Keys are inserted unescaped, so they must already be valid XML names; values are
+                // escaped as XML text.
+                result += String.Format("<{0}>{1}</{0}>", kv.Key, System.Security.SecurityElement.Escape(kv.Value));
             }
             result += "</Msg>";
 
