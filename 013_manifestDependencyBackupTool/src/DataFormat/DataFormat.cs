@@ -17,11 +17,24 @@ namespace manifestDependencyBackupTool.DataFormat
         public AssemblyIdentity AssemblyIndentity { get; set; }
 
         /// <summary>
-        /// XmlArray treats each "dependency" element as a wrapper whose children are
-        /// "dependentAssembly" items.
+        /// Gathers the "dependentAssembly" items of every "dependency" element, filled through
+        /// DependencyElements.
         /// </summary>
-        [XmlArray("dependency")]
+        [XmlIgnore]
         public List<DependentAssembly> Dependency { get; set; }
+
+        [XmlElement("dependency")]
+        public DependencyElement[] DependencyElements
+        {
+            get { return Dependency == null ? null : new[] { new DependencyElement() { DependentAssemblies = Dependency } }; }
+            set
+            {
+                if (value == null) { Dependency = null; return; }
+                Dependency = new List<DependentAssembly>();
+                foreach (var e in value)
+                    if (e != null && e.DependentAssemblies != null) Dependency.AddRange(e.DependentAssemblies);
+            }
+        }
 
         [XmlElement(ElementName = "file")]
         public List<File> Files { get; set; }
@@ -88,6 +101,12 @@ namespace manifestDependencyBackupTool.DataFormat
 
         [XmlAttribute("version")]
         public String Version { get; set; }
+    }
+
+    public class DependencyElement
+    {
+        [XmlElement("dependentAssembly")]
+        public List<DependentAssembly> DependentAssemblies { get; set; }
     }
 
     [XmlType("dependentAssembly")]
