@@ -35,10 +35,10 @@ namespace manifestDependencyBackupTool
                     // The pattern argument is split on ';' and each part is a directory plus a
                     // wildcard file name, e.g. "bin\*.dll.manifest" lists bin for files matching
                     // *.dll.manifest. A part with no directory gives an empty directory name,
-                    // which Directory.GetFiles rejects.
+                    // which is read as the current folder.
                     foreach (var cmd in filePattern.Split(';'))
                     {
-                        var ManifestFiles = Directory.GetFiles(Path.GetDirectoryName(cmd), Path.GetFileName(cmd));
+                        var ManifestFiles = Directory.GetFiles(String.IsNullOrEmpty(Path.GetDirectoryName(cmd)) ? "." : Path.GetDirectoryName(cmd), Path.GetFileName(cmd));
                         foreach (var manifestFile in ManifestFiles)
                         {
                             Console.WriteLine(Path.GetFileName(manifestFile));
@@ -170,7 +170,7 @@ namespace manifestDependencyBackupTool
 
                     foreach (var cmd in filePattern.Split(';'))
                     {
-                        var ManifestFiles = Directory.GetFiles(Path.GetDirectoryName(cmd), Path.GetFileName(cmd));
+                        var ManifestFiles = Directory.GetFiles(String.IsNullOrEmpty(Path.GetDirectoryName(cmd)) ? "." : Path.GetDirectoryName(cmd), Path.GetFileName(cmd));
                         foreach (var manifestFile in ManifestFiles)
                         {
                             Console.WriteLine(Path.GetFileName(manifestFile));
@@ -222,7 +222,7 @@ namespace manifestDependencyBackupTool
                     Dictionary<string, List<string>> duplicate = new Dictionary<string, List<string>>();
                     foreach (var cmd in filePattern.Split(';'))
                     {
-                        var ManifestFiles = Directory.GetFiles(Path.GetDirectoryName(cmd), Path.GetFileName(cmd));
+                        var ManifestFiles = Directory.GetFiles(String.IsNullOrEmpty(Path.GetDirectoryName(cmd)) ? "." : Path.GetDirectoryName(cmd), Path.GetFileName(cmd));
                         foreach (var manifestFile in ManifestFiles)
                         {
                             Console.WriteLine(Path.GetFileName(manifestFile));
