@@ -161,7 +161,7 @@ namespace ObsaVex
                     fileNameList.Add(entry.target);
                 }
                 InformationDialog dlg = new InformationDialog(Properties.Resources.Warning_ShouldResourcesBeOverwrittenWithUpdatedVersionsTitle,
-                  Properties.Resources.Warning_ShouldResourcesBeOverwrittenWithUpdatedVersions, fileNameList, MessageBoxButtons.OK);
+                  Properties.Resources.Warning_ShouldResourcesBeOverwrittenWithUpdatedVersions, fileNameList, MessageBoxButtons.YesNo);
                 // Weird hack to make the Dialog appear even though it should be active when asking for dlg.show. But you are unable
                 // to see it.
                 dlg.Show();
@@ -172,7 +172,7 @@ namespace ObsaVex
                 dlg.TopMost = true;
                 // Conflicting files are only overwritten when the user confirms; otherwise the
                 // user copies are kept.
-                if (dlg.ShowDialog() == DialogResult.OK)
+                if (dlg.ShowDialog() == DialogResult.Yes)
                 {
                     unifiedLocations.CopyConflicts(copyConflictList);
                 }
