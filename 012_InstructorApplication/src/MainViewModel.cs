@@ -472,7 +472,7 @@ namespace InstructorApplication
                 filterDialog = new ElteNo.FlowMeterFilterChange(_lleapSimulationEventHubHandlerService);
 
             ObsaVex.MasterManager.get().SessionEndedByOthers += SessionEndedByOthers;
-            ObsaVex.MasterManager.get().typeOfDebriefingSystem.AddValueListener(OnUseDebriefingChanged);
+            ObsaVex.MasterManager.get().typeOfDebriefingSystem?.AddValueListener(OnUseDebriefingChanged);
             ObsaVex.MasterManager.get().masterClientDoc.AddValueListener(OnMasterChanged);
 
             ObsaVex.SessionManager.get().ReporterRolesUpdated += ReporterRoles_Changed;

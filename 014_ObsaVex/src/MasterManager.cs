@@ -150,12 +150,12 @@ namespace ObsaVex
         public bool IsUsingDebriefSystem()
         {
             // An empty value means no debriefing system is in use.
-            return typeOfDebriefingSystem.paramValue.Length > 0;
+            return typeOfDebriefingSystem != null && typeOfDebriefingSystem.paramValue.Length > 0;
         }
 
-        public bool IsUsingSimCaptureServer { get { return typeOfDebriefingSystem.paramValue == "SimCapture"; } }
-        public bool IsUsingSimViewServer { get { return typeOfDebriefingSystem.paramValue == "SimViewServer"; } }
-        public bool IsUsingSessionViewer { get { return typeOfDebriefingSystem.paramValue == "SessionViewer"; } }
+        public bool IsUsingSimCaptureServer { get { return typeOfDebriefingSystem != null && typeOfDebriefingSystem.paramValue == "SimCapture"; } }
+        public bool IsUsingSimViewServer { get { return typeOfDebriefingSystem != null && typeOfDebriefingSystem.paramValue == "SimViewServer"; } }
+        public bool IsUsingSessionViewer { get { return typeOfDebriefingSystem != null && typeOfDebriefingSystem.paramValue == "SessionViewer"; } }
         public DebriefSystemTypeEnum GetDebriefSystem()
         {
             // Only exact string matches count. A non-empty unrecognised value gives None here,
