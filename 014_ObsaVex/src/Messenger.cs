@@ -41,10 +41,10 @@ public static class Messenger
                 return false;
             }
 
-            // Dead entries are collected here and removed after the loop, because the list cannot
-            // change during foreach.
+            // Dead entries are collected here and removed after the loop, which runs over a
+            // snapshot so that handlers may subscribe or publish.
             List<IMessageAction> list2 = null;
-            foreach (IMessageAction item in list)
+            foreach (IMessageAction item in list.ToArray())
             {
                 if (!item.Invoke(data))
                 {
