@@ -132,8 +132,8 @@ namespace ObsaVex
 
 			for (int keyindex = 0; ; keyindex++)
 			{
-				// The subkey is opened writable, so this needs write access to HKLM.
-				RegistryKey subKey = key.OpenSubKey(keyindex.ToString("d4"), true);
+				// The subkey is opened read-only, so no write access to HKLM is needed.
+				RegistryKey subKey = key.OpenSubKey(keyindex.ToString("d4"), false);
 				if (subKey == null)
 					break;
 			
@@ -243,8 +243,8 @@ namespace ObsaVex
 		            Encryption = defaultProfileKey.GetValue("Encryption", 0).ToString();
 		            AuthenType = defaultProfileKey.GetValue("AuthenType", 0).ToString();
 		            NetworkType = defaultProfileKey.GetValue("NetworkType", 1).ToString();
-		            // There is no default here, so a missing Channel value throws.
-		            Channel = defaultProfileKey.GetValue("Channel").ToString();
+		            // A missing Channel value keeps the channel already read from the adapter key.
+		            Channel = defaultProfileKey.GetValue("Channel", Channel).ToString();
 
                     if (SSID == null || SSID.Length == 0)
                     {
