@@ -72,15 +72,16 @@ namespace ObsaVex
 
                         NetDataLib.Log.Info("fsutil dirty query c: => " + output);
 
-                        result.is_repair_required = !output.Contains("is NOT");
+                        result.is_repair_required = output.Contains("is NOT Dirty") ? false : (output.Contains("is Dirty") ? true : (bool?) null);
                     }
 
                     FolderManager fm = FolderManager.Get();
-                    if (Directory.Exists(fm.GetDataFolder()) == false) {
-                        Directory.CreateDirectory(fm.GetDataFolder());
+                    string dataFolder = baseFolder == null ? fm.GetDataFolder() : baseFolder;
+                    if (Directory.Exists(dataFolder) == false) {
+                        Directory.CreateDirectory(dataFolder);
                     }
 
-                    File.WriteAllText(GetStorageFile(), JsonConvert.SerializeObject(result));
+                    File.WriteAllText(GetStorageFile(baseFolder), JsonConvert.SerializeObject(result));
                     return result;
     	        }
             }
