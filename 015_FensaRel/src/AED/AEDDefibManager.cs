@@ -270,7 +270,7 @@ namespace FensaRel.AED
 
             // The manual button label reflects the state machine only in Advanced mode with power
             // on and the machine enabled.
-            if (PowerIsOn() && IsEnabled() &&_defibMode.paramValue == (int)DefibMode.Advanced)
+            if (PowerIsOn() && IsEnabled() && _defibMode != null && _defibMode.paramValue == (int)DefibMode.Advanced)
             {
                 switch (_autoStateMachine.State)
                 {
