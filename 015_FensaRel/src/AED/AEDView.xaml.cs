@@ -97,7 +97,14 @@ namespace FensaRel.AED
         {
             if (e.Key == Key.F1)
             {
-                ShowHelpPM.GetInstance.ShowHelp();
+                try
+                {
+                    ShowHelpPM.GetInstance.ShowHelp();
+                }
+                catch (Exception)
+                {
+                    // The documentation viewer is not available; there is nothing to open.
+                }
             }
         }
     }
