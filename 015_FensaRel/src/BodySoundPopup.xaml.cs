@@ -86,7 +86,7 @@ namespace FensaRel
 
             // The tint above is updated even while events are disabled. Only the outward
             // notification is held back.
-            if (IsEventsEnabled && SoundSchemeChanged != null)
+            if (IsEventsEnabled && SoundSchemeChanged != null && ctrl.SelectedIndex != -1)
                 SoundSchemeChanged(this, (ctrl.SelectedItem as NamedString).Key);
 
         }
