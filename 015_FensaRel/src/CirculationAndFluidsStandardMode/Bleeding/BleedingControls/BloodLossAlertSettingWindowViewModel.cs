@@ -104,7 +104,7 @@ namespace FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls
         /// </summary>
         public bool EstimatedTimeBelowMinute
         {
-            get { return EstimatedTimeSec <= 90; }
+            get { return EstimatedTimeSec < 60; }
         }
 
         public ObservableCollection<int> Choices
