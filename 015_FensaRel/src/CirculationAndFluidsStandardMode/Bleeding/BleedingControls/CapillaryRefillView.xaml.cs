@@ -39,19 +39,26 @@ namespace FensaRel.CirculationAndFluidsStandardMode.Bleeding.BleedingControls
                     var vm = (sender as CapillaryRefillView)._viewModel;
                     var newValue = args.NewValue as CapillaryRefillTimeEventArgs;
 
+                    // The link is held off while incoming values are loaded, without recapturing
+                    // the gap, so one loaded time does not move the other.
+                    var wasLinked = vm.IsLinked;
+                    vm.IsNotLinked = true;
+
                     // Each field is written only when it differs, so a value echoed back from the
                     // view model raises no second change and the two sides settle instead of
                     // looping.
                     if (vm.CentralCapillaryRefillTime != newValue.CapillaryRefillTimeSternum)
                         vm.CentralCapillaryRefillTime = newValue.CapillaryRefillTimeSternum;
 
-                    // With the link on, setting the central time above may already have moved the
-                    // peripheral time, so this check can find them equal and skip the write.
+                    // The link is off here, so setting the central time above has not moved the
+                    // peripheral time.
                     if (vm.PeripheralCapillaryRefillTime != newValue.CapillaryRefillTimeLeftHand)
                         vm.PeripheralCapillaryRefillTime = newValue.CapillaryRefillTimeLeftHand;
 
                     if (vm.CapillaryRefillEnabled != newValue.IsEnabled)
                         vm.CapillaryRefillEnabled = newValue.IsEnabled;
+
+                    vm.IsNotLinked = !wasLinked;
                 }));
 
         public CapillaryRefillTimeEventArgs CapillaryRefillData
