@@ -656,8 +656,13 @@ namespace FensaRel
                 MenuItem parentItem = menuItem.Parent as MenuItem;
                 if (parentItem != null)
                 {
-                    // This writes only into currentPulses. No PulsesChanged event is raised here.
+                    // This writes into currentPulses, raises PulsesChanged and refreshes the menu.
                     currentPulses.setPulseVariable((AllResponsesEnum)(AllResponsesEnumFromString(parentItem.Tag as string)), PulseEnumFromString(menuItem.Tag as string));
+                    if (PulsesChanged != null)
+                    {
+                        PulsesChanged(this, currentPulses);
+                    }
+                    UpdatePulsesMenu();
                 }
             }
         }
