@@ -1152,7 +1152,7 @@ namespace FensaRel
 
         public void SetupParametersIfNeeded()
         {
-            if (pulseCentral != null)
+            if (pulseCentral == null)
             {
                 SetupParameters();
             }
