@@ -2262,7 +2262,7 @@ namespace FensaRel
         public void SendSecretionChanges(bool secretionEyesEnabled, bool secretionEarsEnabled, bool secretionNoseEnabled, bool secretionMouthEnabled, bool secretionFrothEnabled, string urineFlowType, int v)
         {
             try {
-                secretionService.SetSecretionValues(SecretionEyesEnabled, SecretionEarsEnabled, SecretionNoseEnabled, SecretionMouthEnabled, SecretionFrothEnabled, urineFlowType, GetSecretionSweatValue(SecretionSweatEnabled));
+                secretionService.SetSecretionValues(secretionEyesEnabled, secretionEarsEnabled, secretionNoseEnabled, secretionMouthEnabled, secretionFrothEnabled, urineFlowType, GetSecretionSweatValue(SecretionSweatEnabled));
             }
             catch (Exception exc) {
                 // Send failures are reported and not rethrown to the caller.
