@@ -349,11 +349,11 @@ namespace FensaRel
                 angle = ((Rate - (maxOKRate) ) * 36 / 30) +30;
             }
             
-            else if (Rate < (minOKRate - 30))
+            else if (Rate <= (minOKRate - 30))
             {
                 angle = -66;
             }
-            else if (Rate > (maxOKRate + 30))
+            else if (Rate >= (maxOKRate + 30))
             {
                 angle = 66;
             }
