@@ -134,7 +134,7 @@ namespace FensaRel.Controls
         }
 
         public static readonly DependencyProperty ColorToProperty =
-            DependencyProperty.Register("ColorToProperty", typeof(Color), typeof(HorizontalSlider), new FrameworkPropertyMetadata(Colors.White, (DependencyObject sender, DependencyPropertyChangedEventArgs args) => { (sender as HorizontalSlider)._viewModel.ColorTo = (Color)args.NewValue; }));
+            DependencyProperty.Register("ColorTo", typeof(Color), typeof(HorizontalSlider), new FrameworkPropertyMetadata(Colors.White, (DependencyObject sender, DependencyPropertyChangedEventArgs args) => { (sender as HorizontalSlider)._viewModel.ColorTo = (Color)args.NewValue; }));
 
         public Color ColorTo
         {
@@ -143,7 +143,7 @@ namespace FensaRel.Controls
         }
 
         public static readonly DependencyProperty FadeColorByValueProperty =
-            DependencyProperty.Register("FadeColorByValueProperty", typeof(bool), typeof(HorizontalSlider), new FrameworkPropertyMetadata(false, (DependencyObject sender, DependencyPropertyChangedEventArgs args) => { (sender as HorizontalSlider)._viewModel.TriggerRedraw(); }));
+            DependencyProperty.Register("FadeColorByValue", typeof(bool), typeof(HorizontalSlider), new FrameworkPropertyMetadata(false, (DependencyObject sender, DependencyPropertyChangedEventArgs args) => { (sender as HorizontalSlider)._viewModel.TriggerRedraw(); }));
 
         public bool FadeColorByValue
         {
@@ -152,7 +152,7 @@ namespace FensaRel.Controls
         }
 
         public static readonly DependencyProperty FadeColorByValueOffsetProperty =
-            DependencyProperty.Register("FadeColorByValueOffsetProperty", typeof(double), typeof(HorizontalSlider), new FrameworkPropertyMetadata(0.0, (DependencyObject sender, DependencyPropertyChangedEventArgs args) => { (sender as HorizontalSlider)._viewModel.TriggerRedraw(); }));
+            DependencyProperty.Register("FadeColorByValueOffset", typeof(double), typeof(HorizontalSlider), new FrameworkPropertyMetadata(0.0, (DependencyObject sender, DependencyPropertyChangedEventArgs args) => { (sender as HorizontalSlider)._viewModel.TriggerRedraw(); }));
 
         public double FadeColorByValueOffset
         {
@@ -305,10 +305,9 @@ namespace FensaRel.Controls
                     var oldValue = Value;
                     var newValue = value;
 
-                    // Changes smaller than Max/100 (integer division) are ignored. Example: with
-                    // Max 500, a change of 4 is dropped. With Max below 100 the threshold is 0 and
-                    // every change is applied.
-                    if (Math.Abs(newValue - oldValue) < _owner.Max / 100)
+                    // Setting the value that is already held changes nothing; every other change
+                    // is applied.
+                    if (newValue == oldValue)
                         return;
 
                     if (newValue < _owner.Min)
@@ -455,7 +454,7 @@ namespace FensaRel.Controls
                         // Labels closer than 20 px to the last shown label are hidden, so the
                         // first tick at a position wins. Example: ticks at 0, 15 and 30 px show 0
                         // and 30.
-                        if ((tick.PixelPosition - lastPosX) > 20)
+                        if (tick.ShowBigTickAndValue && (tick.PixelPosition - lastPosX) > 20)
                         {
                             tick.ShowBigTickAndValueFiltered = tick.ShowBigTickAndValue;
                             lastPosX = tick.PixelPosition;
