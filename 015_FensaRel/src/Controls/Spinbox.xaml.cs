@@ -50,11 +50,11 @@ namespace FensaRel.Controls
 				{
 					// An empty string is ignored so the box can be cleared while typing without
 					// raising an error.
-					if (this._text != value && value != "")
+					if ((this._text != value || this.ValueError) && value != "")
 					{
 						// int.Parse throws on non-numeric or overflowing input; the catch turns
 						// that into ValueError and leaves Text unchanged.
-						if (int.Parse(value) != this.Value)
+						if (int.Parse(value) != this.Value || this.ValueError)
 						{
 							this.Value = int.Parse(value);
 						}
