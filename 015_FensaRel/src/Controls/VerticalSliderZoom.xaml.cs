@@ -481,13 +481,13 @@ namespace FensaRel.Controls
 
                     // set it to the maximum value if it is outside the range. 
                     // then we can calculate which index has the maximum value.
-                    i = (int)Math.Round((Maximum - Value) / this.SmallTick + currentHandleIndex);
+                    i = (int)Math.Round((Value - Maximum) / this.SmallTick + currentHandleIndex);
                 }
                 else if (!newValue.GreaterThanOrEqualTo(Minimum))
                 {
                     // see above.
                     newValue = Minimum;
-                    i = (int)Math.Round((Minimum - Value) / this.SmallTick + currentHandleIndex);
+                    i = (int)Math.Round((Value - Minimum) / this.SmallTick + currentHandleIndex);
                 }
 
                 // update the value so that it's in sync
