@@ -219,9 +219,14 @@ namespace FensaRel.Ctg
                     long endTime = DateTime.Now.Ticks / 10000;
 
                     // Beat interval in ms, e.g. 140 bpm gives 60000 / 140 = 428 ms. A currentHR of
-                    // 0 throws DivideByZeroException, which ends the loop through the general
-                    // catch.
-                    int miliSecsBeforeNextHb = 60000 / currentHR;
+                    // 0 waits 100 ms and checks again.
+                    int hr = currentHR;
+                    if (hr == 0)
+                    {
+                        Thread.Sleep(100);
+                        continue;
+                    }
+                    int miliSecsBeforeNextHb = 60000 / hr;
                     // Subtracts the time spent playing so beats stay on the rate's interval; the
                     // result is floored at 0 below.
                     long wait = miliSecsBeforeNextHb - (endTime - startTime);
