@@ -76,6 +76,7 @@ namespace NetParamLibCS
     {
         int paramValue { get; set; }
         void AddValueListener(PropertyChangedEventHandler listener);
+        void RemoveValueListener(PropertyChangedEventHandler listener);
     }
 
     public interface ParameterVariableDouble : Parameter

@@ -47,6 +47,13 @@ namespace FensaRel.Ctg
 
         public void Dispose()
         {
+            ipDoc?.RemoveValueListener(IPChanged);
+            portDoc?.RemoveValueListener(PortChanged);
+            centiSeconds?.RemoveValueListener(CentiSecondsChanged);
+            regionDoc?.RemoveValueListener(RegionChanged);
+            mActiveProfileDoc?.RemoveValueListener(OnProfileChanged);
+            _currentFHR?.RemoveValueListener(FhrChanged);
+            prepareForNewSession?.RemoveEventListener(PrepareForNewScenario);
             if (data != null)
             {
                 // Unhooked before disposal so a late buffer update cannot push a disposed receiver
