@@ -174,9 +174,8 @@ namespace FensaRel.Ctg
 
                 _volume = value;
 
-                // Mute is not checked here, so changing the volume while muted can start the sound
-                // again.
-                monitorSound.Play = ProbeConnected && _volume > 0;
+                // Mute is checked here, so changing the volume while muted keeps the sound off.
+                monitorSound.Play = !_mute && ProbeConnected && _volume > 0;
                 monitorSound.Volume = _volume;
 
                 NotifyPropertyChanged("Volume");
@@ -352,10 +351,9 @@ namespace FensaRel.Ctg
                     ShowVolume = !ShowVolume;
                 else
                 {
-                    // This writes the backing field directly, which skips the buffer reset, the
-                    // sound update and the property notification. Only the unified change is
-                    // reported.
-                    _probeConnected = true;
+                    // This goes through the property, which resets the buffers, updates the sound
+                    // and sends the property notification. The unified change is reported as well.
+                    ProbeConnected = true;
                     NotifyUnifiedChanged("Zalrevel.Control.CTG.ProbeConnected");
                 }
             }
