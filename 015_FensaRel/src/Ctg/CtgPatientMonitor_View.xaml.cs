@@ -157,7 +157,7 @@ namespace FensaRel.Ctg
         {
             // A tap must stay within the threshold and last under 400 ms; a longer still press
             // does nothing.
-            if (!CheckIfDrag(pt) && stopwatch.ElapsedMilliseconds < 400)
+            if (startPt.HasValue && !CheckIfDrag(pt) && stopwatch.ElapsedMilliseconds < 400)
             {
                 ChartClick(pt);
             }
