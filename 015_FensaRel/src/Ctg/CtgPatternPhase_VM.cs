@@ -649,6 +649,8 @@ namespace FensaRel.Ctg
                 BV.IsIncludedInPattern = false;
                 UA.IsIncludedInPattern = false;
                 Delivery.IsIncludedInPattern = false;
+                FhrBaseline.IsIncludedInPattern = false;
+                UaBaseline.IsIncludedInPattern = false;
                 // Each listed id turns its group on. Ids not in the pool still drive the switch;
                 // SetValue ignores them.
                 foreach (var param in phase.ParamCol)
@@ -697,8 +699,10 @@ namespace FensaRel.Ctg
                             ContinuousPushing = bool.Parse(param.PrimitiveValue);
                             break;
                         case "FhrBaseline":
+                            FhrBaseline.IsIncludedInPattern = true;
                             break;
                         case "UaBaseline":
+                            UaBaseline.IsIncludedInPattern = true;
                             break;
                         default:
                             Console.WriteLine("Unknown CtgParameter: " + param.Id);
