@@ -178,6 +178,7 @@ namespace FensaRel.Ctg
 
             ObservableCollection<CurveSegment> segments = new ObservableCollection<CurveSegment>();
             CurveSegment seg = new CurveSegment(_setup);
+            double segOffset = Offset;
 
             var values = buffer.GetSamplesArray(start, end, _setup.RefreshRate);
             int thisTimestamp = start;
@@ -196,7 +197,7 @@ namespace FensaRel.Ctg
                         if(segments.Count == 0)
                             seg.SegmentDrawOffset = Offset;
                         else
-                            seg.SegmentDrawOffset = segments[segments.Count - 1].SegmentDrawOffset + seg.Points[0].X;
+                            seg.SegmentDrawOffset = segOffset += seg.Points[0].X;
                         segments.Add(seg);
                         seg = new CurveSegment(_setup);
                     }
@@ -212,7 +213,7 @@ namespace FensaRel.Ctg
                 if (segments.Count == 0)
                     seg.SegmentDrawOffset = Offset;
                 else
-                    seg.SegmentDrawOffset = segments[segments.Count - 1].SegmentDrawOffset + seg.Points[0].X; // the first point is actually where we end the previous segment
+                    seg.SegmentDrawOffset = segOffset += seg.Points[0].X; // the first point is actually where we end the previous segment
                 segments.Add(seg);
             }
 
