@@ -439,22 +439,25 @@ namespace FensaRel
                 if (e.PropertyName == "Value")
                 {
                     SettingsUpdated?.Invoke();
-                    // This is a debounce. Each new edit cancels the pending worker and starts a
-                    // new one, so during a slider drag only the last value, once it has been
-                    // stable for about 500 ms (50 × 10 ms), is written to the doc.
-                    if (valueDelay != null && valueDelay.IsBusy)
+                    // This is a debounce. Each new edit cancels the pending worker for the same
+                    // parameter and starts a new one, so during a slider drag only the last value,
+                    // once it has been stable for about 500 ms (50 × 10 ms), is written to the doc.
+                    BackgroundWorker pending;
+                    if (valueDelays.TryGetValue(sender, out pending) && pending.IsBusy)
                     {
-                        valueDelay.CancelAsync();
+                        pending.CancelAsync();
                     }
                     valueDelay = new System.ComponentModel.BackgroundWorker();
                     valueDelay.WorkerSupportsCancellation = true;
                     valueDelay.DoWork += new System.ComponentModel.DoWorkEventHandler(DelayHandler);
+                    valueDelays[sender] = valueDelay;
                     valueDelay.RunWorkerAsync(sender);
                 }
             }
         }
 
         BackgroundWorker valueDelay = new BackgroundWorker();
+        Dictionary<object, BackgroundWorker> valueDelays = new Dictionary<object, BackgroundWorker>();
         private void DelayHandler(object sender, DoWorkEventArgs e)
         {
             // When ApplyDirectly is off, edits stay local. ApplySelections sends only the two
@@ -1069,8 +1072,15 @@ namespace FensaRel
             get
             {
                 string path = FolderManager.Get().GetUserCtgDirectory() + "/CtgPresets.xml";
-                if (File.Exists(path))
-                    return File.ReadAllText(path);
+                try
+                {
+                    if (File.Exists(path))
+                        return File.ReadAllText(path);
+                }
+                catch (IOException)
+                {
+                    // The file is still being written; the watcher reloads it on the next change.
+                }
                 return "";
             }
         }
