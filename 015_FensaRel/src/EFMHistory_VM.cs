@@ -115,7 +115,8 @@ namespace FensaRel
             // One-shot timer: each RecreateData restarts the 500 ms wait, so rapid size or setting
             // changes produce a single preview update.
             dispatcherTimer.Stop();
-            historyGen.UpdateHistoryPreview(HistoryLength, Library);
+            if (historyGen != null)
+                historyGen.UpdateHistoryPreview(HistoryLength, Library);
             RefreshData();
         }
 
@@ -156,8 +157,11 @@ namespace FensaRel
 
             // Writing 0 first makes the following write a real change even when the length is
             // unchanged, so the server receives the value again.
-            ctgHistoryLength_Minutes.paramValue = 0;
-            ctgHistoryLength_Minutes.paramValue = _historyLength;
+            if (ctgHistoryLength_Minutes != null)
+            {
+                ctgHistoryLength_Minutes.paramValue = 0;
+                ctgHistoryLength_Minutes.paramValue = _historyLength;
+            }
 
             // When sync sound is off only the disable call is made; the chosen sound index is left
             // as it was.
