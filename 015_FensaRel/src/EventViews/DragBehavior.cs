@@ -128,8 +128,8 @@ namespace FensaRel.EventViews
 
         static void OnPreviewTouchMove(object sender, TouchEventArgs e)
         {
-            // Reuses mouseDownPosition as the last touch point, so TouchUp measures only the final
-            // step of the move.
+            // Reuses mouseDownPosition as the last touch point; TouchUp measures from the touch
+            // down point instead.
             mouseDownPosition = e.GetTouchPoint(sender as UIElement).Position;
         }
         static void OnPreviewTouchUp(object sender, TouchEventArgs e)
@@ -137,12 +137,13 @@ namespace FensaRel.EventViews
             Point newPosition = e.GetTouchPoint(sender as UIElement).Position;
             // A touch that moved less than 10 units (sum of X and Y distance) still counts as a
             // click.
-            ClickEnabled = (Math.Abs(newPosition.X - mouseDownPosition.X) + Math.Abs(newPosition.Y - mouseDownPosition.Y)) < 10;
+            ClickEnabled = (Math.Abs(newPosition.X - touchDownPosition.X) + Math.Abs(newPosition.Y - touchDownPosition.Y)) < 10;
 
         }
         static void OnPreviewTouchDown(object sender, TouchEventArgs e)
         {
             Point pos = e.GetTouchPoint(sender as UIElement).Position;
+            touchDownPosition = pos;
             _scrollViewers.Clear();
             VisualTreeHelper.HitTest(
                 sender as Visual,
@@ -186,6 +187,7 @@ namespace FensaRel.EventViews
         static bool dragging = false;
         static DateTime mouseDownTime = new DateTime();
         static Point mouseDownPosition = new Point();
+        static Point touchDownPosition = new Point();
         static List<DependencyObject> _scrollViewers = new List<DependencyObject>();
 
         static void OnPreviewMouseMove(object sender, MouseEventArgs e)
@@ -194,7 +196,7 @@ namespace FensaRel.EventViews
             if (GetParentOfType<ScrollBar>(e.OriginalSource as DependencyObject) != null)
                 return;
             // Marked handled so inner controls do not react while a drag may be starting; released
-            // again below when no ScrollViewer is under the pointer.
+            // again below when no ScrollViewer is under the pointer or the button is up.
             e.Handled = true;
             Point pt = e.GetPosition(sender as IInputElement);
             OnPreviewMove(sender, pt, e.LeftButton == MouseButtonState.Pressed);
@@ -217,7 +219,7 @@ namespace FensaRel.EventViews
                     }
                 }
             }
-            if (_scrollViewers.Count == 0)
+            if (_scrollViewers.Count == 0 || e.LeftButton != MouseButtonState.Pressed)
             {
                 e.Handled = false;
             }
