@@ -62,6 +62,7 @@ namespace FensaRel.EventViews
 			{
 				if( _conversionFactor == value ) return;
 				_conversionFactor = value; NotifyPropertyChanged<double>( () => this.ConversionFactor );
+				NotifyPropertyChanged<double>( () => this.DoseOrRate );
 			}
 		}
 
