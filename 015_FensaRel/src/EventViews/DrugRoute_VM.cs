@@ -52,6 +52,7 @@ namespace FensaRel.EventViews
                     return;
                 isCapTotal = value;
                 NotifyPropertyChanged(() => this.IsCapTotal);
+                NotifyPropertyChanged(() => this.CapTotalVolume);
                 NotifyPropertyChanged(() => this.DoseString);
             }
 
@@ -280,7 +281,8 @@ namespace FensaRel.EventViews
                     val = (double)microL / (double)1000000.0;
 
                 // For a divisor unit other than "mL" or "L", val stays 0.
-                if (model.Concentration.DivisorUnit != Selector.Unit)
+                if (model.Concentration.DivisorUnit != Selector.PrimaryUnit
+                    && model.Concentration.DivisorUnit + "/kg" != Selector.PrimaryUnit)
                     val *= model.Concentration.ConcentrationValue;
 
                 // Only the IsValid check makes the relative-weight flag meaningful, because the
