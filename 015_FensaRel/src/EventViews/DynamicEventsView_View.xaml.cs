@@ -41,8 +41,8 @@ namespace FensaRel.EventViews
 
     /// <summary>
     /// A null request only clears the current highlight. Events inside dynamic categories get their
-    /// category expanded and are focused right away. Other events are located only after layout has
-    /// settled.
+    /// category expanded and are highlighted right away, then focused once layout has settled. Other
+    /// events are located only after layout has settled.
     /// </summary>
     void RequestBringEventIntoView(EventsView_VM.SearchEvent evnt) {
       if (evnt == null) {
@@ -68,11 +68,15 @@ namespace FensaRel.EventViews
                 evnt.Event.IsHighlighted = true;
                 previousHighlighted = evnt.Event;
 
-                var button = Tools.FindChildWithDataContext<Button>(this, evnt.Event);
-                if (button != null) {
-                  button.BringIntoView();
-                  Keyboard.Focus(button);
-                }
+                Dispatcher.BeginInvoke(
+                  new Action(() => {
+                    var button = Tools.FindChildWithDataContext<Button>(this, evnt.Event);
+                    if (button != null) {
+                      button.BringIntoView();
+                      Keyboard.Focus(button);
+                    }
+                  }),
+                  DispatcherPriority.ApplicationIdle);
                 // The search stops at the first subcategory holding the event, even if it appears
                 // in more than one.
                 return;
