@@ -1150,16 +1150,21 @@ namespace FensaRel.EventViews
                 // scenario entry, with its category and alias, is the one shown.
                 if (!scenarioEvents.ContainsKey(item.Key))
                 {
+                    if (!standardAliases.ContainsKey(item.Key))
+                    {
+                        standardAliases[item.Key] = item.Value.Event.Alias;
+                    }
                     if (drugOverridesRaw.ContainsKey(item.Value.Event.Id))
                     {
                         item.Value.Event.Alias = drugOverridesRaw[item.Value.Event.Id];
                     }
                     else
                     {
-                        // Standard events without an override get their alias reset, so an
+                        // Standard events without an override get their setup alias back, so an
                         // override that was removed stops applying on the next rebuild.
-                        item.Value.Event.Alias = "";
+                        item.Value.Event.Alias = standardAliases[item.Key];
                     }
+                    item.Value.UpdateSearchEventText();
 
                     res[item.Key] = item.Value;
                 }
@@ -1375,6 +1380,7 @@ namespace FensaRel.EventViews
         }
 
         private static Dictionary<string, SearchEvent> standardEvents = new Dictionary<string, SearchEvent>();
+        private static Dictionary<string, string> standardAliases = new Dictionary<string, string>();
         public void LanguageUpdated()
         {
             foreach (SearchEvent evnt in SearchEventList)
