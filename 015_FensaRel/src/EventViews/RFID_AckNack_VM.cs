@@ -67,6 +67,10 @@ namespace FensaRel.EventViews
             NotifyPropertyChanged<Visibility>(() => EditVisibility);
             NotifyPropertyChanged<string>(()    => EventHeader);
             NotifyPropertyChanged<Visibility>(() => RouteVisibility);
+            NotifyPropertyChanged<string>(()    => EventText);
+            NotifyPropertyChanged<string>(()    => EventValue);
+            NotifyPropertyChanged<string>(()    => OxygenRate);
+            NotifyPropertyChanged<string>(()    => Concentration);
         }
 
         override public void SetupParameters()
@@ -187,6 +191,10 @@ namespace FensaRel.EventViews
             else
             {
                 ViewItem = null;
+                InRange = false;
+                _EditVisibility = false;
+                NotifyPropertyChanged<Visibility>(() => EditVisibility);
+                NotifyPropertyChanged<Visibility>(() => RouteVisibility);
             }
         }
 
