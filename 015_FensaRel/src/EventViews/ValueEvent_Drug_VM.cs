@@ -81,7 +81,9 @@ namespace FensaRel.EventViews
 		public override void SetupParameters()
 		{
 			base.SetupParameters();
+#if !NETCOREAPP
 			SetupPatientWeight();
+#endif
 		}
 
 		private static string ParameterListName = SessionManager.GetApplicationParameterListName( "CL" );
