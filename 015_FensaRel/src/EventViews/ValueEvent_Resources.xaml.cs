@@ -210,6 +210,9 @@ namespace FensaRel.EventViews
 		public static readonly DependencyProperty ScrollToLastProperty =
 			DependencyProperty.RegisterAttached("ScrollToLast", typeof(bool), typeof(AutoScrollBehaviour), new UIPropertyMetadata(false, OnIsAutoscrollChanged));
 
+		private static readonly DependencyProperty ScrollHandlerProperty =
+			DependencyProperty.RegisterAttached("ScrollHandler", typeof(NotifyCollectionChangedEventHandler), typeof(AutoScrollBehaviour), new UIPropertyMetadata(null));
+
 
 		public static bool GetScrollToLast(DependencyObject obj)
 		{
@@ -293,9 +296,19 @@ namespace FensaRel.EventViews
 						};
 
 			if (enabled)
+			{
 				cc.CollectionChanged += ch;
+				lb.SetValue(ScrollHandlerProperty, ch);
+			}
 			else
-				cc.CollectionChanged -= ch;
+			{
+				NotifyCollectionChangedEventHandler old = lb.GetValue(ScrollHandlerProperty) as NotifyCollectionChangedEventHandler;
+				if (old != null)
+				{
+					cc.CollectionChanged -= old;
+					lb.ClearValue(ScrollHandlerProperty);
+				}
+			}
 		}
 
 		#region DontScrollIfSelected Attached Property
