@@ -131,11 +131,13 @@ namespace FensaRel.EventViews
                 if (fullParse)
                 {
                     bool categorySelected = false;
-                    // selectedKey stays 0, so the category with key 0 is preselected when one
-                    // exists. Otherwise the first category is selected.
+                    // selectedKey holds the key of the previously selected category, or 0 when
+                    // none, and that category is preselected when it still exists. Otherwise the
+                    // first category is selected.
                     uint selectedKey = 0;
                     if (selectedCategory != null)
                     {
+                        selectedKey = selectedCategory.Key;
                         selectedCategory = null;
                     }
                     Categories.Clear();
