@@ -57,7 +57,7 @@ namespace FensaRel.EventViews
         foreach (Categories_VM cat in evnt.DynamicCategories) {
           foreach (Category_VM category in cat.Categories) {
             foreach (SubCategory_VM subcategory in category.SubCategories) {
-              if (subcategory.Events.Contains(evnt.Event)) {
+              if (subcategory != null && subcategory.Events.Contains(evnt.Event)) {
                 // The category is expanded before the button is searched for, so its button can be
                 // part of the visual tree.
                 category.Expanded = true;

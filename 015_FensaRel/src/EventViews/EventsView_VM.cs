@@ -1324,6 +1324,7 @@ namespace FensaRel.EventViews
             {
                 foreach (SubCategory_VM sub in cat.SubCategories)
                 {
+                    if (sub == null) { continue; }
                     foreach (Event_VM evnt in sub.Events)
                     {
                         if (evnt.Id == eventId)
@@ -1348,7 +1349,7 @@ namespace FensaRel.EventViews
                 {
                     foreach (SubCategory_VM sub in cat.SubCategories)
                     {
-                        if (subCategoryId == null || sub.DisplayName.Equals(subCategoryId))
+                        if (sub != null && (subCategoryId == null || sub.DisplayName.Equals(subCategoryId)))
                         {
                             foreach (Event_VM evnt in sub.Events)
                             {

@@ -2,6 +2,7 @@ using Zalrevel.ScenarioFileLib;
 using System;
 using System.Collections.ObjectModel;
 using Zalrevel.ValidationLib;
+using System.Linq;
 using System.Linq.Expressions;
 using SapsCommonResources;
 
@@ -239,17 +240,20 @@ namespace FensaRel.EventViews
         {
             if (e.PropertyName == "Empty")
             {
-                // Only the first empty sub-category is removed on each notification.
+                // Only the first empty sub-category is cleared to null on each notification.
                 for (int i = 0; i < SubCategories.Count; i++)
                 {
-                    if (SubCategories[i].Empty)
+                    if (SubCategories[i] != null && SubCategories[i].Empty)
                     {
-                        SubCategories.RemoveAt(i);
+                        SubCategories[i] = null;
                         break;
                     }
                 }
 
-                if (SubCategories.Count == 0)
+                HasCorrectTreatment = this.CorrectTreatment != null && !this.CorrectTreatment.Empty && this.CorrectTreatment.Events.Count != 0;
+                HasRelatedEvents = this.RelatedEvents != null && !this.RelatedEvents.Empty && this.RelatedEvents.Events.Count != 0;
+
+                if (SubCategories.All(s => s == null))
                 { Empty = true; }
             }
         }
