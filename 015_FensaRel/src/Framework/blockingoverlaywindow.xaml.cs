@@ -105,6 +105,10 @@ namespace FensaRel.Framework
         protected override void OnActivated(System.EventArgs e)
         {
             // Polls the close check every 500 ms; each activation creates a new timer.
+            if (timer != null)
+            {
+                timer.Dispose();
+            }
             timer = new Timer(500);
             timer.Elapsed += Timer_Elapsed;
             timer.Start();
@@ -129,6 +133,13 @@ namespace FensaRel.Framework
                 this.ownerForm.LocationChanged -= Owner_LocationChanged;
 
                 this.ownerForm.BringToFront();
+            }
+
+            Timer closingTimer = timer;
+            timer = null;
+            if (closingTimer != null)
+            {
+                closingTimer.Dispose();
             }
 
 
