@@ -383,13 +383,14 @@ namespace FensaRel.LogView
 		}
 		private void SetPositiveGrade()
 		{
-			// A composite grades through CompositeBaseVM, creating an empty one on the first
-			// grade. Setting it raises a full refresh, so the grade getters then switch to it.
+			// A composite grades through CompositeBaseVM, creating one that shares this element's
+			// log data and Id on the first grade. Setting it raises a full refresh, so the grade
+			// getters then switch to it.
 			if (this is LogElementComposite_VM)
 			{
 				if ((this as LogElementComposite_VM).CompositeBaseVM == null)
 				{
-					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM();
+					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM { LogElementType = LogElementType, Id = Id };
 				}
 				(this as LogElementComposite_VM).CompositeBaseVM.SetPositiveGrade();
 				return;
@@ -418,7 +419,7 @@ namespace FensaRel.LogView
 			{
 				if ((this as LogElementComposite_VM).CompositeBaseVM == null)
 				{
-					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM();
+					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM { LogElementType = LogElementType, Id = Id };
 				}
 				(this as LogElementComposite_VM).CompositeBaseVM.SetNegativeGrade();
 				return;
@@ -441,7 +442,7 @@ namespace FensaRel.LogView
 			{
 				if ((this as LogElementComposite_VM).CompositeBaseVM == null)
 				{
-					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM();
+					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM { LogElementType = LogElementType, Id = Id };
 				}
 				(this as LogElementComposite_VM).CompositeBaseVM.SetNeutralGrade();
 				return;
@@ -620,7 +621,7 @@ namespace FensaRel.LogView
 			{
 				if ((this as LogElementComposite_VM).CompositeBaseVM == null)
 				{
-					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM();
+					(this as LogElementComposite_VM).CompositeBaseVM = new LogElementBase_VM { LogElementType = LogElementType, Id = Id };
 				}
 				(this as LogElementComposite_VM).CompositeBaseVM.SetGradeStringChoice(param);
 				return;
