@@ -401,9 +401,9 @@ namespace FensaRel.LogView
         }
 
         /// <summary>
-        /// Every item is parsed again from its stored LogElementType so its texts follow the new
-        /// language. The new view models replace the old ones, so _idList still holds the previous
-        /// objects.
+        /// Every item except composites is parsed again from its stored LogElementType so its texts
+        /// follow the new language. The new view models replace the old ones, and _idList is
+        /// pointed at them.
         /// </summary>
         public void LanguageUpdated()
         {
@@ -411,9 +411,15 @@ namespace FensaRel.LogView
             List<LogElementBase_VM> languageUpdatedList = new List<LogElementBase_VM>();
             foreach (LogElementBase_VM item in _allItems)
             {
-                languageUpdatedList.Add(Parse(item.LogElementType));
+                // Composites are kept, since their stored element does not carry their sub items
+                // or base item.
+                languageUpdatedList.Add(item is LogElementComposite_VM ? item : Parse(item.LogElementType));
             }
             _allItems = languageUpdatedList;
+            foreach (LogElementBase_VM item in _allItems)
+            {
+                _idList[item.Id] = item;
+            }
             UpdateLogFilter();
             this.NotifyPropertyChanged(() => Items);
         }
