@@ -810,6 +810,10 @@ namespace FensaRel.LoginManagers
             foreach (var scenario in collection.scenarios)
             {
                 string scenarioFile = manager.FindScenarioFile(scenario);
+                if (entry.path == scenario._id)
+                {
+                    return true;
+                }
                 if (scenarioFile != null)
                 {
                     //id of a scenario or patientCase
@@ -1636,6 +1640,8 @@ namespace FensaRel.LoginManagers
             catch (Exception err)
             {
                 NetDataLib.Log.Error(err, "");
+                _isSigningInProgress = false;
+                IsSignInButtonVisible = true;
             }
         }
 
