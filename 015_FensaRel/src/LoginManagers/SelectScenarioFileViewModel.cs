@@ -541,8 +541,8 @@ namespace FensaRel.LoginManagers
             {
                 if (token.IsCancellationRequested)
                 {
-                    // Skips the sync when the token was cancelled; the throw is caught below and
-                    // only logged.
+                    // Skips the sync when the token was cancelled; the throw is caught below,
+                    // logged, and the timer restarted.
                     token.ThrowIfCancellationRequested();
                 }
 
@@ -572,6 +572,7 @@ namespace FensaRel.LoginManagers
             catch (Exception ex)
             {
                 Log.Error(ex, "Error updating scenario list control on tick");
+                this.updateScenariosTimer.Start();
             }
         }
 
