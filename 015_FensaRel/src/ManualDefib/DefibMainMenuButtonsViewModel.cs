@@ -33,6 +33,7 @@ namespace FensaRel.ManualDefib
                 NotifyPropertyChanged(() => IsAlarmsVisible);
                 NotifyPropertyChanged(() => IsMetronomeOn);
                 NotifyPropertyChanged(() => IsMediaVisible);
+                NotifyPropertyChanged(() => IsQCPRFeedbackEnabled);
             });
         }
 
