@@ -943,13 +943,13 @@ namespace FensaRel.ManualDefib
             {
                 return;
             }
-            if (_alarmsOnParam.paramValue == 0)
+            if (_alarmsSilencedParam.paramValue == 0)
             {
-                _alarmsOnParam.paramValue = 1;
+                _alarmsSilencedParam.paramValue = 1;
             }
             else
             {
-                _alarmsOnParam.paramValue = 0;
+                _alarmsSilencedParam.paramValue = 0;
             }
         }
 
@@ -963,13 +963,13 @@ namespace FensaRel.ManualDefib
             {
                 return;
             }
-            if (_alarmsSilencedParam.paramValue == 0)
+            if (_alarmsOnParam.paramValue == 0)
             {
-                _alarmsSilencedParam.paramValue = 1;
+                _alarmsOnParam.paramValue = 1;
             }
             else
             {
-                _alarmsSilencedParam.paramValue = 0;
+                _alarmsOnParam.paramValue = 0;
             }
         }
         public void TriggerShowQCPRFeedback(bool show)
