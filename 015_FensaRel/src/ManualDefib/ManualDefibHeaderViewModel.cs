@@ -234,6 +234,7 @@ namespace FensaRel.ManualDefib
                     // manager is enabled.
                     if (_volumeDialog != null)
                         _volumeDialog.ShowDialog();
+                    _volumeDialog = null;
                 });
             }
         }
