@@ -304,6 +304,8 @@ namespace FensaRel.ManualDefib
             }
             catch
             {
+                _pacingSpikeCurrent = null;
+                _pacingSpikeTime = null;
             }
             try
             {
@@ -923,7 +925,7 @@ namespace FensaRel.ManualDefib
             if (_pacingSpikeCurrent.paramValue >= 0)
             {
                 int time = _pacingSpikeTime.paramValue;
-                bool cap = (_pacingEnabled.paramValue && _pacingSpikeCurrent.paramValue >= _pacingThreshold.paramValue && CheckIfPaceOk(time));
+                bool cap = (_pacingEnabled != null && _pacingThreshold != null && _pacingEnabled.paramValue && _pacingSpikeCurrent.paramValue >= _pacingThreshold.paramValue && CheckIfPaceOk(time));
                 // During fast-forward nothing is sent. Capture has already been computed by then.
                 if (_fastforward != null && _fastforward.paramValue > 0)
                 {
@@ -935,7 +937,10 @@ namespace FensaRel.ManualDefib
                 {
                     pacingRate = 30;
                 }
-                _pacingRateDoc.paramValue = pacingRate;
+                if (_pacingRateDoc != null)
+                {
+                    _pacingRateDoc.paramValue = pacingRate;
+                }
                 int inserterRate = _pacerRate;
                 // Example: pacer 70, heart rate 100 gives max(70, 95) = 95. Heart rate 60 gives 70
                 // / 2 = 35.
@@ -949,9 +954,18 @@ namespace FensaRel.ManualDefib
                 }
                 // The spike time in ms, the capture flag and the inserter rate are joined with ESC
                 // (0x1B) characters.
-                _pacingSpikeInserter.paramValue = (time.ToString() + "\x1b" + (cap ? "1" : "0") + "\x1b" + inserterRate.ToString());
-                _pacing.paramValue = true;
-                _pacingCapture.paramValue = cap;
+                if (_pacingSpikeInserter != null)
+                {
+                    _pacingSpikeInserter.paramValue = (time.ToString() + "\x1b" + (cap ? "1" : "0") + "\x1b" + inserterRate.ToString());
+                }
+                if (_pacing != null)
+                {
+                    _pacing.paramValue = true;
+                }
+                if (_pacingCapture != null)
+                {
+                    _pacingCapture.paramValue = cap;
+                }
                 _lastPacingSpike = (int)(time / 10);
             }
         }
