@@ -142,7 +142,11 @@ namespace FensaRel
 
             _service.MetronomeValueChanged += (v) => NotifyPropertyChanged(nameof(MetronomeButtonText));
             _service.CprFeedbackChanged += (v) => NotifyPropertyChanged(nameof(CprFeedbackButtonText));
-            _service.PowerOnChanged += (v) => NotifyPropertyChanged(nameof(PowerButtonText));
+            _service.PowerOnChanged += (v) =>
+            {
+                NotifyPropertyChanged(nameof(PowerButtonText));
+                NotifyPropertyChanged(nameof(IsPowerButtonVisible));
+            };
 
             _service.LayoutIndexChanged += OnLayoutIndexChanged;
             _service.MonitorLayoutChanged += OnMonitorLayoutChanged;
