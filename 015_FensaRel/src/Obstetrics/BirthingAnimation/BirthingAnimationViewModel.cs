@@ -532,7 +532,7 @@ namespace FensaRel.Obstetrics.BirthingAnimation
 
                 var animStation = (this.fetalStationDoc?.paramValue ?? 0) - animStationStart;
                 var animLength = animStationEnd - animStationStart;
-                if (animLength < 0) { animLength = 1; }
+                if (animLength <= 0) { animLength = 1; }
                 // The station progress through the current segment is scaled to 0..100. For
                 // example, station 15 in 10..30 gives (5*100)/20 = 25.
                 var interval = (int)((animStation * ANIMATION_INTERVAL_MS) / animLength);
@@ -560,7 +560,7 @@ namespace FensaRel.Obstetrics.BirthingAnimation
             }
             var animStationCephalic = (this.fetalStationDoc?.paramValue ?? 0) - animStationStartCephalic;
             var animLengthCephalic = animStationEndCephalic - animStationStartCephalic;
-            if (animLengthCephalic < 0) { animLengthCephalic = 1; }
+            if (animLengthCephalic <= 0) { animLengthCephalic = 1; }
             var intervalCephalic = (int)((animStationCephalic * ANIMATION_INTERVAL_MS) / animLengthCephalic);
 
             return currentPosMargin + (intervalCephalic * (nextPosMargin - currentPosMargin)) / ANIMATION_INTERVAL_MS;
