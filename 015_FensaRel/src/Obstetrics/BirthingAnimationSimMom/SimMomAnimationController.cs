@@ -78,6 +78,8 @@ namespace FensaRel.Obstetrics.BirthingAnimationSimMom
                 // Begin then Pause leaves both storyboards paused at their start, ready for a
                 // later Resume.
                 PauseAnimations();
+                if (animationState != null)
+                    AnimationState = animationState;
             }
 			catch (Exception ex)
 			{
@@ -226,18 +228,20 @@ namespace FensaRel.Obstetrics.BirthingAnimationSimMom
 			set
 			{
 				animationState	= value;
-				// The state is still stored before loading, but it is not replayed when the
-				// animation loads.
+				// The state is stored before loading and replayed when the animation loads.
 				if (!AnimationLoaded)
 					return;
 
 				switch (animationState)
 				{
 					// Start resumes rather than begins, keeping the position set by the initial
-					// start-and-pause.
+					// start-and-pause; stopped storyboards begin again.
 					case "Start":
 						{
-							ResumeAnimations();
+							if (rootStoryboard.GetCurrentState(rootCanvas) == ClockState.Stopped)
+								StartAnimations();
+							else
+								ResumeAnimations();
 						}
 						break;
 					case "Stop":
