@@ -122,7 +122,9 @@ namespace FensaRel.Obstetrics.ClampServices
 
             _param.AddValueListener((s, e) =>
             {
-                var v = (bool)_param.paramValue;
+                var p = _param;
+                if (p == null) return;
+                var v = (bool)p.paramValue;
 
                 bool same;
                 lock (_gate)
