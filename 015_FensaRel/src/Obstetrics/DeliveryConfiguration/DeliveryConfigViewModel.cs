@@ -174,12 +174,14 @@ namespace FensaRel.Obstetrics.DeliveryConfiguration
 						(int interval, int duration, double current) = BirthingFunctions.ExtractCurrentCtgVariables(ctgLibrary, SelectedUaPreset, false);
 
 						ContractionDurationSeconds = duration;
+						nonClientUpdate = true;
 						// If the interval already matches, its setter returns early and broadcasts
 						// nothing, so the broadcast is raised here instead.
 						if (ContractionIntervalSeconds == interval)
 							//We might not get a change from ContractionIntervalSeconds called, so broadcast here
 							BroadcastSettingsChanged();
 						ContractionIntervalSeconds = interval;
+						nonClientUpdate = true;
 						ContractionIntensity = current;
 						nonClientUpdate = false;
 						UpdateContractionsRange();
