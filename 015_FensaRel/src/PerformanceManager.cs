@@ -495,9 +495,8 @@ namespace FensaRel
             }
             else
             {
-                // The timestamp arrives in milliseconds and is divided by 1000 here, but
-                // _lastCompressionTime is stored raw at the end of the method, so the two terms
-                // are in different units.
+                // The timestamp arrives in milliseconds and is divided by 1000 here, matching
+                // _lastCompressionTime, which is stored in seconds at the end of the method.
                 _timeSinceLastSample += cpressionDepthTimeStamp / 1000.0 - _lastCompressionTime;
             }
 
@@ -526,7 +525,7 @@ namespace FensaRel
 
             depthQueue.Add(new DepthItem(CompressionDepth, cpressionDepthTimeStamp / 1000.0));
             _timeSinceLastSample = 0;
-            _lastCompressionTime = cpressionDepthTimeStamp;
+            _lastCompressionTime = cpressionDepthTimeStamp / 1000.0;
 
             _lastLastCompressionDepth = _lastCompressionDepth;
             _lastCompressionDepth = CompressionDepth;
