@@ -357,9 +357,9 @@ namespace FensaRel.QCPR
             // any value below 100 gives 0.
             InflationTime = avg.inflation / 100 * 0.1;
             InflationColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00ee00"));
-            // The amber test uses the raw inflation value, not the scaled InflationTime, with a
+            // The amber test uses the scaled InflationTime, the same value that is shown, with a
             // target range of 0.75 to 1.75.
-            if (avg.inflation < 0.75 || avg.inflation > 1.75)
+            if (InflationTime < 0.75 || InflationTime > 1.75)
             {
                 InflationColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFC740"));
             }
