@@ -230,6 +230,8 @@ namespace FensaRel
             dlg.DefaultExt = ".pdf";
             dlg.Filter = "Documents (*.pdf;*.xps;*.txt;*.hml;*.htm;*.html;*.jpg;*.jpeg;*.bmp;*.gif;*.png)|*.pdf;*.xps;*.txt;*.hml;*.htm;*.html;*.jpg;*.jpeg;*.bmp;*.gif;*.png|All Files|*.*";
 
+            try
+            {
             if (dlg.ShowDialog() == true)
             {
                 if (dlg.FileName.Length > 0)
@@ -262,7 +264,11 @@ namespace FensaRel
                 CurrentSupportDocIndex = -1;
             }
 
-            isAdding = false;
+            }
+            finally
+            {
+                isAdding = false;
+            }
         }
 
         void AddDefaultDocument()
@@ -418,8 +424,10 @@ namespace FensaRel
 
         private void Release()
         {
-            // Clearing the grid removes the browsers from the visual tree, but they are not
+            // Clearing the grid removes the browsers from the visual tree, and they are
             // disposed here.
+            foreach (ChromiumWebBrowser b in browserMap.Values)
+                b.Dispose();
             browserMap.Clear();
             webBrowserGrid.Children.Clear();
 
@@ -669,8 +677,8 @@ namespace FensaRel
                     AlignmentY = AlignmentY.Top,
                     ViewboxUnits = BrushMappingMode.Absolute,
                     TileMode = TileMode.None,
-                    Viewbox = new Rect(0, 0, vPSize.Width, vPSize.Height),
-                    Viewport = new Rect(0, 0, vPSize.Width, vPSize.Height),
+                    Viewbox = new Rect(0, 0, ink.ActualWidth, ink.ActualHeight),
+                    Viewport = new Rect(0, 0, ink.ActualWidth, ink.ActualHeight),
                     ViewportUnits = BrushMappingMode.Absolute,
                     Transform = new ScaleTransform(scaler, scaler)
                 };

@@ -26,5 +26,10 @@ namespace CefSharp.Wpf
         {
             Address = url;
         }
+
+        /// <summary>No engine runs, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
     }
 }
