@@ -48,10 +48,9 @@ namespace FensaRel.SimStore2020SupportMaterial
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // The screen size is a double; this round trip through a string parses only when the
-            // value has no fraction or culture-specific separator, otherwise int.Parse throws.
-            _windowWidth = int.Parse(SystemParameters.PrimaryScreenWidth.ToString());
-            _windowHeight = int.Parse(SystemParameters.PrimaryScreenHeight.ToString());
+            // The screen size is a double; any fraction is dropped when it is cast to whole units.
+            _windowWidth = (int)SystemParameters.PrimaryScreenWidth;
+            _windowHeight = (int)SystemParameters.PrimaryScreenHeight;
         }
 
         #region Data Binding Methods
