@@ -53,7 +53,7 @@ namespace FensaRel
 				queue.Enqueue(new _item() { _semaphore = semaphore, _callback = callback, _parameters = parameters.Select(p => p).ToArray() });
 			}
 			// AutoResetEvent wakes the worker once per Set; several Adds before it runs may
-			// collapse into one wake-up.
+			// collapse into one wake-up, so the worker sets it again while items remain.
 			startDequeue.Set();
 
 			return true;
@@ -104,6 +104,8 @@ namespace FensaRel
 						// in any case - a semaphore might have signaled 
 						if (i._queue.Count > 0)
 							item = i._queue.Dequeue();
+						if (i._queue.Count > 0)
+							((EventWaitHandle)i._startDequeue).Set();
 					}
 
 					if (item != null)
