@@ -722,7 +722,7 @@ namespace FensaRel.ThemeView
         /// <summary>
         /// Returns the index of the first value at or above the given joules, so values between
         /// steps round up; for example 120 J maps to index 3 (150) in the built-in list, and
-        /// anything above the last value returns Length, one past the end.
+        /// anything above the last value returns the last index.
         /// </summary>
         private int mapThresholdValuesToThresholdSlider(int jouleValue)
         {
@@ -735,12 +735,11 @@ namespace FensaRel.ThemeView
                 }
                 ++index;
             }
-            return index;
+            return Math.Max(index - 1, 0);
         }
         private int mapThresholdSliderToThresholdValues(int sliderValue)
         {
-            // Throws when sliderValue is outside the array, for example the Length returned by the
-            // mapping above.
+            // Throws when sliderValue is outside the array.
             return energyThresholdValues[sliderValue];
         }
         private int[] energyThresholdValues = new int[] { 25, 50, 100, 150, 200, 250, 300, 360 };
@@ -1455,7 +1454,7 @@ namespace FensaRel.ThemeView
                     file.Path = savedFilePath;
 
                     // The same path is replaced rather than duplicated, the newest file goes first
-                    // and the list is capped at five; a null list throws at Insert.
+                    // and the list is capped at five; a missing list is created first.
                     if (persistedData.RecentFiles != null) // If user already have any modified scenario 
                     {
                         foreach (var f in persistedData.RecentFiles) // If one previous scenario has the same path override it entirely and then break.
@@ -1466,6 +1465,10 @@ namespace FensaRel.ThemeView
                                 break;
                             }
                         }
+                    }
+                    else
+                    {
+                        persistedData.RecentFiles = new List<RecentFile>();
                     }
                     persistedData.RecentFiles.Insert(0, file);
                     if ( persistedData.RecentFiles.Count > 5)
