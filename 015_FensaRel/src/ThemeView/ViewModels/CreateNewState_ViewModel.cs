@@ -398,11 +398,10 @@ namespace FensaRel.ThemeView.ViewModels
             {
                 newStateInfo.setAllOtherParamsToDefault = false;
 
-                // The shared vm is whichever dialog was last confirmed, so selected and exclusive
-                // lists share the same ticks.
-                if (IncludeSelectedParameters && vm != null)
+                // Each option reads the view model stored by its own dialog.
+                if (IncludeSelectedParameters && selectResponsesViewModel != null)
                 {
-                    foreach (SelectResponses_ViewModel.ResponseChoice r in vm.ParameterList)
+                    foreach (SelectResponses_ViewModel.ResponseChoice r in selectResponsesViewModel.ParameterList)
                     {
                         if (r.IsChecked)
                         {
@@ -410,9 +409,9 @@ namespace FensaRel.ThemeView.ViewModels
                         }
                     }
                 }
-                else if ( IncludeExclusiveSelectedParameters && vm != null )
+                else if ( IncludeExclusiveSelectedParameters && selectExclusiveResponsesViewModel != null )
                 {
-                    foreach ( SelectResponses_ViewModel.ResponseChoice r in vm.ParameterList )
+                    foreach ( SelectResponses_ViewModel.ResponseChoice r in selectExclusiveResponsesViewModel.ParameterList )
                     {
                         if ( r.IsChecked )
                         {
@@ -465,9 +464,9 @@ namespace FensaRel.ThemeView.ViewModels
 
         void SelectIncludedAction()
         {
-            // Passing vm back reuses the last ticks; cancelling sets vm to null, dropping the
-            // earlier choice.
-            vm = SelectResponses_ViewModel.CreateDialog(ResponseStatusList, vm);
+            // Passing the stored view model back reuses the last confirmed ticks; cancelling
+            // keeps the earlier choice.
+            vm = SelectResponses_ViewModel.CreateDialog(ResponseStatusList, selectResponsesViewModel);
             if (vm != null)
             {
                 // With an empty list both flags stay true, so the all-checked text is shown.
@@ -513,7 +512,7 @@ namespace FensaRel.ThemeView.ViewModels
         {
             // The exclusive dialog lists every response, but a reused vm keeps the list it was
             // built with.
-            vm = SelectResponses_ViewModel.CreateDialog(ResponseStatusList, vm,true);
+            vm = SelectResponses_ViewModel.CreateDialog(ResponseStatusList, selectExclusiveResponsesViewModel,true);
             if ( vm != null )
             {
                 bool allNotChecked = true;
