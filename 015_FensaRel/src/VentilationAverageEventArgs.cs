@@ -73,7 +73,7 @@ namespace FensaRel
             }
 
             // Example: minRate 10 and maxRate 14 give an avg of 12.
-            double avg = (maxRate + minRate)/2;
+            double avg = (maxRate + minRate)/2.0;
 
             // One full band width away from the middle maps to 360 degrees. Example: rate 14 with
             // limits 10..14 gives 360*2/4 = 180.
@@ -126,7 +126,7 @@ namespace FensaRel
             this.minRate = (int)minRate;
             this.maxRate = (int)maxRate;
 
-            int avg = (int)(maxRate + minRate) / 2;
+            double avg = (maxRate + minRate) / 2;
 
             if (maxRate - minRate > 0)
             {
@@ -167,13 +167,13 @@ namespace FensaRel
             this.maxRate = maxRate;
             this.depth = depth;
 
-            int avg = (maxRate + minRate) / 2;
+            double avg = (maxRate + minRate) / 2.0;
 
             if (maxRate - minRate > 0)
             {
-                // This is all integer arithmetic, so the result truncates towards zero. Example:
-                // limits 100..120 and rate 105 give 360*-5/20 = -90.
-                rateDegree = (2 * (180 * (rate - avg)) / (maxRate - minRate));
+                // The result truncates towards zero. Example: limits 100..120 and rate 105 give
+                // 360*-5/20 = -90.
+                rateDegree = (int)(2 * (180 * (rate - avg)) / (maxRate - minRate));
             }
             else
             {
