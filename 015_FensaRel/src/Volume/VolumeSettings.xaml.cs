@@ -25,6 +25,7 @@ namespace FensaRel.Volume
 
       //checktimer to see if we need to close the view
       _closeTimer = new System.Threading.Timer(CheckIfClose, null, 5000, 1000);
+      Closed += (s, e) => _closeTimer.Dispose();
     }
 
     private void VolumeSettings_PreviewMouseUp(object sender, MouseButtonEventArgs e)
