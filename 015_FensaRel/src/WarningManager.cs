@@ -492,10 +492,15 @@ namespace FensaRel
                 var timeOutTriggered = false;
                 // Seconds since the last high respiratory rate. This is forced to 0 when a low
                 // rate was seen at or after the high one.
-                var timeoutSeconds = (DateTime.Now - SimulatorServiceFactory.Instance.GetService<AirwayService>().LastHighRespRateTime).TotalSeconds;
-                if (SimulatorServiceFactory.Instance.GetService<AirwayService>().LastLowRespRateTime >= SimulatorServiceFactory.Instance.GetService<AirwayService>().LastHighRespRateTime)
+                var airwayService = SimulatorServiceFactory.Instance.GetService<AirwayService>();
+                var timeoutSeconds = 0.0;
+                if (airwayService != null)
                 {
-                    timeoutSeconds = 0;
+                    timeoutSeconds = (DateTime.Now - airwayService.LastHighRespRateTime).TotalSeconds;
+                    if (airwayService.LastLowRespRateTime >= airwayService.LastHighRespRateTime)
+                    {
+                        timeoutSeconds = 0;
+                    }
                 }
 
                 // The timeout can only cancel the alarm for the IAS manikin type; for every other
