@@ -119,6 +119,7 @@ namespace FensaRel.Warnings
         }
       };
 
+      UserGuideURL = userGuideURLOrNull;
       UserGuideButton = (String.IsNullOrEmpty(userGuideURLOrNull)) ? null : new ButtonConfiguration()
       {
         Title = Properties.Resources.WarningButtonUserGuide,
