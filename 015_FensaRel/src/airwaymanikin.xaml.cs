@@ -373,6 +373,12 @@ namespace FensaRel
         /// </summary>
         private void setupMouseActivity(bool activate, ManikinNameEnum manikin)
         {
+            // Handlers from an earlier interactive setup are removed first so each is attached
+            // only once.
+            if (activate && activateMouse)
+            {
+                setupMouseActivity(false, manikin);
+            }
             activateMouse = activate;
             if (activate)
             {
