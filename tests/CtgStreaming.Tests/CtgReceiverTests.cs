@@ -72,6 +72,29 @@ namespace CtgStreaming.Tests
         }
 
         [Test]
+        public void ConnectsToAServerThatStartsLater()
+        {
+            using (var receiver = new CtgReceiver("127.0.0.1"))
+            using (var sender = new CtgStreamingBase(Group, GroupPort, false, null))
+            {
+                Assert.That(SendUntilUpdated(sender, receiver, Message(1000, "FHR", 140)), Is.True);
+            }
+        }
+
+        [Test]
+        public void ReconnectsWhenTheServerRestarts()
+        {
+            var first = new CtgStreamingBase(Group, GroupPort, false, null);
+            using (var receiver = new CtgReceiver("127.0.0.1"))
+            {
+                Assert.That(SendUntilUpdated(first, receiver, Message(1000, "FHR", 140)), Is.True);
+                first.Dispose();
+                using (var sender = new CtgStreamingBase(Group, GroupPort, false, null))
+                    Assert.That(SendUntilUpdated(sender, receiver, Message(1250, "FHR", 142)), Is.True);
+            }
+        }
+
+        [Test]
         public void AReceiverWithNoServerStaysEmpty()
         {
             using (var receiver = new CtgReceiver("127.0.0.1"))

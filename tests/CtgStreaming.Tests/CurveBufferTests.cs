@@ -49,6 +49,17 @@ namespace CtgStreaming.Tests
         }
 
         [Test]
+        public void DataAfterALongGapIsKept()
+        {
+            var buffer = new CurveBuffer(0, 250);
+            buffer.AddData(0, new double[] { 1 });
+            buffer.AddData(100 * 250, new double[] { 2, 3 });
+
+            Assert.That(buffer.Samples.Count, Is.EqualTo(102));
+            Assert.That(buffer.GetSample(100 * 250), Is.EqualTo(2));
+        }
+
+        [Test]
         public void DropDataBeforeCountsFromTheBufferStart()
         {
             var buffer = new CurveBuffer(1000, 250);
