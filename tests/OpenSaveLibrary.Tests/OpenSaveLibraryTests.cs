@@ -187,6 +187,15 @@ namespace OpenSaveLibrary.Tests
         }
 
         [Test]
+        public void ButtonMultiStatePopup_WrapsWhenStatesShrinkBelowTheState()
+        {
+            var popup = new Popup { NumStates = 3, State = 2 };
+            popup.NumStates = 2;
+            popup.Press(popup.ToolTipControlReference, MouseButtons.Left);
+            Assert.That(popup.State, Is.EqualTo(0));
+        }
+
+        [Test]
         public void ButtonMultiStatePopup_ClampsStatesAndDelay()
         {
             var popup = new ButtonMultiStatePopup { NumStates = 20, TimerDelay = 50 };
