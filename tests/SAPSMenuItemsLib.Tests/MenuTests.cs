@@ -76,6 +76,25 @@ namespace SAPSMenuItemsLib.Tests
         }
 
         [Test]
+        public void LoadedSubMenuIsSavedAgainUnderItsName()
+        {
+            var sub = new ContextMenuStrip { Name = "TestResaveSub" };
+            sub.Items.Add(Item("Adrenaline", "Adrenaline", ItemCategory.Drug));
+            var parent = Item("Drugs", "", ItemCategory.Drug);
+            parent.DropDown = sub;
+            var menu = new ContextMenuStrip { Name = "TestResave" };
+            menu.Items.Add(parent);
+            new SapsMenuSerialization().serializeMenu(menu);
+
+            var loaded = new ContextMenuStrip { Name = "TestResave" };
+            new SapsMenuSerialization().deserializeMenu(ref loaded, "TestResave", false);
+            File.Delete(Path.Combine(menus, "TestResaveSub.xml"));
+            new SapsMenuSerialization().serializeMenu(loaded);
+
+            Assert.That(File.Exists(Path.Combine(menus, "TestResaveSub.xml")), Is.True);
+        }
+
+        [Test]
         public void AutoMenusOfCategoryAutomaticAreLeftOutOnRequest()
         {
             var sub = new ContextMenuStrip { Name = "TestAutoSub" };
