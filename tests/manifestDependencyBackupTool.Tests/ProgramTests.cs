@@ -106,6 +106,13 @@ namespace manifestDependencyBackupTool.Tests
         }
 
         [Test]
+        public void PatternWithoutFolderReadsTheCurrentFolder()
+        {
+            Environment.CurrentDirectory = Path.Combine(root, "src");
+            Assert.That(Run("verify", "*.dll.manifest", "."), Is.EqualTo(0));
+        }
+
+        [Test]
         public void ErrorExitCodes()
         {
             Assert.That(Run("copy", "src"), Is.EqualTo(-1), "wrong argument count");
