@@ -65,6 +65,24 @@ namespace InstructorApplication.Tests
         }
 
         [Test]
+        public void CprStatisticsKeepTheirDecimalsUnderACommaCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                new SimulationEventsHandler().SendTrainingSessionEndEventAsync(
+                    "<EventList><Evt Type='OBJECTIVE_REPORT'><P Type='TID_EVENTPARAM_AVERAGEPAUSE' Value='2.5'/></Evt></EventList>", "").Wait();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.That(LastSent<TrainingSessionEnd>().CprTrainingStatistics.Compressions.AveragePauseTimeMs, Is.EqualTo(2500));
+        }
+
+        [Test]
         public void AnEndWithoutCprDataSendsNoCprParts()
         {
             new SimulationEventsHandler().SendTrainingSessionEndEventAsync(null, "").Wait();
