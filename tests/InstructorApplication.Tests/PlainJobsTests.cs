@@ -39,6 +39,15 @@ namespace InstructorApplication.Tests
         }
 
         [Test]
+        public void FreeTextValueParsesBack()
+        {
+            var message = new VcaMessage("Say", "1");
+            message.Parameters["Text"] = "Fish & chips <hot>";
+
+            Assert.That(VcaMessage.Parse(message.Serialize())[0].Parameters["Text"], Is.EqualTo("Fish & chips <hot>"));
+        }
+
+        [Test]
         public void OtherRootElementLeavesMessageEmpty()
         {
             var message = new VcaMessage("<Other Id=\"x\"/>");
