@@ -190,6 +190,18 @@ namespace ObsaVex.Tests
             Assert.That(Messenger.Publish(new Uri("http://localhost/")), Is.False);
         }
 
+        private class Tick { }
+        private int ticks;
+        private void OnTick(Tick tick) { if (ticks++ == 0) Messenger.Subscribe<Tick>(OnTick); }
+
+        [Test]
+        public void MessengerLetsAHandlerSubscribeWhileItRuns()
+        {
+            Messenger.Subscribe<Tick>(OnTick);
+            Assert.That(Messenger.Publish(new Tick()), Is.True);
+            Assert.That(ticks, Is.EqualTo(1));
+        }
+
         [Test]
         public void ProfilerCountsOnlyWhileEnabled()
         {
