@@ -33,5 +33,16 @@ namespace FensaRel.Tests
             Assert.That(Circulation_FluidsManager.Instance.BloodTankStartVolumeMl, Is.EqualTo(5000));
             Assert.That(vm.EditState, Is.EqualTo(BloodTankConfigurationViewModel.BloodTankConfigStateEnum.CONFIRM_VOLUME.ToString()));
         }
+
+        [Test]
+        public void BloodLossAlert_75SecondsLeft_IsNotBelowAMinute()
+        {
+            var vm = new BloodLossAlertSettingWindowViewModel(null, null);
+            vm.BleedingRateMlPerMin = 400;
+            vm.SelectedChoice = 500;
+
+            Assert.That(vm.EstimatedTimeSec, Is.EqualTo(75));
+            Assert.That(vm.EstimatedTimeBelowMinute, Is.False);
+        }
     }
 }
