@@ -137,6 +137,22 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void Library_SendsTwoValuesEditedWithinTheDebounce()
+        {
+            File.WriteAllText(presetFile, Presets());
+            var library = new CtgLibraryViewModel();
+            library.SetupParameters();
+            var ua = library.UaParams.OfType<CtgInt_VM>().ToDictionary(p => p.Id);
+
+            ua["Zalrevel.Response.CTG.UA.Interval"].Value = 180;
+            ua["Zalrevel.Response.CTG.UA.Duration"].Value = 70;
+            System.Threading.Thread.Sleep(1500);
+
+            Assert.That(Parameter<int>("Zalrevel.Response.CTG.UA.Interval").paramValue, Is.EqualTo(180));
+            Assert.That(Parameter<int>("Zalrevel.Response.CTG.UA.Duration").paramValue, Is.EqualTo(70));
+        }
+
+        [Test]
         public void PresetManager_KeepsOnlyLocalPatternsAndLetsOnlyThemBeDeleted()
         {
             string local = Presets(UaPattern("Mine", 120, 40, 30), FhrPattern("Mine too", 10));
