@@ -153,6 +153,18 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void Library_KeepsRunningWhileThePresetsFileIsBeingWritten()
+        {
+            File.WriteAllText(presetFile, Presets(UaPattern("Labour", 180, 60, 50)));
+            var library = new CtgLibraryViewModel();
+            library.SetupParameters();
+
+            using (new FileStream(presetFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.DoesNotThrow(() => Parameter<string>("Zalrevel.Control.CTG.SimulationPresets").paramValue = Presets(FhrPattern("Shared", 20)));
+            Assert.That(library.FhrPresets.Select(p => p.Id), Does.Contain("Shared"));
+        }
+
+        [Test]
         public void PresetManager_KeepsOnlyLocalPatternsAndLetsOnlyThemBeDeleted()
         {
             string local = Presets(UaPattern("Mine", 120, 40, 30), FhrPattern("Mine too", 10));
