@@ -41,6 +41,23 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void SubCategoriesEmptyingAfterARemovedOne_LeaveTheirSlots_AndEmptyTheCategory()
+        {
+            var categories = new Categories_VM();
+            categories.Parse(null, View.Replace("<ViewItems/>",
+                "<ViewItems><DisplayName>Drugs</DisplayName><ViewItem><Event Id=\"Zalrevel.Event.Drug\" Key=\"5\"/></ViewItem></ViewItems>"));
+            var category = categories.Categories[0];
+            var related = category.SubCategories[1];
+
+            category.RemoveSubCategory(category.SubCategories[0]);
+            // A sub-category whose events are all gone (none were made here) reports itself empty once the view time moves.
+            related.EventsViewTimeChanged(1);
+
+            Assert.That(category.SubCategories, Is.EqualTo(new SubCategory_VM[] { null, null }));
+            Assert.That(category.Empty, Is.True);
+        }
+
+        [Test]
         public void TriggeringAnEvent_ReportsItToTheSimulator_WithItsValue()
         {
             var vm = new EventsView_VM();
