@@ -179,6 +179,19 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void ClampFlag_ServerChangeAfterDisposeIsIgnored()
+        {
+            var maker = ParameterMaker.sGet();
+            var shown = (ParameterDocValue<bool>)maker.createServerMirrorParameter("ObstetricsTests", "showClampToastOnSetup", ParameterType.ValueType);
+            shown.paramValue = false;
+            var clamp = new ClampFlagService();
+            clamp.Initialize(maker, "ObstetricsTests");
+            clamp.Dispose();
+
+            Assert.That(() => shown.paramValue = true, Throws.Nothing);
+        }
+
+        [Test]
         public void Timeline_SimMomGetsItsOwnShortLayout()
         {
             var config = new Lleap.Common.Configs.ConfigStore().Build<FensaRel.Obstetrics.BirthingAnimation.IBirthingAnimationConfig>();
