@@ -73,5 +73,16 @@ namespace FensaRel.Tests
             Assert.That(buttons.PrimaryButton.Title, Is.EqualTo("OK"));
             Assert.That(window.Calls, Is.EqualTo(new[] { "Close", "action", "Close" }));
         }
+
+        [Test]
+        public void SupportLayout_UserGuideButtonNavigatesToTheGivenGuide()
+        {
+            var buttons = new ButtonConfigurations("https://guide.example/page", null);
+            var window = new FakeWindow();
+
+            buttons.UserGuideButton.Action(window);
+
+            Assert.That(window.Calls, Is.EqualTo(new[] { "Navigate https://guide.example/page" }));
+        }
     }
 }
