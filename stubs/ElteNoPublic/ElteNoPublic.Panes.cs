@@ -1,5 +1,5 @@
-// Stand-in for ElteNoPublic (the maker's shared UI library): members FensaRel's session and scenario panes use
-// (issue 10). Plain stand-in (device): the WLAN list of this computer has no network, so no connected network is
+// Stand-in for ElteNoPublic (the maker's shared UI library): members FensaRel's session and scenario panes use.
+// Plain stand-in (device): the WLAN list of this computer has no network, so no connected network is
 // found. Namespaces the panes import and take nothing from hold one empty internal class each.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for Lleap.Ui.Base (the maker's UI base library): namespaces FensaRel's session and scenario panes
-// import and take nothing from (issue 10). Plain stand-in: each holds one empty internal class.
+// import and take nothing from. Plain stand-in: each holds one empty internal class.
 namespace Lleap.Ui.Base.Bases.Converters
 {
     internal static class NamespaceMarker

@@ -1,5 +1,5 @@
 // Stand-in for SapsCommonResources (the maker's session texts and translations): the members FensaRel's
-// events panel and status manager call (issue 10). Plain stand-in: no translation is held, so a text is its
+// events panel and status manager call. Plain stand-in: no translation is held, so a text is its
 // alias when one is given, else its key; a value unit is the one the session was given or added.
 using System.Globalization;
 

@@ -1,5 +1,5 @@
 // Stand-in for SapsCommonResources.SessionResources (outside resources): members FensaRel's session and
-// scenario panes call (issue 10). Working replacement (logic) for the package reader: a scenario package
+// scenario panes call. Working replacement (logic) for the package reader: a scenario package
 // is a zip file holding patient.xml, scenario.xml, scenarioinfo.xml and its images (any folder, any case);
 // a plain XML file is its own patient file. Texts are plain stand-ins: a key is its own text.
 using System;

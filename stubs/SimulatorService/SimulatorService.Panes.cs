@@ -1,5 +1,5 @@
 // Stand-in for SimulatorService (compiled into FensaRel): namespaces FensaRel's input-dialog panel imports and
-// takes nothing from (issue 10). Plain stand-in: each holds one empty internal class.
+// takes nothing from. Plain stand-in: each holds one empty internal class.
 namespace SimulatorService.DataClasses
 {
     internal static class NamespaceMarker

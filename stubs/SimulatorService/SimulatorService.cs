@@ -3,7 +3,7 @@
 // the simulator link (NetClientLib's ParameterMaker), so a value set through the link raises the service's
 // events and the other way round. Where a service hands out event arguments that FensaRel defines, they are
 // FensaRel's own classes: this file is compiled into FensaRel (see 015_FensaRel/FensaRel.csproj).
-// Holds the members the built code calls; the panels of issue 8 add theirs.
+// Holds the members the built code calls.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,7 @@
 // Working replacement (logic): the settings object and the exception that the capabilities XML classes
 // (Zalrevel.ManikinCapabilitiesLib.cs) read and throw. Members called by 004 and 016 only.
 // Stand-in for LiquidTechnologies.Runtime, the runtime of the Liquid XML data binder: the exception FensaRel's
-// ManikinManager catches (issue 10). Working replacement (logic): thrown when a text is not a value of an
+// ManikinManager catches. Working replacement (logic): thrown when a text is not a value of an
 // enumeration; it is an ArgumentException, as Enum.Parse throws.
 using System;
 

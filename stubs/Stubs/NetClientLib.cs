@@ -23,8 +23,8 @@
 // (none until then), reports go to the same SessionLog as eventOccurred's, and no RFID tag is read.
 // Stand-in for NetClientLib (more of the simulator link): composite events sent to the session log. Plain
 // stand-in (server): the entries go to the same SessionLog as eventOccurred's.
-// Stand-in for NetClientLib (the simulator link): members FensaRel's session and scenario panes call
-// (issue 10). Plain stand-in (server): the choices of a user-defined variable are kept in memory by name; a
+// Stand-in for NetClientLib (the simulator link): members FensaRel's session and scenario panes call.
+// Plain stand-in (server): the choices of a user-defined variable are kept in memory by name; a
 // test sets a variable and its choices with SetUserDefinedVariable as the running scenario would.
 // Stand-in for NetClientLib (more of the simulator link): the parameter kinds of the events view's server
 // parameters. Plain stand-in (server): the in-memory store keys a parameter by name only, so each is a DOC.

@@ -2,7 +2,7 @@
 // device/server link): plain stand-in. Log and the client warning manager write to the trace
 // output and keep the local log in memory; the host name is this machine's name.
 // Stand-in for NetDataLib (the simulator link's data and warning library): members FensaRel's session and
-// scenario panes call (issue 10). Plain stand-in: a log line goes to the trace.
+// scenario panes call. Plain stand-in: a log line goes to the trace.
 // Stand-in for NetDataLib (data and logging side of the simulator link, a device/server link): the members only
 // the instructor program (012) calls, beside NetDataLib.cs. Plain stand-in. The partial classes extend the ones in
 // NetDataLib.cs (which must be declared partial when the two files are combined).

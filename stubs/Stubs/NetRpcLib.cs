@@ -4,7 +4,7 @@
 // reads. Plain stand-in (server link): fields only.
 // Stand-in for NetRpcLib (more of it): the sub-event record of a composite event. Plain stand-in (server link).
 // Stand-in for NetRpcLib (the simulator link's remote-call data classes): the patient-state classes FensaRel's
-// theme view reads and writes, and the patient cases of the scenario list (issue 10). Plain stand-in (server
+// theme view reads and writes, and the patient cases of the scenario list. Plain stand-in (server
 // data): fields only.
 // Stand-in for NetRpcLib (the remote-call types of the simulator link, a device/server link): the types only the
 // instructor program (012) uses, beside NetRpcLib.cs. Plain stand-in: data types and enums.

@@ -1,4 +1,4 @@
-// Stand-in for outside libraries FensaRel's session and scenario panes import and take nothing from (issue 10):
+// Stand-in for outside libraries FensaRel's session and scenario panes import and take nothing from:
 // CommonResourcesWPF, Lleap.Sapi, UnifiedLogLib, OwconDefinition, SimulatorCloudWPF, NetClientConnectionLib, UserControlsWPF,
 // Zalrevel.ScenarioFileLib.Validation, Lleap.EventHub.Abstractions, LllConfigs.Api, LLEAP.ScenarioCloud.DataClasses,
 // Zalrevel.ValidationLib and LiquidTechnologies.Runtime.QuickXml. Plain stand-in: a namespace needs a type to

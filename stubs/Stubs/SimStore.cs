@@ -1,5 +1,5 @@
 // Stand-in for SimStore (the scenario store, a cloud store): the members FensaRel's support-documents panel
-// calls (issue 10). Plain stand-in: the store knows no scenario, so its content folder is never asked for one.
+// calls. Plain stand-in: the store knows no scenario, so its content folder is never asked for one.
 // Stand-in for SimStore (the scenario store and its ScenarioCloud client, a cloud store): the members the
 // instructor program (012) calls. Plain stand-in: no one is logged in, this computer is not registered (no device
 // id), the store holds no scenario and no support material, and a sync has nothing to fetch. Classes are partial so

@@ -3,7 +3,7 @@
 // scenario or patient case is licensed, unless a test's own call registers a SimStore scenario (with
 // its comment) or a patient case.
 // Stand-in for Simbox.Client (the SimStore content and licence store, a cloud store): members FensaRel's scenario
-// list calls (issue 10). Plain stand-in: the store has no scenario folder content of its own and no scenarios,
+// list calls. Plain stand-in: the store has no scenario folder content of its own and no scenarios,
 // the computer has no internet connection, and a file's product is unknown.
 using System.Collections.Generic;
 

@@ -5,7 +5,7 @@
 // Stand-in for UnifiedTranslation (more of it: the string extension the delivery setup window translates its
 // CTG preset names with; plain stand-in, every key is its own text).
 // Stand-in for UnifiedTranslation, the maker's translation library: members FensaRel's session and scenario
-// panes call (issue 10). Plain stand-in: a response or value translates to its own id or value.
+// panes call. Plain stand-in: a response or value translates to its own id or value.
 // Stand-in for UnifiedTranslation (more of its Translator): the response-value translations FensaRel's uterus
 // tone view calls. Plain stand-in: every value translates to itself.
 using System.Globalization;

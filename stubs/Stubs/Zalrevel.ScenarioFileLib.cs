@@ -22,7 +22,7 @@
 //     <ViewItems><DisplayName>..</DisplayName><ViewItem><BoolEvent Id=".." Key="1" Alias=".."/></ViewItem>
 //     </ViewItems></Category></Categories></EventView>
 // Stand-in for Zalrevel.ScenarioFileLib (the maker's scenario-file data binding): the types FensaRel's
-// session and scenario panes read (issue 10). Working replacement (logic): XML data classes bound with
+// session and scenario panes read. Working replacement (logic): XML data classes bound with
 // XmlSerializer; Zalrevel.ScenarioFile.ClassFactory creates them from a package's XML text.
 using System;
 using System.Collections.Generic;

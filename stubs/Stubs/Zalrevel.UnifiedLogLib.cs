@@ -2,7 +2,7 @@
 // Working replacement (logic): the log element with its kind and level, as far as 003 reads it; other parts add
 // their members to these partial classes.
 // Stand-in for Zalrevel.UnifiedLogLib, the maker's session-log XML binding: the log items FensaRel's log view
-// reads, grades and writes back (issue 10). Working replacement (logic): a log element reads and writes its XML,
+// reads, grades and writes back. Working replacement (logic): a log element reads and writes its XML,
 //   <LogElements><LogElement Id="3" When_msec="75000" Level="1"><Comment NumericGrade="1">
 //     <Message>text</Message><Argument Name="n" Value="v"/></Comment></LogElement></LogElements>
 // with one child element naming its item (Event for the event_ choice); a written element reads back the same.

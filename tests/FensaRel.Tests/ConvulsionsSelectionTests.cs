@@ -6,7 +6,7 @@ using NUnit.Framework;
 
 namespace FensaRel.Tests
 {
-    /// <summary>The convulsions pane (issue 23): a torso motion chosen in its combo reaches the simulator and comes back to the pane.</summary>
+    /// <summary>The convulsions pane: a torso motion chosen in its combo reaches the simulator and comes back to the pane.</summary>
     public class ConvulsionsSelectionTests
     {
         [Test]

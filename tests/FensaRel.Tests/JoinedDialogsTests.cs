@@ -8,7 +8,7 @@ using static Zalrevel.ScenarioFileLib.Enumerations;
 
 namespace FensaRel.Tests
 {
-    /// <summary>The commands and lists of the dialogs joined to their view models (issue 23).</summary>
+    /// <summary>The commands and lists of the dialogs joined to their view models.</summary>
     public class JoinedDialogsTests
     {
         [Test]

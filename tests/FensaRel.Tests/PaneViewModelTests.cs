@@ -4,7 +4,7 @@ using NUnit.Framework;
 
 namespace FensaRel.Tests
 {
-    /// <summary>Panes joined to their view models (issue 20): what a pane's field or button sets reaches the simulator link.</summary>
+    /// <summary>Panes joined to their view models: what a pane's field or button sets reaches the simulator link.</summary>
     public class PaneViewModelTests
     {
         [Test]

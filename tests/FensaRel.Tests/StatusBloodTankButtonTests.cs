@@ -4,7 +4,7 @@ using NUnit.Framework;
 
 namespace FensaRel.Tests
 {
-    /// <summary>The manikin status's blood-tank button (issue 24): its window fills the tank, then the button shows it.</summary>
+    /// <summary>The manikin status's blood-tank button: its window fills the tank, then the button shows it.</summary>
     public class StatusBloodTankButtonTests
     {
         [Test]
