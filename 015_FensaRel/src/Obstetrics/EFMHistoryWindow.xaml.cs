@@ -50,7 +50,7 @@ namespace FensaRel.Obstetrics
 
                 // Centre captured before resizing so the window can be re-centred around the same
                 // point.
-                Point lollan = new Point(Left + Width / 2, Top + Height / 2);
+                Point center = new Point(Left + Width / 2, Top + Height / 2);
                 ScaleBox.MaxWidth = screen.WorkingArea.Width;
                 ScaleBox.MaxHeight = screen.WorkingArea.Height;
 
@@ -59,8 +59,8 @@ namespace FensaRel.Obstetrics
                 if (IsInitial && !hasPerformedInitialScaling)
                 {
                     hasPerformedInitialScaling = true;
-                    Left = lollan.X - ScaleBox.MaxWidth / 2;
-                    Top = lollan.Y - ScaleBox.MaxHeight / 2;
+                    Left = center.X - ScaleBox.MaxWidth / 2;
+                    Top = center.Y - ScaleBox.MaxHeight / 2;
                 }
             }
             catch (Exception exc)
