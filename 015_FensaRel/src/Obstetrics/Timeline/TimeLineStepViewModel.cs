@@ -726,17 +726,17 @@ namespace FensaRel.Obstetrics.Timeline
             if (distance > 0)
             {
                 int dist = dotDestination - this.TimeCentiSeconds;
-                int progix = distance - dist;
+                int progress = distance - dist;
 
-                if (progix < 0)
+                if (progress < 0)
                 {
-                    progix = 0;
+                    progress = 0;
                 }
 
                 // Percent of the way from start to the next step's dot, e.g. start 1000, dot 3000,
                 // now 2000 gives 50 % and 26*50/100 = 13 pixels. Time past the dot can exceed 100
                 // %.
-                ProgressPercent = (100 * progix) / distance;
+                ProgressPercent = (100 * progress) / distance;
                 ProgressHeightPixels = 26 * ProgressPercent / 100;
             }
         }
