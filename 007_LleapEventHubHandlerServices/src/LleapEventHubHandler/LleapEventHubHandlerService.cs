@@ -439,7 +439,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
                 {
                     Locale = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName,
                     //Process handling in order to get the date when the process was started (normally the current process)
-                    ApplicationStartTimestamp = (long)new DateTimeOffset(Process.GetCurrentProcess().StartTime.Date).ToUniversalTime().ToUnixTimeMilliseconds()
+                    ApplicationStartTimestamp = new DateTimeOffset(Process.GetCurrentProcess().StartTime.Date).ToUniversalTime().ToUnixTimeMilliseconds()
                 };
                 // The value is rebuilt on every read, so each session start captures the culture
                 // current at that moment.
