@@ -70,7 +70,7 @@ namespace FensaRel
         {
             LocalClickEventHandler(sender, e);
             ContextMenu contextMenu = (sender as Button).ContextMenu;
-            contextMenu.PlacementTarget = (sender as Button) as UIElement;
+            contextMenu.PlacementTarget = sender as Button;
             // Opening the energy menu first disarms a charged defibrillator; if energy still may
             // not change, the menu stays closed.
             if (sender is Button && (sender as Button).Name == "EnergyButton")
