@@ -171,7 +171,7 @@ namespace FensaRel.QCPR
         {
             // Target left edge in seconds: at 4500 centiseconds it is 45 - 30 - 1 = 14, so the
             // visible window trails the clock by one extra second.
-            _offsetTargetX = (double)centiSeconds * 0.01 - (double)_historyRangeSeconds - 1;
+            _offsetTargetX = (double)centiSeconds * 0.01 - _historyRangeSeconds - 1;
             double deltaX = millis * 0.001;
             // A gap of more than five seconds is closed in one jump instead of being animated
             // across.
@@ -268,7 +268,7 @@ namespace FensaRel.QCPR
             {
                 return;
             }
-            var timeSeconds = (double)args.time;
+            var timeSeconds = args.time;
             // Points later than the incoming time are dropped so the rate line stays ordered by
             // time.
             while (_compressionRateData.OrgItems.Count > 0 && timeSeconds < _compressionRateData.OrgItems[_compressionRateData.OrgItems.Count - 1].X)
@@ -429,12 +429,12 @@ namespace FensaRel.QCPR
         {
             // Everything older than thirty-one seconds before the given time is pruned from every
             // view.
-            _ventilationLiveData.RemoveOldItems(timeInSeconds - (double)_historyRangeSeconds - 1);
-            _compressionRateData.RemoveOldItems(timeInSeconds - (double)_historyRangeSeconds - 1);
+            _ventilationLiveData.RemoveOldItems(timeInSeconds - _historyRangeSeconds - 1);
+            _compressionRateData.RemoveOldItems(timeInSeconds - _historyRangeSeconds - 1);
             
-            _compressionLiveData.RemoveOldItems(timeInSeconds - (double)_historyRangeSeconds - 1);
+            _compressionLiveData.RemoveOldItems(timeInSeconds - _historyRangeSeconds - 1);
 
-            _handsOffData.RemoveOldItems(timeInSeconds - (double)_historyRangeSeconds - 1);
+            _handsOffData.RemoveOldItems(timeInSeconds - _historyRangeSeconds - 1);
 
             // A depth history holding only zeros is cleared so IsCompressing turns false when
             // compressions stop.
