@@ -62,7 +62,7 @@ namespace InstructorApplication.Panes
             {
                 // The list holds the same seven responses that UpdateGUIFromCapabilities checks,
                 // so both decide pane availability the same way.
-                if (ManikinCapabilitiesModel.get().HasFeature((AllResponsesEnum)response, simulatorType))
+                if (ManikinCapabilitiesModel.get().HasFeature(response, simulatorType))
                 {
                     return true;
                 }
