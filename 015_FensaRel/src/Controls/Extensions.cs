@@ -23,7 +23,7 @@ namespace FensaRel.Controls
 
 		public static double RoundToEpsilon(this double val)
 		{
-			return Math.Round(val, 8);
+			return Math.Round(val, DoubleEpsilonDigits);
 		}
 
 		/// <summary>
