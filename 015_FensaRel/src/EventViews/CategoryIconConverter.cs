@@ -28,13 +28,11 @@ namespace FensaRel.EventViews
             
             if (File.Exists(dir + category + ".png"))
             {
-                Uri tt = new Uri(dir + category + ".png", UriKind.RelativeOrAbsolute);
-                return tt;
+                return new Uri(dir + category + ".png", UriKind.RelativeOrAbsolute);
             }
             if (File.Exists(dir + category + ".jpg"))
             {
-                Uri tt = new Uri(dir + category + ".jpg", UriKind.RelativeOrAbsolute);
-                return tt;
+                return new Uri(dir + category + ".jpg", UriKind.RelativeOrAbsolute);
             }
             // Null means no image for this category.
             return null;
