@@ -24,8 +24,6 @@ namespace FensaRel.EventViews
 
             string dir = @"c:\Projects\Images\";
 
-            string fname = dir + category + ".png";
-            
             if (File.Exists(dir + category + ".png"))
             {
                 return new Uri(dir + category + ".png", UriKind.RelativeOrAbsolute);
