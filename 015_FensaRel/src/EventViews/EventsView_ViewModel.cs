@@ -109,7 +109,7 @@ namespace FensaRel.EventViews
             {
                 // The assignment goes through the property setter so bindings get a change
                 // notification.
-                EventsViewTime = (Int32)eventsViewTimeDoc.paramValue;
+                EventsViewTime = eventsViewTimeDoc.paramValue;
             }
             catch (Exception e)
             {
