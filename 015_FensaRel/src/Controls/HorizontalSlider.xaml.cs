@@ -477,8 +477,7 @@ namespace FensaRel.Controls
                 {
                     // The fade is the offset plus value/Max, so it is not clamped to 1 and divides
                     // by zero when Max is 0.
-                    double colorFade = _owner.FadeColorByValueOffset + ((double)FeedbackValue / (double)_owner.Max);
-                    return colorFade;
+                    return _owner.FadeColorByValueOffset + ((double)FeedbackValue / (double)_owner.Max);
                 }
                 return 1.0;
             }

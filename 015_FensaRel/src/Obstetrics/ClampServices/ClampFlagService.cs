@@ -124,7 +124,7 @@ namespace FensaRel.Obstetrics.ClampServices
             {
                 var p = _param;
                 if (p == null) return;
-                var v = (bool)p.paramValue;
+                var v = p.paramValue;
 
                 bool same;
                 lock (_gate)
