@@ -2,7 +2,7 @@
 // Plain stand-in (simulator): each service mirrors its parameters in the same in-memory parameter store as
 // the simulator link (NetClientLib's ParameterMaker), so a value set through the link raises the service's
 // events and the other way round. Where a service hands out event arguments that FensaRel defines, they are
-// FensaRel's own classes: this file is compiled into FensaRel (see 015_FensaRel/FensaRel.csproj).
+// FensaRel's own classes: this file is compiled into FensaRel (see FensaRel/FensaRel.csproj).
 // Holds the members the built code calls.
 using System;
 using System.Collections.Generic;
