@@ -48,11 +48,11 @@ namespace ObsaVex {
                 Parameter = parameter,
                 Handlers = new List<PropertyChangedEventHandler>()
             };
-            // The new handler is only stored here and is attached on the next change to visible,
-            // not immediately.
+            // The new handler is stored, and attached at once while the group is visible.
             _parameterContainers.Add(newParameterContainer);
             if (handler != null) {
                 newParameterContainer.Handlers.Add(handler);
+                if (_parameterContainerVisibility) addListener(newParameterContainer, handler);
             }
             return parameter;
         }

@@ -157,6 +157,10 @@ namespace ObsaVex.Tests
             PropertyChangedEventHandler handler = (s, e) => calls++;
             Server.Set("Visibility test", 0);
             group.createServerMirrorParameter("UT", "Visibility test", ParameterType.DOC, SendBehavior.SERVER, handler);
+            // A group starts visible, so the handler hears changes before any visibility report.
+            Server.Set("Visibility test", 5);
+            Assert.That(calls, Is.EqualTo(1));
+            calls = 0;
 
             group.parameterContainerVisibilityChanged(false);
             group.parameterContainerVisibilityChanged(true);
