@@ -708,6 +708,11 @@ namespace FensaRel
             {
                 ClientWarningManager.get().reportException(ex);
             }
+            // The timer is created before the initial notifications, which may start it. It is a
+            // Windows Forms timer, so its Tick runs on the UI thread that created it.
+            assistedVentTimer = new Timer();
+            assistedVentTimer.Tick += new EventHandler(assistedVentTimer_Tick);
+            assistedVentTimer.Interval = 1000;
             //set initial values
             ResistanceComplianceChangedFromServer(this, null);
             AirwayIssueChangedFromServer(this, null);
@@ -716,9 +721,6 @@ namespace FensaRel
             ObstructionResistanceChangedFromServer(this, null);
 
             SpontaneousBreathVolumeChanged(this, null);
-            // This runs before assistedVentTimer is created below. If the initial volumes already
-            // exceed the threshold, the Stop call here throws a null reference. That exception
-            // escapes SetupParameters because it is outside any catch.
             VentilationVolumeChanged(this, null);
 
             RespRateChangedFromServer(this, null);
@@ -734,11 +736,6 @@ namespace FensaRel
 
             LungRecruitmentFlagChangedFromServer(this, null);
 
-            // The timer is created only after the initial notifications. It is a Windows Forms
-            // timer, so its Tick runs on the UI thread that created it.
-            assistedVentTimer = new Timer();
-            assistedVentTimer.Tick += new EventHandler(assistedVentTimer_Tick);
-            assistedVentTimer.Interval = 1000;
         }
 
         public void LungRecruitmentChangedFromServer(object sender, EventArgs args)

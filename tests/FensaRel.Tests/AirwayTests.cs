@@ -121,6 +121,26 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void Setup_ReportsLungsAlreadyAboveTheThreshold()
+        {
+            var left = (ParameterVariableInteger)Mirror("VlungLeft");
+            left.paramValue = 100;
+            // A manager set up for the first time, as at program start.
+            var fresh = (AirwayStatusManager)System.Activator.CreateInstance(typeof(AirwayStatusManager), true);
+            var reports = new List<bool>();
+            fresh.BagMaskVentilationRunningChange += (s, running) => reports.Add(running);
+            try
+            {
+                fresh.SetupParameters();
+                Assert.That(reports, Is.EqualTo(new[] { true }));
+            }
+            finally
+            {
+                left.paramValue = 0;
+            }
+        }
+
+        [Test]
         public void BreathStepConverter_UsesTheFractionalVolumePerStep()
         {
             var direction = (ParameterVariableEnum)Mirror("bagMaskVentilationDirection");
