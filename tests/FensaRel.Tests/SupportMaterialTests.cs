@@ -43,7 +43,7 @@ namespace FensaRel.Tests
                 patientOverview:{name:'Anna', heartRate:110, spO2:'91', temperature:{temperature:39.5,unit:'C'}}}}");
             Assert.AreEqual("Sepsis", vm.ScenarioName);
             Assert.AreEqual("MinutesValue_Format 20", vm.SimulationTime);
-            Assert.AreEqual("MinutesValue_Format 15", vm.DebriefingTime);
+            Assert.AreEqual("MinutesValue_Format 10-25", vm.DebriefingTime);
             StringAssert.Contains("<h2>SimStoreHeader_Summary</h2><p>Fever &amp; shock</p></body>", vm.OverviewData);
             StringAssert.DoesNotContain("SimStoreHeader_LearningObjectives", vm.OverviewData);
             Assert.AreEqual("91 %", vm.Spo2);

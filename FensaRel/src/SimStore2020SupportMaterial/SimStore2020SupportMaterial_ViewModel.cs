@@ -440,10 +440,9 @@ namespace FensaRel.SimStore2020SupportMaterial
                         }
                         else
                         {
-                            // Differing values show max minus min as one number; min = 10, max =
-                            // 25 gives 15.
+                            // Differing values show the range; min = 10, max = 25 gives 10-25.
                             this.DebriefingTime =
-                                string.Format(Resources.MinutesValue_Format, (_scenarioSupportMaterial.scenario.debriefingTime.max - _scenarioSupportMaterial.scenario.debriefingTime.min).ToString()); 
+                                string.Format(Resources.MinutesValue_Format, Math.Min(_scenarioSupportMaterial.scenario.debriefingTime.min, _scenarioSupportMaterial.scenario.debriefingTime.max).ToString() + "-" + Math.Max(_scenarioSupportMaterial.scenario.debriefingTime.min, _scenarioSupportMaterial.scenario.debriefingTime.max).ToString()); 
                         }
                     }
                     if(_scenarioSupportMaterial.scenario.targetGroups != null)
