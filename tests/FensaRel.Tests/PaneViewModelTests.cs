@@ -23,6 +23,30 @@ namespace FensaRel.Tests
         }
 
         [Test]
+        public void InstructorDisplay_FirstSpokenLineOfASession_IsHighlighted()
+        {
+            var vm = new FensaRel.PRIVIVIK.InstructorDisplayViewModel(() => { }, item => { });
+            vm.SetupParameters();
+
+            NetClientLib.NetClientManager.sGet().SetUserDefinedVariable("SetDialog", "Push the epinephrine now", "Push the epinephrine now", "Check airway");
+            ((NetParamLibCS.ParameterDocValue<string>)NetClientLib.ParameterMaker.sGet().createServerMirrorParameter("CL", "udv", NetParamLibCS.ParameterType.PT_EVENT)).paramValue = "SetDialog";
+
+            Assert.That(vm.Instructions.Count, Is.EqualTo(2));
+            Assert.That(vm.Instructions[0].Current, Is.True);
+        }
+
+        [Test]
+        public void InputDialogPanel_FirstSessionReady_BuildsTheDialogViewModel()
+        {
+            var vm = new FensaRel.InputDialogPanel.InputDialogPanelViewModel(() => { }, hide => { });
+            vm.SetupParameters();
+
+            ((NetParamLibCS.ParameterDocEvent)NetClientLib.ParameterMaker.sGet().createServerMirrorParameter("CL", "Session Ready For Start", NetParamLibCS.ParameterType.Normal)).TriggerEvent(null, null);
+
+            Assert.That(vm.InputDialogViewModel, Is.Not.Null);
+        }
+
+        [Test]
         public void BloodTankWindow_5000Pressed_FillsTheTank()
         {
             // The view the blood tank window (WarningManager's "Update volume") holds.

@@ -91,9 +91,9 @@ namespace FensaRel.InputDialogPanel
                 InputDialogViewModel = null;
                 GC.Collect();
                 GC.Collect();
-                InputDialogViewModel = new InputDialog_VM();
-                InputDialogViewModel.SetupParameters();
             }
+            InputDialogViewModel = new InputDialog_VM();
+            InputDialogViewModel.SetupParameters();
             TriggerUpdate(true);
         }
     }

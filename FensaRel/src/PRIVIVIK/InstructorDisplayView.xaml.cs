@@ -290,7 +290,6 @@ namespace FensaRel.PRIVIVIK
             // branches.
             if (udv.paramValue.Contains(UDV_SetDialog))
             {
-                SetDialog_StringValueChanged(sender, e);
                 TriggerNeedAttention();
 
                 // Populate instructions
@@ -309,6 +308,7 @@ namespace FensaRel.PRIVIVIK
                     
                     instructionsInitialized = true;
                 }
+                SetDialog_StringValueChanged(sender, e);
             }
 
             if (udv.paramValue.Contains(UDV_CompRate))
