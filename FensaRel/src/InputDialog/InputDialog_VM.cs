@@ -771,18 +771,18 @@ namespace FensaRel.InputDialog
             if (RequestClose != null)
                 RequestClose();
 
+            // The scenario resumes only if this dialog paused it, before the next dialog sets its own flag.
+            if (PauseWhileShown)
+            {
+                Messenger.Publish<PauseResumeEnum>(PauseResumeEnum.Resume);
+                PauseWhileShown = false;
+            }
             if (pendingMessages.Count() > 0)
             {
                 Dequeue();
                 UpdatePendingInfo();
             }
             IsClosing = true;
-            // The scenario resumes only if this dialog paused it.
-            if (PauseWhileShown)
-            {
-                Messenger.Publish<PauseResumeEnum>(PauseResumeEnum.Resume);
-                PauseWhileShown = false;
-            }
         }
 
 
