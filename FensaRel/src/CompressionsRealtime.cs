@@ -137,7 +137,6 @@ namespace FensaRel
             set
             {
                 this.depth = value;
-                lastDepthTime = DateTime.Now;
 
                 if (increasing && depth < lastDepth)
                 {
@@ -165,6 +164,8 @@ namespace FensaRel
                     this.Path_Bottom.Visibility = System.Windows.Visibility.Hidden;
                     this.Depth_Background.Visibility = System.Windows.Visibility.Hidden;
                 }
+                // Stamped after the display, so displayDepth measures the pause since the last depth.
+                lastDepthTime = DateTime.Now;
             }
         }
 
