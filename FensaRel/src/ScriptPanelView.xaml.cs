@@ -618,9 +618,10 @@ namespace FensaRel
             {
                 ShowScribblePad();
             }
-            else if (combo.SelectedIndex == -1)
+            else if (combo.SelectedIndex == -1 && combo.Items.Count == 0)
             {
-                // Index -1 follows a reset or a cancelled add, so the notes are wiped.
+                // Index -1 on an emptied list follows a reset, so the notes are wiped; a cancelled
+                // add keeps them.
                 ink.Clear();
             }
         }
