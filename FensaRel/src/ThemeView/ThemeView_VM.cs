@@ -78,14 +78,14 @@ namespace FensaRel.ThemeView
                     new CombinedResponse("Zalrevel.Response.BloodPressure_Both_Short", "{0}/{1}", 
                         new List<CombinedResponsePart>(new CombinedResponsePart[]
                         {
-                            new CombinedResponsePart(AllResponsesEnum.Response_Bp_DbpBoth_BpUnit),
                             new CombinedResponsePart(AllResponsesEnum.Response_Bp_SbpBoth_BpUnit),
+                            new CombinedResponsePart(AllResponsesEnum.Response_Bp_DbpBoth_BpUnit),
                         })),
                     new CombinedResponse("Zalrevel.Response.PAP_Both_Short", "{0}/{1}", 
                         new List<CombinedResponsePart>(new CombinedResponsePart[]
                         {
-                            new CombinedResponsePart(AllResponsesEnum.Response_Pap_DiaBoth_Value),
                             new CombinedResponsePart(AllResponsesEnum.Response_Pap_SysBoth_Value),
+                            new CombinedResponsePart(AllResponsesEnum.Response_Pap_DiaBoth_Value),
                         })),
                     new CombinedResponse("Zalrevel.Response.N2O_Both_Short", "{0}/{1}", 
                         new List<CombinedResponsePart>(new CombinedResponsePart[]
