@@ -291,8 +291,11 @@ namespace InstructorApplication
                 window0.BringIntoView();
                 model.WindowLoaded();
             } catch (Exception ex) {
-                // Any startup failure is only reported, and each report waits up to 5 seconds.
+                // A startup failure is reported, waiting up to 5 seconds, and ends the process with
+                // exit code 1 when it comes before the main window is shown.
                 LleapEventHubHandlerService.Instance().SendGenericLogEventAsync(Zalrevel.Events.Models.Enums.LogLevel.Error, ex.Message, ex).Wait(5000);
+                if (this.MainWindow == null || !this.MainWindow.IsVisible)
+                    Application.Current.Shutdown(1);
             }
         }
         void OnDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
