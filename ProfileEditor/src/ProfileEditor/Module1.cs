@@ -1041,55 +1041,53 @@ namespace ProfileEditor
             return _Tmp0;
         }
         /// <summary>
-        /// These overloads pass the address of the pointer itself as the value, so the value is
-        /// read from the pointer slot rather than from the pointed object; the no_refs argument is
-        /// only a tag for picking the overload.
+        /// These overloads load the stored value from the stream into the pointed object.
         /// </summary>
         internal static unsafe akr* gay(akr* a, Conf.ValueBool** data)
         {
-            gag(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueBool*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gaz(akr* a, Conf.ValueInt** data)
         {
-            gah(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueInt*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gba(akr* a, Conf.ValueDouble** data)
         {
-            gai(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueDouble*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gbb(akr* a, Conf.ValueGString** data)
         {
-            gaj(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueGString*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gbc(akr* a, Conf.ValueMultiplexedBool** data)
         {
-            gak(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueMultiplexedBool*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gbd(akr* a, Conf.ValueMultiplexedGString** data)
         {
-            gal(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueMultiplexedGString*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gbe(akr* a, Conf.ValueMultiplexedInt** data)
         {
-            gam(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueMultiplexedInt*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
         internal static unsafe akr* gbf(akr* a, Conf.ValueMultiplexedDouble** data)
         {
-            gan(((no_refs*)((byte*)a + 4)), (akn*)a, (Conf.ValueMultiplexedDouble*)data);
+            Load(a, *data);
             akr* _Tmp0 = a;
             return _Tmp0;
         }
