@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
@@ -69,7 +70,8 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
         /// </summary>
         public string ConnectionString
         {
-            // Non-debug builds whose build number is not 999 get the first connection string.
+            // Non-debug builds whose build number is not 999 get the first connection string, the
+            // host's setting EventHubConnectionString, so no managing key is built into the library.
             // Debug builds, and any build numbered 999, fall through to the second one. The choice
             // is read from the static metadata, so it must be set before the client is built in
             // the constructor.
@@ -77,8 +79,7 @@ namespace Lleap.EventHub.Handler.Services.LleapEventHubHandler
             {
                 //Development
                 if (!_applicationMetadata.IsDebug && _applicationMetadata.Version.Build != 999)
-                    return
-                        "Endpoint=sb://events-dev.example/;SharedAccessKeyName=RootManageSharedAccessKey;SharedAccessKey=<shared-access-key>;EntityPath=analytics-dev-lleap-events";
+                    return ConfigurationManager.AppSettings["EventHubConnectionString"];
 
                 return
                     "Endpoint=sb://events-iot-dev.example/;SharedAccessKeyName=send;SharedAccessKey=<shared-access-key>;EntityPath=analyticsiot-dev-lleap-allevents";
