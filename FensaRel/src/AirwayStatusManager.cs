@@ -735,7 +735,6 @@ namespace FensaRel
             presetSelectionChanged(this, null);
 
             LungRecruitmentFlagChangedFromServer(this, null);
-
         }
 
         public void LungRecruitmentChangedFromServer(object sender, EventArgs args)
